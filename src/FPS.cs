@@ -1,0 +1,44 @@
+using UnityEngine;
+
+/// <summary>
+/// FPS计数
+/// </summary>
+public class FPS : MonoBehaviour
+{
+	public static FPS Instance;
+	
+	public UILabel InfoLabel;
+	float _lastInterval;
+	int _frames = 0;
+	float _updateInterval = 1;
+	
+	public void Show (bool show)
+	{
+		InfoLabel.enabled = show;
+		this.enabled = show;
+	}
+	
+	// Use this for initialization
+	void Start ()
+	{
+		if (InfoLabel == null) {
+			this.enabled = false;
+			return;
+		}
+		_lastInterval = Time.realtimeSinceStartup;
+		_frames = 0;
+	}
+	
+	void Update ()
+	{
+		++_frames;	
+		float timeNow = Time.realtimeSinceStartup;		
+		if (timeNow > _lastInterval + _updateInterval) {
+			float fps = _frames / (timeNow - _lastInterval);
+			float ms = 1000.0f / Mathf.Max (fps, 0.00001f);			
+			InfoLabel.text = string.Format ("{0:f1}ms {1:f2}FPS", ms, fps);
+			_frames = 0;
+			_lastInterval = timeNow;
+		}
+	}
+}
