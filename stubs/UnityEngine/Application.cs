@@ -1,0 +1,133 @@
+// Stand-in for the Unity engine's Application, Screen, SystemInfo, Debug, LayerMask and Resources (no Unity runs here).
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    public static class Application
+    {
+        public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
+        public static string persistentDataPath { get { return PlayerPrefs.DataFolder; } }
+        public static int targetFrameRate { get; set; } = -1;
+        public static bool isPlaying { get { return true; } }
+        /// <summary>True once Quit() was called (EngineLoop.Run stops).</summary>
+        public static bool isQuit { get; private set; }
+        public static string loadedLevelName { get; private set; } = "";
+
+        /// <summary>Sends OnApplicationQuit to the active behaviours and stops EngineLoop.Run.</summary>
+        public static void Quit()
+        {
+            if (isQuit) return;
+            isQuit = true;
+            Debug.Log("Application.Quit");
+            EngineLoop.Broadcast("OnApplicationQuit", null);
+        }
+
+        /// <summary>No scene is written: destroys every object not marked DontDestroyOnLoad (end of frame).</summary>
+        public static void LoadLevel(string name)
+        {
+            loadedLevelName = name;
+            EngineLoop.UnloadScene();
+        }
+
+        internal static void ResetApp() { isQuit = false; loadedLevelName = ""; }
+    }
+
+    public enum ScreenOrientation
+    {
+        Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, Landscape = 3, LandscapeRight = 4, AutoRotation = 5
+    }
+
+    public static class Screen
+    {
+        public static int width { get { return 720; } }
+        public static int height { get { return 1280; } }
+        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
+        public static bool autorotateToLandscapeLeft { get; set; }
+        public static bool autorotateToLandscapeRight { get; set; }
+        public static bool autorotateToPortrait { get; set; }
+        public static bool autorotateToPortraitUpsideDown { get; set; }
+    }
+
+    public static class SystemInfo
+    {
+        static string s_id;
+        /// <summary>Stable per machine and user (SHA-1 hex of both), the same every run.</summary>
+        public static string deviceUniqueIdentifier
+        {
+            get
+            {
+                if (s_id == null)
+                {
+                    byte[] h = System.Security.Cryptography.SHA1.HashData(
+                        System.Text.Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName));
+                    s_id = Convert.ToHexString(h).ToLowerInvariant();
+                }
+                return s_id;
+            }
+        }
+    }
+
+    public static class Debug
+    {
+        /// <summary>Every message logged ("[log] ...", "[warn] ...", "[error] ..."), for tests to read or clear.</summary>
+        public static readonly List<string> Logs = new List<string>();
+
+        static void Write(string prefix, object message)
+        {
+            string line = prefix + " " + (message == null ? "Null" : message.ToString());
+            lock (Logs) Logs.Add(line);
+            Console.Out.WriteLine(line);
+        }
+        public static void Log(object message) { Write("[log]", message); }
+        public static void LogWarning(object message) { Write("[warn]", message); }
+        public static void LogError(object message) { Write("[error]", message); }
+    }
+
+    public struct LayerMask
+    {
+        // Unity's built-in layers, and the game's own layers (src/Global.cs LayerDef) as user layers from 8.
+        static readonly string[] s_names =
+        {
+            "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null,
+            "Skybox", "Model", "UI_Inner", "Model_Mid", "OverlayUI", "Floor"
+        };
+        public static int NameToLayer(string layerName) { return Array.IndexOf(s_names, layerName); }
+        public static string LayerToName(int layer) { return layer >= 0 && layer < s_names.Length ? s_names[layer] ?? "" : ""; }
+    }
+
+    public static class Resources
+    {
+        static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
+
+        /// <summary>No assets exist: a blank placeholder prefab GameObject named after the last path segment
+        /// (not in the scene; see GameObject.isPlaceholder). The same path gives the same asset.</summary>
+        public static Object Load(string path) { return Load(path, typeof(GameObject)); }
+        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+        public static Object Load(string path, Type type)
+        {
+            if (typeof(Component).IsAssignableFrom(type))
+                return ((GameObject)Load(path, typeof(GameObject))).GetComponent(type);
+            string key = type.FullName + ":" + path;
+            Object o;
+            if (s_cache.TryGetValue(key, out o) && !o.destroyed) return o;
+            string name = path.Substring(path.LastIndexOf('/') + 1);
+            if (type == typeof(GameObject) || type == typeof(Object))
+                o = new GameObject(name) { asset = true, isPlaceholder = true };
+            else if (type == typeof(Texture) || type == typeof(Texture2D))
+                o = new Texture2D(1, 1);
+            else if (type == typeof(AudioClip))
+                o = new AudioClip();
+            else if (!type.IsAbstract && typeof(Object).IsAssignableFrom(type))
+                o = (Object)Activator.CreateInstance(type, true);
+            else
+                return null;
+            o.name = name;
+            s_cache[key] = o;
+            return o;
+        }
+        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
+        internal static void ClearCache() { s_cache.Clear(); }
+    }
+}

@@ -1,0 +1,121 @@
+// Stand-in for the Unity engine's built-in components and assets (no Unity runs here): Animation, Animator, audio,
+// ParticleSystem, colliders, Camera, Texture. They keep their state; nothing is drawn or heard.
+namespace UnityEngine
+{
+    public class Animation : Behaviour
+    {
+        string m_playing;
+        public bool isPlaying { get { return m_playing != null; } }
+        public bool Play() { m_playing = ""; return true; }
+        public bool Play(string animation) { m_playing = animation ?? ""; return true; }
+        public void Stop() { m_playing = null; }
+        public void Stop(string name) { if (m_playing == name) m_playing = null; }
+        public bool IsPlaying(string name) { return m_playing != null && m_playing == name; }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        internal string state;
+        /// <summary>Time in the state in units of its length (each state is taken as 1 second long).</summary>
+        public float normalizedTime { get; internal set; }
+        public float length { get { return 1f; } }
+        /// <summary>Matches the full path ("Base Layer.idle") or the short name ("idle").</summary>
+        public bool IsName(string name)
+        {
+            if (state == null || name == null) return false;
+            return state == name || state.EndsWith("." + name) || name.EndsWith("." + state);
+        }
+    }
+
+    public class Animator : Behaviour
+    {
+        string m_state;
+        float m_startTime, m_startNormalized;
+        public float speed { get; set; } = 1f;
+
+        public void Play(string stateName) { Play(stateName, -1, 0f); }
+        public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+            m_state = stateName;
+            m_startNormalized = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
+            m_startTime = Time.time;
+        }
+        public void CrossFade(string stateName, float transitionDuration) { Play(stateName, -1, 0f); }
+        public void CrossFade(string stateName, float transitionDuration, int layer) { Play(stateName, layer, 0f); }
+        public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime)
+        {
+            Play(stateName, layer, normalizedTime);
+        }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            return new AnimatorStateInfo { state = m_state, normalizedTime = m_startNormalized + (Time.time - m_startTime) * speed };
+        }
+    }
+
+    public class AudioClip : Object
+    {
+        public float length { get; internal set; }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+        public float volume { get; set; } = 1f;
+        public bool isPlaying { get; private set; }
+        public void Play() { isPlaying = clip != null; }
+        public void Stop() { isPlaying = false; }
+        public void Pause() { isPlaying = false; }
+        public void PlayOneShot(AudioClip c) { }
+    }
+
+    public static class AudioListener
+    {
+        public static float volume { get; set; } = 1f;
+        public static bool pause { get; set; }
+    }
+
+    public class ParticleSystem : Component
+    {
+        public bool isPlaying { get; private set; }
+        public void Play() { isPlaying = true; }
+        public void Play(bool withChildren) { isPlaying = true; }
+        public void Stop() { isPlaying = false; }
+        public void Stop(bool withChildren) { isPlaying = false; }
+    }
+
+    public class Collider : Behaviour { }
+    public class BoxCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = Vector3.one;
+    }
+
+    public class Camera : Behaviour
+    {
+        /// <summary>The first enabled camera on an active object in the scene, or null.</summary>
+        public static Camera main
+        {
+            get
+            {
+                foreach (Behaviour b in EngineLoop.behaviours)
+                    if (b is Camera && !b.destroyed && b.isActiveAndEnabled) return (Camera)b;
+                return null;
+            }
+        }
+    }
+
+    public class Texture : Object
+    {
+        public virtual int width { get; set; }
+        public virtual int height { get; set; }
+    }
+
+    public class Texture2D : Texture
+    {
+        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+    }
+}
