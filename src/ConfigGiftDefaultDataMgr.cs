@@ -54,6 +54,7 @@ public class ConfigGiftDefaultDataMgr
 
     public static bool NewClasssifyForServer = false ;
     public static int sdk_logic = 0 ;               // 服务器下发参数，已弃用
+    public static class SDKLogic { public const int Logic_Normal = 0, Logic_TreasureBox = 1, Logic_NoTip = 2; }
     
 
     /// <summary>

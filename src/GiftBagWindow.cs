@@ -1130,7 +1130,7 @@ public class GiftBagWindow : SingletonWindow<GiftBagWindow>
 
             int minLv = 0;
             int maxLv = 0;
-            GameData.GetDungeonMinMax(ref minLv, ref maxLv);
+            GameData.GetDungeonMinMax(out minLv, out maxLv);
 		
 
             if (maxLv <= data.Open_lv)

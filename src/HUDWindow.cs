@@ -304,9 +304,8 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 			{
 				return;
 			}
-			// The time label is cleared every frame while a buff is set, so the seconds written by
-			// Refresh are visible for at most one frame.
-			m_labTime.text = string.Empty;
+			// The time label shows the buff's remaining whole seconds, refreshed every frame.
+			m_labTime.text = Mathf.CeilToInt(m_buff.remainSeconds).ToString();
 		}
 
 		private void Refresh()
@@ -1428,11 +1427,23 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 				currencyId = playerData.cost[0];
 				price = playerData.cost[1];
 			}
-			// Enough currency is already held: the dialog only grants the character here; the
-			// currency is deducted in ReveiceForFriendShip.
+			// Enough currency is already held: the price is deducted from that currency here, as
+			// ReveiceForFriendShip does after a paid purchase, and the character is granted.
 			int owned = GameData.GetItemNum(currencyId);
 			if (owned >= price)
 			{
+				if (currencyId == 1)
+				{
+					GameData.diamond -= price;
+					GameData.AddSpeedDiamond(price);
+					PluginRequest.Instance.ConsumeItem("1", "钻石", price, "友情解救");
+				}
+				else
+				{
+					GameData.gold -= price;
+					GameData.AddSpeedGold(price);
+					PluginRequest.Instance.ConsumeItem("2", "金币", price, "友情解救");
+				}
 				BuySuc();
 				return;
 			}

@@ -15,9 +15,7 @@ public class ItemShopDataMgr {
 		bool isPassTaskLevel = GameData.GetDungeonStar(maxTaskLevel) > 0;
 		bool isAutoUsingItem = false;
 		if (isPassTaskLevel) {
-			// Random.Range with ints returns 0 to 99, and the comparison is <=, so a percent of 30
-			// gives a 31% chance. A percent of 0 still gives 1%.
-			isAutoUsingItem = Random.Range (0, 100) <= ConfigConstantDataMgr.GetInt("use_item_pencent") && ConfigGiftDefaultDataMgr.auto_choose_prop != 0;
+			isAutoUsingItem = Random.Range (0, 100) < ConfigConstantDataMgr.GetInt("use_item_pencent") && ConfigGiftDefaultDataMgr.auto_choose_prop != 0;
 		}
 		List<ConfigItemShopData> flyAwayItemsList = ConfigItemShopDataMgr.GetFlyAwayItemsList (IKupaoMode.Types.Task);
 		for (int i = 0; i < flyAwayItemsList.Count; i++) {
@@ -39,7 +37,7 @@ public class ItemShopDataMgr {
 		bool isPassTaskLevel = GameData.GetDungeonStar(maxTaskLevel) > 0;
 		bool isAutoUsingItem = false;
 		if (isPassTaskLevel) {
-			isAutoUsingItem = Random.Range (0, 100) <= ConfigConstantDataMgr.GetInt("use_item_pencent") && ConfigGiftDefaultDataMgr.auto_choose_prop != 0;
+			isAutoUsingItem = Random.Range (0, 100) < ConfigConstantDataMgr.GetInt("use_item_pencent") && ConfigGiftDefaultDataMgr.auto_choose_prop != 0;
 		}
 		List<ConfigItemShopData> flyAwayItemsList = ConfigItemShopDataMgr.GetFlyAwayItemsList (IKupaoMode.Types.Infinite);
 		for (int i = 0; i < flyAwayItemsList.Count; i++) {

@@ -320,7 +320,7 @@ public class KupaoResultWindow : SingletonWindow<KupaoResultWindow>
         {
             // The score starts from StartScore, a round value below the real score, so the
             // count-up begins above zero.
-            int RunScore = StartScore + Mathf.CeilToInt(StartTime / RunTime * EndScore);
+            int RunScore = StartScore + Mathf.CeilToInt(StartTime / RunTime * (EndScore - StartScore));
             kupaoPassPanel.RefreshScore(RunScore.ToString());
             StartTime += 0.01f;
 
@@ -856,7 +856,7 @@ public class RankPanel
 
     public void SetLastRank(string rank)
     {
-        Utils.Find<UILabel>("RankBg/rankInfo/lab_rank_num/Label").text = rank;
+        Utils.Find<UILabel>(m_panel, "RankBg/rankInfo/lab_rank_num/Label").text = rank;
     }
 }
 

@@ -579,11 +579,9 @@ public class LevelResultWindow : SingletonWindow<LevelResultWindow>
         SoundManager.PlayAudio("jisuan");
         while (StartTime <= RunTime)
         {
-            // The running value is the start offset plus a ceiling fraction of the end score. With
-            // StartScore 100, EndScore 4567 and StartTime 0.25 of 0.5, it shows 100 + 2284 = 2384.
-            // Because the offset is added on top, the final labels are set to the exact totals
-            // after the loop.
-            int RunScore = StartScore + Mathf.CeilToInt((StartTime / RunTime) * EndScore);
+            // The running value counts from StartScore up to EndScore; the final labels are set to
+            // the exact totals after the loop.
+            int RunScore = StartScore + Mathf.CeilToInt((StartTime / RunTime) * (EndScore - StartScore));
             levelPassPanel.RefreshScore(RunScore.ToString());
             int RunGoldNum = 0 + Mathf.CeilToInt((StartTime / RunTime) * EndGoldNum);
             levelPassPanel.RefreshGoldNum(RunGoldNum.ToString());

@@ -30,7 +30,7 @@ public class PluginRequest : MonoBehaviour
 		Logger.Debug ("haha OnDestory");
 	}
 
-	public void Purchase(ConfigPurchaseData m_cpd, string orderId)
+	public void Purchase(ConfigPurchaseData m_cpd, string orderId = "")
 	{
 		Logger.Debug("m_cpd.appid == " + m_cpd.app_product_id);
 		if (!GameDef.IsRelease) {

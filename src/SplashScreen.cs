@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// Fades the splash texture in, holds it for a time or until a key is pressed, then fades out while
-/// loading the next scene. Nothing runs unless showSplash is set.
+/// Fades the splash texture in, holds it for a time or until a key is pressed, then fades out and
+/// loads the next scene once the fade-out has finished. Nothing runs unless showSplash is set.
 /// </summary>
 public class SplashScreen : MonoBehaviour {
 	public bool showSplash;
@@ -111,9 +111,8 @@ public class SplashScreen : MonoBehaviour {
 			break;
 		case FadeStatus.FadeOut:
 			_alpha -= fadeSpeed * TimeMgr.deltaTime;
-            // This call runs on every FadeOut frame, before the alpha check.
-            Application.LoadLevel(sceneWaitLoad);
 			if (_alpha < 0 && sceneWaitLoad != string.Empty){
+				Application.LoadLevel(sceneWaitLoad);
 				_status = FadeStatus.None;
 			}
 			break;

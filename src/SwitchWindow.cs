@@ -213,16 +213,14 @@ public class SwitchWindow : SingletonWindow<SwitchWindow>
 				if (Succeed) {
 					if(GameData.GetDungeonStar(ConfigConstantDataMgr.GetInt("succeed_change_player_level")) > 0)
 					{
-						// Range(0,100) gives 0-99, and the check is <=, so a chance of C succeeds
-						// C+1 times in 100.
 						int ran = UnityEngine.Random.Range(0,100);
-						if (ran <= ConfigConstantDataMgr.GetInt("succeed_change_player_chance")) {
+						if (ran < ConfigConstantDataMgr.GetInt("succeed_change_player_chance")) {
 							GameData.globalData.curPlayerId = list[UnityEngine.Random.Range(0,list.Count)];
 						}
 					}
 				} else {
 					int ran = UnityEngine.Random.Range(0,100);
-					if (ran <= ConfigConstantDataMgr.GetInt("fail_change_player_chance")) {
+					if (ran < ConfigConstantDataMgr.GetInt("fail_change_player_chance")) {
 						GameData.globalData.curPlayerId = list[UnityEngine.Random.Range(0,list.Count)];
 					}
 				}

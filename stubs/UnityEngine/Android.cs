@@ -90,21 +90,11 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The game server's address, from the game's settings.json (the SDK is configured with it).</summary>
         static string ServerUrl()
         {
-            string host = "127.0.0.1";
-            int port = 18093;
-            try
-            {
-                using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "settings.json"))))
-                {
-                    JsonElement e;
-                    if (doc.RootElement.TryGetProperty("server_host", out e)) host = e.GetString();
-                    if (doc.RootElement.TryGetProperty("server_port", out e)) port = e.GetInt32();
-                }
-            }
-            catch (Exception e) { Debug.LogWarning("settings.json: " + e.Message); }
-            return "http://" + host + ":" + port;
+            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "settings.json"))))
+                return "http://" + doc.RootElement.GetProperty("server_host").GetString() + ":" + doc.RootElement.GetProperty("server_port").GetInt32();
         }
 
         /// <summary>Delivers UnitySendMessage(PluginResponse, method, msg) on the next Step.</summary>

@@ -38,6 +38,7 @@ namespace UnityEngine
         public void Play(string stateName, int layer, float normalizedTime)
         {
             m_state = stateName;
+            m_endSent = false;
             m_startNormalized = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
             m_startTime = Time.time;
         }
@@ -46,6 +47,15 @@ namespace UnityEngine
         public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime)
         {
             Play(stateName, layer, normalizedTime);
+        }
+        bool m_endSent;
+        /// <summary>Each state's clip ends with an animation event named after it ("Base Layer.in" sends
+        /// "inEnd" to the object's scripts), sent once when the state's one second has passed.</summary>
+        internal void FireEndEvent()
+        {
+            if (m_state == null || m_endSent || GetCurrentAnimatorStateInfo(0).normalizedTime < 1f) return;
+            m_endSent = true;
+            gameObject.SendMessage(m_state.Substring(m_state.LastIndexOf('.') + 1) + "End", SendMessageOptions.DontRequireReceiver);
         }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {

@@ -33,6 +33,8 @@ namespace UnityEngine
             }
             foreach (Behaviour b in snapshot)
                 if (b is MonoBehaviour && b.started && Runs(b)) Send(b, "Update", null);
+            foreach (Behaviour b in snapshot)
+                if (b is Animator && Runs(b)) ((Animator)b).FireEndEvent();
 
             foreach (Coroutine co in coroutines.ToArray())
             {

@@ -1,0 +1,9 @@
+/// <summary>
+/// 购买回调的结果。
+/// </summary>
+public enum BuyResult
+{
+    Success,
+    Fail,
+    Interrupt,
+}

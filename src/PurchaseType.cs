@@ -1,0 +1,8 @@
+/// <summary>
+/// ConfigPurchaseData.price_type：1 人民币，2 钻石。
+/// </summary>
+public enum PurchaseType
+{
+    RMB = 1,
+    Diamond = 2,
+}

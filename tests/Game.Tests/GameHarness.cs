@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// Starts the game as its first scene would: the plugin objects, the busy window and GameMgr, on a
+// fresh engine and an empty save folder.
+public static class GameHarness
+{
+    public static GameMgr Start()
+    {
+        EngineLoop.Reset();
+        Debug.Logs.Clear();
+        PlayerPrefs.DataFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        new GameObject("PluginRequest").AddComponent<PluginRequest>();
+        new GameObject("PluginResponse").AddComponent<PluginResponse>();
+        new GameObject("BusyWindow").AddComponent<BusyWindow>();
+        GameMgr mgr = new GameObject("GameMgr").AddComponent<GameMgr>();
+        EngineLoop.Step();
+        return mgr;
+    }
+
+    /// <summary>The one game server stand-in of the test run, on the port of settings.json.</summary>
+    public static GameServer.Server Server { get; private set; }
+
+    public static GameServer.Server StartServer()
+    {
+        if (Server == null)
+        {
+            Server = new GameServer.Server();
+            Server.Start();
+        }
+        return Server;
+    }
+
+    /// <summary>Steps frames (replies arrive on other threads) until the condition holds.</summary>
+    public static void StepUntil(Func<bool> condition)
+    {
+        var watch = System.Diagnostics.Stopwatch.StartNew();
+        while (!condition())
+        {
+            Assert.True(watch.ElapsedMilliseconds < 5000, "timed out waiting");
+            EngineLoop.Step();
+            Thread.Sleep(1);
+        }
+    }
+}
