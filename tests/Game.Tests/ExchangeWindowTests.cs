@@ -22,6 +22,7 @@ public class ExchangeWindowTests
     {
         GameHarness.StartServer();
         GameHarness.Start();
+        GameHarness.StepUntil(() => SingletonWindow<SignGiftWindow>.Instance.IsOpened);
         GameObject button = SingletonWindow<MainWindow>.Instance.Find("Bottom/BtnExchange");
         UIEventListener.Get(button).onClick(button);
         Assert.True(SingletonWindow<ExchangeWindow>.Instance.IsOpened);

@@ -17,8 +17,14 @@ public class FrameworkTests
     [Fact]
     public void EscapeOnTheMainWindowExitsTheGame()
     {
+        GameHarness.StartServer();
         GameHarness.Start();
-        EngineLoop.Run(3);
+        GameHarness.StepUntil(() => SingletonWindow<SignGiftWindow>.Instance.IsOpened);
+        // The first back closes the sign-in gift that the time sync opened; the next one exits.
+        Input.Press(KeyCode.Escape);
+        EngineLoop.Step();
+        Assert.False(SingletonWindow<SignGiftWindow>.Instance.IsOpened);
+        Assert.DoesNotContain("Call:ExitGame()", AndroidStandIn.Calls);
         Input.Press(KeyCode.Escape);
         EngineLoop.Step();
         Assert.Contains("Call:ExitGame()", AndroidStandIn.Calls);
