@@ -24,7 +24,14 @@ public class AssetMgr : Singleton<AssetMgr>
     /// </summary>
     public GameObject LoadPrefab(string name)
     {
-        return Resources.Load<GameObject>(name);
+        GameObject prefab = Resources.Load<GameObject>(name);
+        // The HUD prefab's rescue tip label is a TextPicture_UILabel (src/HUDWindow.cs:1340 casts
+        // to it); on the placeholder, GetComponent adds it.
+        if (name == "HUDWindow" && prefab != null && prefab.isPlaceholder)
+        {
+            prefab.transform.Find("Panel_Center/FriendshipDialog/skill/lb_tips").gameObject.GetComponent<TextPicture_UILabel>();
+        }
+        return prefab;
     }
 
     public void LoadEffect(string name, Action<GameObject> onLoaded, bool async = false)

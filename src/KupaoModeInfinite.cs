@@ -107,7 +107,8 @@ public class KupaoModeInfinite : IKupaoMode
 
 	static int StartItemBuffId(int itemId)
 	{
-		return 0;	// PENDING ConfigItemData.buff_id
+		ConfigItemData itemData = ConfigItemDataMgr.Get(itemId);
+		return itemData != null ? itemData.buff_id : 0;
 	}
 
 	protected virtual void OnDead()

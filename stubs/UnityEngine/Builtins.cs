@@ -50,12 +50,13 @@ namespace UnityEngine
         }
         bool m_endSent;
         /// <summary>Each state's clip ends with an animation event named after it ("Base Layer.in" sends
-        /// "inEnd" to the object's scripts), sent once when the state's one second has passed.</summary>
+        /// "inEnd" to the object's scripts; a numbered variant shares its clip's event: "out2" sends "outEnd"),
+        /// sent once when the state's one second has passed.</summary>
         internal void FireEndEvent()
         {
             if (m_state == null || m_endSent || GetCurrentAnimatorStateInfo(0).normalizedTime < 1f) return;
             m_endSent = true;
-            gameObject.SendMessage(m_state.Substring(m_state.LastIndexOf('.') + 1) + "End", SendMessageOptions.DontRequireReceiver);
+            gameObject.SendMessage(m_state.Substring(m_state.LastIndexOf('.') + 1).TrimEnd("0123456789".ToCharArray()) + "End", SendMessageOptions.DontRequireReceiver);
         }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {

@@ -81,7 +81,7 @@ namespace UnityEngine
         /// one kind come as an in/out pair, and the code indexes them.</summary>
         public T[] GetComponents<T>()
         {
-            if (isPlaceholder && GetComponent(typeof(T)) != null && components.FindAll(c => c is T).Count == 1)
+            if (isPlaceholder && !typeof(T).IsAbstract && GetComponent(typeof(T)) != null && components.FindAll(c => c is T).Count == 1)
                 AddComponent(typeof(T));
             var list = new List<T>();
             foreach (Component c in components)

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Linq;
 using System.Net;
 using System.Text;
@@ -20,18 +19,6 @@ public class NetworkTests
         server = GameHarness.StartServer();
     }
 
-    // Steps frames (the replies arrive on other threads) until the condition holds.
-    private static void StepUntil(Func<bool> condition)
-    {
-        Stopwatch watch = Stopwatch.StartNew();
-        while (!condition())
-        {
-            Assert.True(watch.ElapsedMilliseconds < 5000, "timed out waiting");
-            EngineLoop.Step();
-            Thread.Sleep(1);
-        }
-    }
-
     private static bool Logged(string text)
     {
         lock (UnityEngine.Debug.Logs) return UnityEngine.Debug.Logs.Any(l => l.Contains(text));
@@ -47,7 +34,7 @@ public class NetworkTests
     {
         StartServer();
         GameHarness.Start();
-        StepUntil(() => SingletonWindow<SignGiftWindow>.Instance.IsOpened);
+        GameHarness.StepUntil(() => SingletonWindow<SignGiftWindow>.Instance.IsOpened);
 
         string reply;
         lock (UnityEngine.Debug.Logs) reply = UnityEngine.Debug.Logs.First(l => l.Contains("\"action\":\"currentTime\""));
@@ -61,20 +48,20 @@ public class NetworkTests
     {
         StartServer();
         GameHarness.Start();
-        StepUntil(() => SingletonWindow<SignGiftWindow>.Instance.IsOpened);
+        GameHarness.StepUntil(() => SingletonWindow<SignGiftWindow>.Instance.IsOpened);
 
         // A new best on the result panel sends the score (SendAgent.SendScoreReq).
         int best = GameData.resultData.LastKuapoHighScore + 123457;
         GameObject panel = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("KupaoResultPanel"));
         new KupaoResultPassPanel(panel).RefreshLastHighScore(best);
         Assert.True(BusyWindow.isOpened);
-        StepUntil(() => !BusyWindow.isOpened);
+        GameHarness.StepUntil(() => !BusyWindow.isOpened);
         Assert.True(GameData.globalData.lastRank > 0);
 
         // The leaderboard asked afresh holds the score under this device.
         GameData.SetRankDatas(null);
         Framework.Dispatch.Send(new GetRankInfoPktReq());
-        StepUntil(() => GameData.GetRankDatas().Count > 0);
+        GameHarness.StepUntil(() => GameData.GetRankDatas().Count > 0);
         RankInfo own = GameData.GetRankDatas().Single(r => r.device_id == SystemInfo.deviceUniqueIdentifier);
         Assert.Equal(best, own.score);
         Assert.Equal(GameData.globalData.lastRank, own.rank);
@@ -85,14 +72,14 @@ public class NetworkTests
     {
         StartServer();
         GameHarness.Start();
-        StepUntil(() => SingletonWindow<SignGiftWindow>.Instance.IsOpened);
+        GameHarness.StepUntil(() => SingletonWindow<SignGiftWindow>.Instance.IsOpened);
 
         server.Stop();
         try
         {
             SendAgent.SendScoreReq(10);
             Assert.True(BusyWindow.isOpened);
-            StepUntil(() => Logged("OnDisconnect"));
+            GameHarness.StepUntil(() => Logged("OnDisconnect"));
             Assert.False(BusyWindow.isOpened);
             Assert.True(SingletonWindow<TipsWindow>.Instance.IsOpened);
             Assert.Equal("请检查网络连接是否正常", TipText());
@@ -108,7 +95,7 @@ public class NetworkTests
     {
         StartServer();
         GameHarness.Start();
-        StepUntil(() => SingletonWindow<SignGiftWindow>.Instance.IsOpened);
+        GameHarness.StepUntil(() => SingletonWindow<SignGiftWindow>.Instance.IsOpened);
 
         // Something else answers on the server's port.
         server.Stop();
@@ -133,7 +120,7 @@ public class NetworkTests
             }) { IsBackground = true }.Start();
 
             SendAgent.SendScoreReq(10);
-            StepUntil(() => Logged("OnDataError"));
+            GameHarness.StepUntil(() => Logged("OnDataError"));
             Assert.False(BusyWindow.isOpened);
             Assert.Equal("请检查网络连接是否正常", TipText());
         }

@@ -1,0 +1,240 @@
+using System;
+using UnityEngine;
+using Xunit;
+using PurchaseAction = PluginResponse.PurchaseAction;
+
+// The SDK round trip through PluginRequest / PluginResponse: paid purchases reaching their windows, the
+// failure tip, the channel id, the server's gift config, the exit flag and the exit, the analytics.
+public class PluginTests : IDisposable
+{
+    public PluginTests()
+    {
+        GameHarness.Start();
+    }
+
+    public void Dispose()
+    {
+        GameDef.HasExitOwnFlag = false;
+        GameDef.ChannelId = "0";
+        ConfigGiftDefaultDataMgr.ClassifySystemConfig();   // empties the screen lists again
+    }
+
+    private static void Click(GameObject root, string path)
+    {
+        GameObject go = root.transform.Find(path).gameObject;
+        UIEventListener.Get(go).onClick(go);
+    }
+
+    private static void PaidPurchase(PurchaseAction action, int purchaseId)
+    {
+        ConfigPurchaseData data = ConfigPurchaseDataMgr.Get(purchaseId);
+        ConfigPurchaseDataMgr.CurPurchaseData = data;
+        PluginResponse.Instance.purchaseAction = action;
+        AndroidStandIn.PayNextPurchase();
+        PluginRequest.Instance.Purchase(data);
+        EngineLoop.Step();
+    }
+
+    [Theory]
+    [InlineData(PurchaseAction.Action_Purchase, 40060207, "PurchaseWindow", 2, 5000)]    // city pack: 5000 gold
+    [InlineData(PurchaseAction.Action_Strengthen, 40060201, "StrengthenWindow", 2, 2000)]
+    [InlineData(PurchaseAction.Action_BuyBagFast, 40060207, null, 1, 50)]                // and 50 diamonds
+    [InlineData(PurchaseAction.Action_BuyPlayer, 40060103, null, 1, 50)]                 // 水娃 and 50 diamonds
+    public void PaidPurchaseReachesItsWindowWhichGrantsThePack(PurchaseAction action, int purchaseId, string window, int itemId, int gain)
+    {
+        if (window == "PurchaseWindow") SingletonWindow<PurchaseWindow>.Instance.Open();
+        if (window == "StrengthenWindow") SingletonWindow<StrengthenWindow>.Instance.Open();
+        int before = GameData.GetItemNum(itemId);
+        DataEyeLog.Calls.Clear();
+        PaidPurchase(action, purchaseId);
+        Assert.Equal(before + gain, GameData.GetItemNum(itemId));
+        if (action == PurchaseAction.Action_BuyPlayer) Assert.Equal(1, GameData.GetPlayerLevel(10006));
+        if (window == "PurchaseWindow") Assert.False(SingletonWindow<PurchaseWindow>.Instance.IsOpened);
+        string name = ConfigPurchaseDataMgr.Get(purchaseId).name;
+        Assert.Contains(DataEyeLog.Calls, c => c.StartsWith("DCVirtualCurrency.paymentSuccess(") && c.Contains("," + name + ","));
+    }
+
+    [Fact]
+    public void PaidLevelAndStrengthenPurchasesRaiseTheLevels()
+    {
+        int player = GameData.globalData.curPlayerId;
+        int level = GameData.GetPlayerLevel(player);
+        PaidPurchase(PurchaseAction.Action_LevelUp, 40060801);
+        Assert.Equal(level + 1, GameData.GetPlayerLevel(player));
+        PaidPurchase(PurchaseAction.Action_LevelUpMax, 40060801);
+        Assert.Equal(ConfigPlayerLvDataMgr.GetMaxLv(player), GameData.GetPlayerLevel(player));
+        Assert.False(StrengthenWindow.IsAllMax());
+        PaidPurchase(PurchaseAction.Action_StrengthenAll, 40060902);
+        Assert.True(StrengthenWindow.IsAllMax());
+    }
+
+    private static HUDWindow StartRun()
+    {
+        Singleton<GameStateMgr>.Instance.ChangeState("GameState_Kupao");
+        EngineLoop.Step();
+        return SingletonWindow<HUDWindow>.Instance;
+    }
+
+    [Fact]
+    public void PaidSkillPotionInARunReachesTheHud()
+    {
+        HUDWindow hud = StartRun();
+        // the skill potion (5 diamonds) with no diamonds: the 20-diamond pack first
+        GameData.SetItemNum(1, 0);
+        int potions = GameData.GetItemNum(21005);
+        hud.purchaseDlg.itemId = 21005;
+        hud.purchaseDlg.Open();
+        Click(hud.Wnd, "Panel_Center/PurchaseDialog/btn_purchase");
+        AndroidStandIn.PayNextPurchase();
+        Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_ok");
+        EngineLoop.Step();
+        Assert.Equal(potions + 1, GameData.GetItemNum(21005));
+        Assert.Equal(20 - 5, GameData.GetItemNum(1));
+        SingletonWindow<RewardWindow>.Instance.Close();
+        Assert.False(hud.purchaseDlg.opened);
+    }
+
+    [Fact]
+    public void PaidRescueInARunReachesTheHud()
+    {
+        HUDWindow hud = StartRun();
+        GameData.SetItemNum(1, 15);
+        // 老三 is rescued with the paid 救援角色 pack (60 diamonds)
+        hud.OpenFriendShipDialog(10004, 21006, null);
+        AndroidStandIn.PayNextPurchase();
+        Click(hud.Wnd, "Panel_Center/FriendshipDialog/btn_save");
+        Assert.Contains(AndroidStandIn.Calls, c => c.StartsWith("CallStatic:onPurchase(") && c.EndsWith(",40060320)"));
+        EngineLoop.Step();
+        Assert.Equal(1, GameData.GetPlayerLevel(10004));
+        Assert.Equal(15 + 60, GameData.GetItemNum(1));
+        Assert.False(hud.friendDlg.opened);
+    }
+
+    [Fact]
+    public void FailedRevivePurchaseClosesBusyShowsTheTipAndResumesTheCountdownAPaidOneRevives()
+    {
+        HUDWindow hud = StartRun();
+        Player.Instance.playerInfo.hp = 0f;
+        EngineLoop.Step();
+        Assert.True(hud.reviveDlg.opened);
+        GameObject exit = hud.Wnd.transform.Find("Panel_Center/ReviveDialog/btn_exit").gameObject;
+
+        BusyWindow.Instance.Open();
+        Click(hud.Wnd, "Panel_Center/ReviveDialog/btn_tehui");
+        EngineLoop.Step();
+        Assert.False(BusyWindow.isOpened);
+        Assert.True(MessageBox.Instance.IsOpened);
+        Assert.Equal("购买失败", MessageBox.Instance.Find<UILabel>("AnchorCenter/lb_caption").text);
+        Assert.Equal("购买失败，请稍后再试", MessageBox.Instance.Find<UILabel>("AnchorCenter/lb_content").text);
+        EngineLoop.Run(6 * 60);
+        Assert.False(exit.activeSelf);   // the countdown waits for the purchase
+        Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_ok");
+        EngineLoop.Run(6 * 60);
+        Assert.True(exit.activeSelf);    // resumed and ran out
+        Assert.True(Player.Instance.isDead);
+
+        AndroidStandIn.PayNextPurchase();
+        Click(hud.Wnd, "Panel_Center/ReviveDialog/btn_tehui");
+        EngineLoop.Step();
+        Assert.False(hud.reviveDlg.opened);
+        Assert.False(Player.Instance.isDead);
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    [Fact]
+    public void ChannelIdFromTheSdkSetsTheChannelAndStartsDataEye()
+    {
+        Assert.Contains("Call:GetOwnChannelId()", AndroidStandIn.Calls);
+        Assert.Equal("0", GameDef.ChannelId);
+        Assert.Contains("DCAgent.initWithAppIdAndChannelId(YOUR_DATAEYE_APP_ID,0)", DataEyeLog.Calls);
+        GameObject.Find("PluginResponse").SendMessage("ClassifyChannelId", "1024");
+        Assert.Equal("1024", GameDef.ChannelId);
+        Assert.Equal("DCAgent.initWithAppIdAndChannelId(YOUR_DATAEYE_APP_ID,1024)", DataEyeLog.Calls[DataEyeLog.Calls.Count - 1]);
+    }
+
+    [Fact]
+    public void DefaultInfoFromTheSdkFillsTheCityBagsAndTheirStyle()
+    {
+        // A2: pattern 2 (both buy buttons); B12: city screen, state 2 promotes 10007
+        GameObject.Find("PluginResponse").SendMessage("ClassifyDefaultInfo", "A2#B12#C0#D0");
+        Assert.Equal(2, ConfigGiftDefaultDataMgr.pattern);
+        Assert.Equal(4, ConfigGiftDefaultDataMgr.CityWindowDefaultGiftDatas.Count);
+        GameData.SetDungeonStar(1001001, 1);   // the server's bags open once the first stage is passed
+        GiftBagWindow.GiftDefaultData data = ConfigGiftDefaultDataMgr.GetData(ConfigGiftDefaultDataMgr.CityWindowDefaultGiftDatas);
+        Assert.Equal(10007, data.BundleId);
+        SingletonWindow<GiftBagWindow>.Instance.Open();
+        Assert.True(SingletonWindow<GiftBagWindow>.Instance.Find("AnchorCenter/Panel/btn_buy").activeSelf);
+        Assert.Equal("6元", SingletonWindow<GiftBagWindow>.Instance.Find<UILabel>("AnchorCenter/Panel/lb_price").text);
+    }
+
+    [Fact]
+    public void ExitFlagMakesTheBackKeyAskFirstAndTheExitGoesThroughTheSdkToQuit()
+    {
+        // the time sync has answered (or found no server); the sign-in gift it opens is closed first
+        GameHarness.StepUntil(() => Debug.Logs.Exists(l => l.Contains("Clock.SetGameTime") || l == "[error] OnDisconnect" || l == "[error] OnTimeOut"));
+        SingletonWindow<SignGiftWindow>.Instance.Close();
+        GameObject.Find("PluginResponse").SendMessage("SetExitFlag", "");
+        Assert.True(GameDef.HasExitOwnFlag);
+        Input.Press(KeyCode.Escape);
+        EngineLoop.Step();
+        Assert.True(MessageBox.Instance.IsOpened);
+        Assert.Equal("退出游戏", MessageBox.Instance.Find<UILabel>("AnchorCenter/lb_caption").text);
+        Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_ok");   // 继续游戏
+        EngineLoop.Step();
+        Assert.DoesNotContain("Call:ExitGame()", AndroidStandIn.Calls);
+        Assert.False(Application.isQuit);
+
+        Input.Press(KeyCode.Escape);
+        EngineLoop.Step();
+        Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_cancel");   // 退出游戏
+        Assert.Contains("Call:ExitGame()", AndroidStandIn.Calls);
+        Assert.Contains(AndroidStandIn.Calls, c => c.StartsWith("CallStatic:SumbitPlayerInfo(" + SystemInfo.deviceUniqueIdentifier + ",") && c.EndsWith(",3)"));
+        EngineLoop.Step();   // the SDK answers OnExit
+        Assert.True(Application.isQuit);
+    }
+
+    [Fact]
+    public void AnalyticsCallsReachDataEye()
+    {
+        PluginRequest r = PluginRequest.Instance;
+        DataEyeLog.Calls.Clear();
+        r.Login();
+        r.BeginLevel("1001001");
+        r.CompleteLevel("1001001");
+        r.FailLevel("1001002", "hp");
+        r.CancelLevel("1001003");
+        r.BeginTask("t1");
+        r.CompleteTask("t1");
+        r.FailTask("t2", "time");
+        r.BuyItem("21001", "磁铁", 1, 10, "钻石", "开局道具");
+        r.GetItem("1", "钻石", 20, "充值获得");
+        r.ConsumeItem("2", "金币", 300, "强化");
+        r.paymentSuccess("42", "钻石小包", 2.0);
+        r.SetCoinNum(500, "金币");
+        r.GainCoin("跑酷", "金币", 50, 550);
+        r.LostCoin("强化", "金币", 300, 250);
+        r.OnEvent("e1");
+        r.OnEvent("e2", "l2");
+        Assert.Equal(new[]
+        {
+            "DCAccount.login(" + SystemInfo.deviceUniqueIdentifier + ")",
+            "DCLevels.begin(1001001)",
+            "DCLevels.complete(1001001)",
+            "DCLevels.fail(1001002,hp)",
+            "DCEvent.onEvent(玩家退出,关卡id：1001003)",
+            "DCTask.begin(t1,DC_Daily)",
+            "DCTask.complete(t1)",
+            "DCTask.fail(t2,time)",
+            "DCItem.buy(21001,磁铁,1,10,钻石,开局道具)",
+            "DCItem.get(1,钻石,20,充值获得)",
+            "DCItem.consume(2,金币,300,强化)",
+            "DCVirtualCurrency.paymentSuccess(42,钻石小包,2,CNY,短代支付)",
+            "DCCoin.setCoinNum(500,金币)",
+            "DCCoin.gain(跑酷,金币,50,550)",
+            "DCCoin.lost(强化,金币,300,250)",
+            "DCEvent.onEvent(e1)",
+            "DCEvent.onEvent(e2,l2)",
+        }, DataEyeLog.Calls);
+        Assert.Contains("Call:Login()", AndroidStandIn.Calls);
+    }
+}
