@@ -17,6 +17,11 @@ public static class GameHarness
         new GameObject("PluginResponse").AddComponent<PluginResponse>();
         new GameObject("BusyWindow").AddComponent<BusyWindow>();
         GameMgr mgr = new GameObject("GameMgr").AddComponent<GameMgr>();
+        // What the phone's SDK sets lives as long as the process: each game starts as a fresh one.
+        GameDef.HasExitOwnFlag = false;
+        GameDef.ChannelId = "0";
+        ConfigGiftDefaultDataMgr.auto_choose_prop = 0;
+        ConfigGiftDefaultDataMgr.ClassifySystemConfig();
         EngineLoop.Step();
         return mgr;
     }
