@@ -89,7 +89,7 @@ public class GiftBagWindowTests
 
     [Theory]
     [InlineData(GiftBagWindow.GiftBagType.GiftBagType_CZ_Invented, 21001, 3)]       // the skill gift: its items one by one
-    [InlineData(GiftBagWindow.GiftBagType.GiftBagType_CZ_FourBrothers, 10002, 1)]   // the package: its first character
+    [InlineData(GiftBagWindow.GiftBagType.GiftBagType_CZ_FourBrothers, 10002, 1)]   // the four-brothers pack: its characters
     public void PaidBagOfTheOtherKindsGrantsItsContent(GiftBagWindow.GiftBagType type, int id, int gain)
     {
         bool player = ConfigPlayerDataMgr.IsPlayer(id);
@@ -191,26 +191,19 @@ public class GiftBagWindowTests
     [Fact]
     public void OncePerLoginBagIsShownOnceAndFreeAtQuitClearsTheRecord()
     {
-        try
-        {
-            ConfigGiftDefaultDataMgr.ClassifyDefaultGiftBagData();
-            GiftBagWindow.GiftDefaultData data = ConfigGiftDefaultDataMgr.CityWindowDefaultGiftDatas.Find(d => d.PopupFreq == 1);
-            string key = string.Format("{0}_{1}", data.Id, SystemInfo.deviceUniqueIdentifier);
-            Assert.True(Bag.CheckOpen(data));
-            Bag.Open(null);
-            Bag.Close();
-            Assert.True(GameData.GetGiftBagDataById(key).open_times >= 1);
-            Assert.False(Bag.CheckOpen(data));
+        ConfigGiftDefaultDataMgr.ClassifyDefaultGiftBagData();
+        GiftBagWindow.GiftDefaultData data = ConfigGiftDefaultDataMgr.CityWindowDefaultGiftDatas.Find(d => d.PopupFreq == 1);
+        string key = string.Format("{0}_{1}", data.Id, SystemInfo.deviceUniqueIdentifier);
+        Assert.True(Bag.CheckOpen(data));
+        Bag.Open(null);
+        Bag.Close();
+        Assert.True(GameData.GetGiftBagDataById(key).open_times >= 1);
+        Assert.False(Bag.CheckOpen(data));
 
-            Application.Quit();
-            EngineLoop.Step();
-            Assert.True(Application.isQuit);
-            Assert.Equal(0, GameData.GetGiftBagDataById(key).open_times);
-            Assert.True(Bag.CheckOpen(data));
-        }
-        finally
-        {
-            ConfigGiftDefaultDataMgr.ClassifySystemConfig();   // empties the screen lists again
-        }
+        Application.Quit();
+        EngineLoop.Step();
+        Assert.True(Application.isQuit);
+        Assert.Equal(0, GameData.GetGiftBagDataById(key).open_times);
+        Assert.True(Bag.CheckOpen(data));
     }
 }

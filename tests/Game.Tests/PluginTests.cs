@@ -5,18 +5,11 @@ using PurchaseAction = PluginResponse.PurchaseAction;
 
 // The SDK round trip through PluginRequest / PluginResponse: paid purchases reaching their windows, the
 // failure tip, the channel id, the server's gift config, the exit flag and the exit, the analytics.
-public class PluginTests : IDisposable
+public class PluginTests
 {
     public PluginTests()
     {
         GameHarness.Start();
-    }
-
-    public void Dispose()
-    {
-        GameDef.HasExitOwnFlag = false;
-        GameDef.ChannelId = "0";
-        ConfigGiftDefaultDataMgr.ClassifySystemConfig();   // empties the screen lists again
     }
 
     private static void Click(GameObject root, string path)
