@@ -11,7 +11,7 @@ public class GetRankInfoPktFactory : HttpPacketFactory
 
     public override HttpPacketBase Create(IJSonObject json)
     {
-        GetRankInfoPktAck packet = new GetRankInfoPktAck();
+        GetRankInfoPktAck packet = NewPacket();
 
         if (json.Contains("rank"))
         {
@@ -23,9 +23,17 @@ public class GetRankInfoPktFactory : HttpPacketFactory
     }
 
     /// <summary>
-    /// Reads the leaderboard rows of "list"; the SendScore reply carries them the same way.
+    /// The reply packet to fill; the SendScore reply carries the same fields.
     /// </summary>
-    public static List<RankInfo> ReadRankInfos(IJSonObject json)
+    protected virtual GetRankInfoPktAck NewPacket()
+    {
+        return new GetRankInfoPktAck();
+    }
+
+    /// <summary>
+    /// Reads the leaderboard rows of "list".
+    /// </summary>
+    private static List<RankInfo> ReadRankInfos(IJSonObject json)
     {
         List<RankInfo> list = new List<RankInfo>();
         if (!json.Contains("list"))

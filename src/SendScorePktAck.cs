@@ -1,18 +1,10 @@
-using System.Collections.Generic;
 using UnityEngine;
 
-public class SendScorePktAck : HttpPacketBase
+/// <summary>
+/// The reply to SendScore: the player's new rank and the leaderboard, as GetRankInfo gives them.
+/// </summary>
+public class SendScorePktAck : GetRankInfoPktAck
 {
-    /// <summary>
-    /// The leaderboard after the score was taken, JSON field "list".
-    /// </summary>
-    public List<RankInfo> rankInfos = new List<RankInfo>();
-
-    /// <summary>
-    /// This player's new rank, JSON field "rank"; 0 = not ranked.
-    /// </summary>
-    public int rank;
-
     public SendScorePktAck()
     {
         action_ = "sendScore";

@@ -1,24 +1,16 @@
 using CodeTitans.JSon;
 using UnityEngine;
 
-public class SendScorePktFactory : HttpPacketFactory
+public class SendScorePktFactory : GetRankInfoPktFactory
 {
     public SendScorePktFactory()
     {
 
     }
 
-    public override HttpPacketBase Create(IJSonObject json)
+    protected override GetRankInfoPktAck NewPacket()
     {
-        SendScorePktAck packet = new SendScorePktAck();
-
-        if (json.Contains("rank"))
-        {
-            packet.rank = json["rank"].Int32Value;
-        }
-        packet.rankInfos = GetRankInfoPktFactory.ReadRankInfos(json);
-
-        return packet;
+        return new SendScorePktAck();
     }
 
     public override string GetPacketAction()
