@@ -7,4 +7,5 @@ public class ConfigGuideData : ConfigBase
     public int next_id;
     public string bundle;           // 该步所在窗口的 Bundle
     public string desc;
+    public string hook;             // 点击该步时调用的窗口方法（按钮的引导入口）
 }

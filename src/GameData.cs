@@ -69,6 +69,8 @@ public static class GameData
                 globalData.m_curPlayerId = players[0].id;
             SetItemNum(3, ConfigConstantDataMgr.GetInt("tili_max"));
             globalData.lastAddTiliTime = MainFrameTopWindow.GetNowSeconds();
+            // A new player starts at the first step of the newbie guide.
+            guideData.guide_id = ConfigGuideDataMgr.GetFirstGuide().id;
         }
         RefleshTasks();
     }

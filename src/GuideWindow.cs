@@ -1,10 +1,11 @@
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
 /// The newbie guide overlay. The saved step (GameData.guideData.guide_id) names a row of
-/// ConfigGuideData; the guide is pending while that row exists (0, a fresh save or a finished
-/// guide, means none). A window calls DoGuiGuide with its Bundle; the overlay shows the step bound
-/// to that window, and a tap on it (or the HUD's skill step) moves the save on to next_id.
+/// ConfigGuideData; the guide is pending while that row exists (a new save starts at the first step,
+/// a finished guide leaves 0). A window calls DoGuiGuide with its Bundle; the overlay shows the step
+/// bound to that window, and a tap on it moves the save on to next_id and calls the step's hook.
 /// </summary>
 public class GuideWindow : SingletonWindow<GuideWindow>
 {
@@ -115,10 +116,17 @@ public class GuideWindow : SingletonWindow<GuideWindow>
         return null;
     }
 
+    // A tap on the step presses what it points at: the step's hook, a method of its window.
     private void OnClickMask(GameObject go)
     {
         SoundManager.PlayBtnClickSnd();
+        ConfigGuideData step = m_step;
         Next();
+        WindowManager.IWindow wnd = Singleton<WindowManager>.Instance.Find(step.bundle);
+        if (wnd != null && !string.IsNullOrEmpty(step.hook))
+        {
+            wnd.GetType().GetMethod(step.hook, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(wnd, null);
+        }
     }
 
     // Saves the next step; it shows at once when it is on the same window.

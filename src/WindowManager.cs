@@ -50,6 +50,14 @@ public class WindowManager : Singleton<WindowManager>
     }
 
     /// <summary>
+    /// The live window with that bundle, or null.
+    /// </summary>
+    public IWindow Find(string bundle)
+    {
+        return m_windows.Find(w => w.Bundle == bundle);
+    }
+
+    /// <summary>
     /// OnUpdate of every open window.
     /// </summary>
     public void Update()

@@ -17,6 +17,8 @@ public static class GameHarness
         new GameObject("PluginResponse").AddComponent<PluginResponse>();
         new GameObject("BusyWindow").AddComponent<BusyWindow>();
         GameMgr mgr = new GameObject("GameMgr").AddComponent<GameMgr>();
+        // A returning player: the newbie guide is done (GuideTests plays it).
+        GameData.guideData.guide_id = 0;
         // What the phone's SDK sets lives as long as the process: each game starts as a fresh one.
         GameDef.HasExitOwnFlag = false;
         GameDef.ChannelId = "0";

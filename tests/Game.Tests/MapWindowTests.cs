@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -328,6 +329,34 @@ public class MapWindowTests
         OpenMap();
         Assert.False(badge.activeSelf);
         Assert.False(Node(3).transform.Find("getplayer").gameObject.activeSelf);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void NewPlayerIsGuidedToTheFirstStageAndIntoIt()
+    {
+        // A new save starts at the guide's first step (the harness plays a returning player).
+        PlayerPrefs.DataFolder = Path.Combine(PlayerPrefs.DataFolder, "new");
+        DataMgr.Load();
+        GameData.Init();
+        DataEyeLog.Calls.Clear();
+        OpenMap();
+        GuideWindow guide = SingletonWindow<GuideWindow>.Instance;
+        Assert.True(GuideWindow.isActive);
+        Assert.Equal("点击第一关", guide.Find<UILabel>("AnchorCenter/lb_tips").text);
+
+        // Each tap on the guide presses what it points at.
+        Click(guide.Find("AnchorCenter/Mask"));
+        Assert.Equal(1001001, MapWindow.curDungeonId);
+        Assert.True(Map.Find("AnchorCenter/LevelDetail").activeSelf);
+        Assert.Equal("开始游戏", guide.Find<UILabel>("AnchorCenter/lb_tips").text);
+        Assert.Contains("DCEvent.onEvent(新手引导开始)", DataEyeLog.Calls);
+        Click(guide.Find("AnchorCenter/Mask"));
+        Assert.False(GuideWindow.HasNewbieGuide);
+        Assert.False(GuideWindow.isActive);
+        Assert.Contains("DCEvent.onEvent(新手引导结束)", DataEyeLog.Calls);
+        EngineLoop.Run(100);
+        Assert.Equal("GameState_Task", StateName());
         AssertNoErrors();
     }
 }

@@ -17,6 +17,7 @@ public class SaveDataTests : IDisposable
         File.WriteAllText(Path.Combine(cfg, "ConfigDailyQuestData.json"),
             "[{\"id\":101,\"trigger\":\"challenge_score\",\"trigger_args_list\":[1000],\"desc\":\"score\"}," +
             "{\"id\":102,\"trigger\":\"jump_times\",\"trigger_args_list\":[20],\"desc\":\"jump\"}]");
+        File.WriteAllText(Path.Combine(cfg, "ConfigGuideData.json"), "[{\"id\":1,\"next_id\":0}]");
         File.WriteAllText(Path.Combine(cfg, "ConfigDungeonData.json"), "[{\"id\":1001002},{\"id\":1001001},{\"id\":1002001}]");
         Singleton<ConfigManager>.Create().LoadAll(cfg);
         Singleton<Clock>.Create();
