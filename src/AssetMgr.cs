@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Linq;
+using CodeTitans.JSon;
 using UnityEngine;
 
 /// <summary>
@@ -7,6 +10,8 @@ using UnityEngine;
 /// </summary>
 public class AssetMgr : Singleton<AssetMgr>
 {
+    private IJSonObject m_prefabComponents;
+
     /// <summary>
     /// Reads the resource list, then calls back.
     /// </summary>
@@ -25,13 +30,43 @@ public class AssetMgr : Singleton<AssetMgr>
     public GameObject LoadPrefab(string name)
     {
         GameObject prefab = Resources.Load<GameObject>(name);
-        // The HUD prefab's rescue tip label is a TextPicture_UILabel (src/HUDWindow.cs:1340 casts
-        // to it); on the placeholder, GetComponent adds it.
-        if (name == "HUDWindow" && prefab != null && prefab.isPlaceholder)
+        if (prefab != null && prefab.isPlaceholder)
         {
-            prefab.transform.Find("Panel_Center/FriendshipDialog/skill/lb_tips").gameObject.GetComponent<TextPicture_UILabel>();
+            AddPrefabComponents(name, prefab);
         }
         return prefab;
+    }
+
+    /// <summary>
+    /// The components that the code needs of a specific kind or number on a prefab's node (a
+    /// placeholder adds only one plain component when asked): StreamingAssets/PrefabComponents.json,
+    /// {"prefab": {"node/path": ["Type", ...]}}.
+    /// </summary>
+    private void AddPrefabComponents(string name, GameObject prefab)
+    {
+        if (m_prefabComponents == null)
+        {
+            m_prefabComponents = new JSonReader().ReadAsJSonObject(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "PrefabComponents.json")));
+        }
+        if (!m_prefabComponents.Contains(name))
+        {
+            return;
+        }
+        IJSonObject nodes = m_prefabComponents[name];
+        foreach (string path in nodes.Names)
+        {
+            GameObject node = prefab.transform.Find(path).gameObject;
+            string[] typeNames = nodes[path].ArrayItems.Select(t => t.StringValue).ToArray();
+            foreach (string typeName in typeNames.Distinct())
+            {
+                Type type = typeof(AssetMgr).Assembly.GetType(typeName) ?? typeof(UIWidget).Assembly.GetType(typeName);
+                // The prefab stays loaded, so a second load finds them there already.
+                for (int n = node.GetComponents<Component>().Count(c => c.GetType() == type); n < typeNames.Count(t => t == typeName); n++)
+                {
+                    node.AddComponent(type);
+                }
+            }
+        }
     }
 
     public void LoadEffect(string name, Action<GameObject> onLoaded, bool async = false)

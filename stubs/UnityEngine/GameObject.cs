@@ -77,12 +77,8 @@ namespace UnityEngine
                 return AddComponent(type);
             return null;
         }
-        /// <summary>On a placeholder holding fewer than two T, T's are added up to two: a prefab's tweens of
-        /// one kind come as an in/out pair, and the code indexes them.</summary>
         public T[] GetComponents<T>()
         {
-            if (isPlaceholder && !typeof(T).IsAbstract && GetComponent(typeof(T)) != null && components.FindAll(c => c is T).Count == 1)
-                AddComponent(typeof(T));
             var list = new List<T>();
             foreach (Component c in components)
                 if (c is T && !c.destroyed) list.Add((T)(object)c);
