@@ -52,4 +52,21 @@ public static class GameHarness
             Thread.Sleep(1);
         }
     }
+
+    /// <summary>A tap on that button, as NGUI's camera would give it.</summary>
+    public static void Click(GameObject go)
+    {
+        UIEventListener.Get(go).onClick(go);
+    }
+
+    public static void Click(GameObject root, string path)
+    {
+        Click(root.transform.Find(path).gameObject);
+    }
+
+    /// <summary>No exception was logged by the frame loop (messages and coroutines log theirs).</summary>
+    public static void AssertNoErrors()
+    {
+        lock (Debug.Logs) Assert.DoesNotContain(Debug.Logs, l => l.StartsWith("[error]"));
+    }
 }

@@ -23,12 +23,6 @@ public class GiftBagWindowTests
         return ConfigGiftDefaultDataMgr.GetGiftDefaultData(type);
     }
 
-    private static void Click(GameObject root, string path)
-    {
-        GameObject go = root.transform.Find(path).gameObject;
-        UIEventListener.Get(go).onClick(go);
-    }
-
     // no exception or error of the game (the time sync finding no server aside)
     private static void NoErrors()
     {
@@ -64,7 +58,7 @@ public class GiftBagWindowTests
         Bag.Open(() => closed++, () => suc++);
 
         // unpaid: the "purchase failed" box, nothing granted, the bag stays
-        Click(Bag.Wnd, "AnchorCenter/Panel/BtnOk");
+        GameHarness.Click(Bag.Wnd, "AnchorCenter/Panel/BtnOk");
         Assert.Contains("CallStatic:onPurchase(12,1000,哈皮礼包,哈皮礼包,40060311)", AndroidStandIn.Calls);
         EngineLoop.Step();
         Assert.Equal("购买失败", MessageBox.Instance.Find<UILabel>("AnchorCenter/lb_caption").text);
@@ -72,7 +66,7 @@ public class GiftBagWindowTests
         Assert.True(Bag.IsOpened);
 
         AndroidStandIn.PayNextPurchase();
-        Click(Bag.Wnd, "AnchorCenter/Panel/BtnOk");
+        GameHarness.Click(Bag.Wnd, "AnchorCenter/Panel/BtnOk");
         EngineLoop.Step();
         Assert.Equal(1, GameData.GetPlayerLevel(Hapi));
         Assert.Equal(diamonds + 30, GameData.GetItemNum(1));
@@ -97,7 +91,7 @@ public class GiftBagWindowTests
         Assert.True(Bag.CheckOpen(Data(type)));
         Bag.Open();
         AndroidStandIn.PayNextPurchase();
-        Click(Bag.Wnd, "AnchorCenter/Panel/BtnOk");
+        GameHarness.Click(Bag.Wnd, "AnchorCenter/Panel/BtnOk");
         EngineLoop.Step();
         Assert.Equal(before + gain, player ? GameData.GetPlayerLevel(id) : GameData.GetItemNum(id));
         Assert.False(Bag.IsOpened);
@@ -111,7 +105,7 @@ public class GiftBagWindowTests
         Assert.True(Bag.CheckOpen(Data(GiftBagWindow.GiftBagType.GiftBagType_CZ_JueSe)));
         Bag.Open(null);
         Assert.Equal("100", Bag.Find<UILabel>("AnchorCenter/Panel/lb_price_new").text);
-        Click(Bag.Wnd, "AnchorCenter/Panel/BtnOk");
+        GameHarness.Click(Bag.Wnd, "AnchorCenter/Panel/BtnOk");
         Assert.Equal(20, GameData.GetItemNum(1));
         Assert.Equal(1, GameData.GetPlayerLevel(Hapi));
         Assert.False(Bag.IsOpened);
@@ -127,12 +121,12 @@ public class GiftBagWindowTests
         GameData.SetItemNum(1, 30);   // 70 short: the 80-diamond pack is offered
         Assert.True(Bag.CheckOpen(Data(GiftBagWindow.GiftBagType.GiftBagType_CZ_JueSe)));
         Bag.Open(null);
-        Click(Bag.Wnd, "AnchorCenter/Panel/BtnOk");
+        GameHarness.Click(Bag.Wnd, "AnchorCenter/Panel/BtnOk");
         Assert.True(MessageBox.Instance.IsOpened);
         Assert.Equal("购买钻石大包\n立即获得钻石大包：80钻石", MessageBox.Instance.Find<UILabel>("AnchorCenter/lb_content").text);
 
         // unpaid
-        Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_ok");
+        GameHarness.Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_ok");
         Assert.Contains("CallStatic:onPurchase(7,600,钻石大包,钻石大包,40060204)", AndroidStandIn.Calls);
         EngineLoop.Step();
         Assert.Equal("购买失败", MessageBox.Instance.Find<UILabel>("AnchorCenter/lb_caption").text);
@@ -140,9 +134,9 @@ public class GiftBagWindowTests
         Assert.Equal(0, GameData.GetPlayerLevel(Hapi));
 
         // paid: the pack's diamonds come in and pay for the character
-        Click(Bag.Wnd, "AnchorCenter/Panel/BtnOk");
+        GameHarness.Click(Bag.Wnd, "AnchorCenter/Panel/BtnOk");
         AndroidStandIn.PayNextPurchase();
-        Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_ok");
+        GameHarness.Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_ok");
         EngineLoop.Step();
         Assert.Equal(30 + 80 - 100, GameData.GetItemNum(1));
         Assert.Equal(1, GameData.GetPlayerLevel(Hapi));
@@ -157,9 +151,9 @@ public class GiftBagWindowTests
         GameData.SetItemNum(1, 10);   // 90 short: no pack binds that much
         Assert.True(Bag.CheckOpen(Data(GiftBagWindow.GiftBagType.GiftBagType_CZ_JueSe)));
         Bag.Open(null);
-        Click(Bag.Wnd, "AnchorCenter/Panel/BtnOk");
+        GameHarness.Click(Bag.Wnd, "AnchorCenter/Panel/BtnOk");
         Assert.Equal("去商店", MessageBox.Instance.Find<UILabel>("AnchorCenter/Btn_ok/Label").text);
-        Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_ok");
+        GameHarness.Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_ok");
         Assert.True(SingletonWindow<ShopWindow>.Instance.IsOpened);
         Assert.Equal(10, GameData.GetItemNum(1));
         Assert.Equal(0, GameData.GetPlayerLevel(Hapi));
@@ -179,7 +173,7 @@ public class GiftBagWindowTests
         Assert.True(Bag.IsOpened);
         Assert.DoesNotContain("Call:ExitGame()", AndroidStandIn.Calls);
 
-        Click(Bag.Wnd, "AnchorCenter/Panel/btn_close");
+        GameHarness.Click(Bag.Wnd, "AnchorCenter/Panel/btn_close");
         Assert.False(Bag.IsOpened);
         Assert.Equal(1, closed);
         Assert.Contains("DCEvent.onEvent(礼包_道具礼包关闭)", DataEyeLog.Calls);

@@ -14,14 +14,8 @@ public class KupaoShopWindowTests
     {
         GameHarness.StartServer();
         GameHarness.Start();
-        Click(SingletonWindow<MainWindow>.Instance.Wnd, "Bottom/BtnKupao");
+        GameHarness.Click(SingletonWindow<MainWindow>.Instance.Wnd, "Bottom/BtnKupao");
         shop = SingletonWindow<KupaoShopWindow>.Instance;
-    }
-
-    private static void Click(GameObject root, string path)
-    {
-        GameObject go = root.transform.Find(path).gameObject;
-        UIEventListener.Get(go).onClick(go);
     }
 
     private GameObject Row(int i)
@@ -37,11 +31,6 @@ public class KupaoShopWindowTests
     private static string State
     {
         get { return Singleton<GameStateMgr>.Instance.Current.GetType().Name; }
-    }
-
-    private static void NoErrors()
-    {
-        Assert.DoesNotContain(Debug.Logs, l => l.StartsWith("[error]"));
     }
 
     [Fact]
@@ -60,14 +49,14 @@ public class KupaoShopWindowTests
         Assert.False(shop.Find("AnchorBottom/lb_bless").activeSelf);
         Assert.Equal(GameData.globalData.scoringMultiple.ToString(), shop.Find<UILabel>("AnchorCenter/Bg/Bei/num").text);
 
-        Click(shop.Wnd, "AnchorCenter/Bg/Btn_return");
+        GameHarness.Click(shop.Wnd, "AnchorCenter/Bg/Btn_return");
         Assert.False(shop.IsOpened);
         EngineLoop.Step();
         Assert.Equal(0, list.childCount);
         // opened again: one set of rows, not two
-        Click(SingletonWindow<MainWindow>.Instance.Wnd, "Bottom/BtnKupao");
+        GameHarness.Click(SingletonWindow<MainWindow>.Instance.Wnd, "Bottom/BtnKupao");
         Assert.Equal(4, list.childCount);
-        NoErrors();
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
@@ -75,32 +64,32 @@ public class KupaoShopWindowTests
     {
         GameData.gold = 1000;
         GameData.diamond = 10;
-        Click(Row(Jet), "btn_buy");
+        GameHarness.Click(Row(Jet), "btn_buy");
         Assert.Equal(500, GameData.gold);
         Assert.Equal(1, GameData.GetItemNum(21001));
         Assert.Equal("1", Label(Row(Jet), "count"));
         Assert.True(ItemShopDataMgr.InfiniteStartUsingItemDict[21001]);
         Assert.True(Row(Jet).transform.Find("BTN_Open/BG").gameObject.activeSelf);
 
-        Click(Row(Shield), "btn_buy");
+        GameHarness.Click(Row(Shield), "btn_buy");
         Assert.Equal(5, GameData.diamond);
         Assert.Equal(1, GameData.GetItemNum(21003));
         // the use flag deselects without selling
-        Click(Row(Shield), "BTN_Open");
+        GameHarness.Click(Row(Shield), "BTN_Open");
         Assert.False(ItemShopDataMgr.InfiniteStartUsingItemDict[21003]);
         Assert.Equal(1, GameData.GetItemNum(21003));
-        NoErrors();
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
     public void NotEnoughGoldOffersTheBoundPackAndAnUnpaidPurchaseBuysNothing()
     {
         GameData.gold = 100;
-        Click(Row(Jet), "btn_buy");
+        GameHarness.Click(Row(Jet), "btn_buy");
         MessageBox box = MessageBox.Instance;
         Assert.True(box.IsOpened);
         Assert.Equal("超值推荐：2000", box.Find<UILabel>("AnchorCenter/lb_content").text);   // the 2000-gold pack covers the 400 missing
-        Click(box.Wnd, "AnchorCenter/Btn_ok");
+        GameHarness.Click(box.Wnd, "AnchorCenter/Btn_ok");
         Assert.Contains(AndroidStandIn.Calls, c => c.StartsWith("CallStatic:onPurchase(") && c.EndsWith(",40060201)"));
         EngineLoop.Step();
         Assert.Equal("购买失败", box.Find<UILabel>("AnchorCenter/lb_caption").text);
@@ -109,30 +98,30 @@ public class KupaoShopWindowTests
 
         // paid: the pack is granted and the item bought from it
         box.Close();
-        Click(Row(Jet), "btn_buy");
+        GameHarness.Click(Row(Jet), "btn_buy");
         AndroidStandIn.PayNextPurchase();
-        Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_ok");
+        GameHarness.Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_ok");
         EngineLoop.Step();
         Assert.Equal(100 + 2000 - 500, GameData.gold);
         Assert.Equal(1, GameData.GetItemNum(21001));
 
         // not enough diamonds: the diamond pack is offered; closing the offer buys nothing
         GameData.diamond = 0;
-        Click(Row(Shield), "btn_buy");
+        GameHarness.Click(Row(Shield), "btn_buy");
         Assert.Equal("钻石不足", MessageBox.Instance.Find<UILabel>("AnchorCenter/lb_caption").text);
         int calls = AndroidStandIn.Calls.Count;
         MessageBox.Instance.Close();
         EngineLoop.Step();
         Assert.Equal(calls, AndroidStandIn.Calls.Count);
         Assert.Equal(0, GameData.GetItemNum(21003));
-        NoErrors();
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
     public void BlessingBoughtWithDiamondsShowsItsBuffAndTheDescriptionPanelOpensAndCloses()
     {
         GameData.diamond = 10;
-        Click(Row(Bless), "btn_buy");
+        GameHarness.Click(Row(Bless), "btn_buy");
         Assert.Equal(0, GameData.diamond);
         ConfigBuffData buff = ConfigBuffDataMgr.Get(GameData.globalData.bless_infinite);
         Assert.Contains(buff.id, new[] { 26001, 26002 });
@@ -142,24 +131,24 @@ public class KupaoShopWindowTests
         Assert.Equal((GameData.globalData.scoringMultiple + (int)buff.value).ToString(), bei.text);
         Assert.Equal(Color.green, bei.color);
 
-        Click(Row(Bless), "sp_des");
+        GameHarness.Click(Row(Bless), "sp_des");
         Assert.True(shop.Find("AnchorCenter/instruc").activeSelf);
         Assert.Equal(ConfigMultilingualDataMgr.Get(68).value.Replace("\\n", "\n"), shop.Find<UILabel>("AnchorCenter/instruc/desc").text);
-        Click(shop.Wnd, "AnchorCenter/instruc/mask");
+        GameHarness.Click(shop.Wnd, "AnchorCenter/instruc/mask");
         Assert.False(shop.Find("AnchorCenter/instruc").activeSelf);
-        NoErrors();
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
     public void StartSpendsStaminaUsesAStockBlessingAndEntersTheEndlessRun()
     {
         GameData.SetItemNum(22002, 1);
-        Click(shop.Wnd, "AnchorCenter/Bg/Btn_return");
+        GameHarness.Click(shop.Wnd, "AnchorCenter/Bg/Btn_return");
         EngineLoop.Step();   // the old rows go at the end of the frame
-        Click(SingletonWindow<MainWindow>.Instance.Wnd, "Bottom/BtnKupao");
+        GameHarness.Click(SingletonWindow<MainWindow>.Instance.Wnd, "Bottom/BtnKupao");
         Assert.False(Row(Bless).transform.Find("btn_buy/Label").gameObject.activeSelf);   // in stock: "使用" instead of a price
         int tili = GameData.globalData.tili;
-        Click(shop.Wnd, "AnchorBottom/btn_start");
+        GameHarness.Click(shop.Wnd, "AnchorBottom/btn_start");
         Assert.Equal(tili - ConfigConstantDataMgr.GetInt("tili_wujing_cost"), GameData.globalData.tili);
         Assert.Equal(0, GameData.GetItemNum(22002));
         Assert.NotEqual(0, GameData.globalData.bless_infinite);
@@ -168,38 +157,38 @@ public class KupaoShopWindowTests
         EngineLoop.Run(100);   // 1.6 s
         Assert.Equal("GameState_Kupao", State);
         Assert.True(SingletonWindow<HUDWindow>.Instance.IsOpened);
-        NoErrors();
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
     public void StartWithoutStaminaOffersTheStaminaShop()
     {
         GameData.globalData.tili = 0;
-        Click(shop.Wnd, "AnchorBottom/btn_start");
+        GameHarness.Click(shop.Wnd, "AnchorBottom/btn_start");
         Assert.Equal("体力不足", MessageBox.Instance.Find<UILabel>("AnchorCenter/lb_caption").text);
-        Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_ok");
+        GameHarness.Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_ok");
         Assert.True(SingletonWindow<ShopWindow>.Instance.IsOpened);
         EngineLoop.Run(100);
         Assert.Equal("GameState_Main", State);
         Assert.Equal(0, GameData.globalData.tili);
-        NoErrors();
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
     public void StartWithASelectedItemOutOfStockOffersTheItemBagAndClosingItDeselects()
     {
-        Click(Row(Jet), "BTN_Open");
+        GameHarness.Click(Row(Jet), "BTN_Open");
         Assert.True(ItemShopDataMgr.InfiniteStartUsingItemDict[21001]);
-        Click(shop.Wnd, "AnchorBottom/btn_start");
+        GameHarness.Click(shop.Wnd, "AnchorBottom/btn_start");
         GiftBagWindow bag = SingletonWindow<GiftBagWindow>.Instance;
         Assert.True(bag.IsOpened);
         EngineLoop.Run(100);
         Assert.Equal("GameState_Main", State);
 
-        Click(bag.Wnd, "AnchorCenter/Panel/btn_close");
+        GameHarness.Click(bag.Wnd, "AnchorCenter/Panel/btn_close");
         Assert.False(ItemShopDataMgr.InfiniteStartUsingItemDict[21001]);
         Assert.False(Row(Jet).transform.Find("BTN_Open/BG").gameObject.activeSelf);
         Assert.Equal("GameState_Main", State);
-        NoErrors();
+        GameHarness.AssertNoErrors();
     }
 }

@@ -35,20 +35,15 @@ public class MapWindowTests
 
     private static MapWindow Map { get { return SingletonWindow<MapWindow>.Instance; } }
 
-    private static void Click(GameObject go)
-    {
-        UIEventListener.Get(go).onClick(go);
-    }
-
     private static void Click(string path)
     {
-        Click(Map.Find(path));
+        GameHarness.Click(Map.Find(path));
     }
 
     // Opens the map from the main window and lets the "new stage" animation finish.
     private static void OpenMap()
     {
-        Click(MainWindow.Instance.Find("Bottom/BtnMap"));
+        GameHarness.Click(MainWindow.Instance.Find("Bottom/BtnMap"));
         EngineLoop.Run(60);
     }
 
@@ -70,18 +65,13 @@ public class MapWindowTests
     private static void OpenDetail(int stage)
     {
         OpenMap();
-        Click(Node(stage));
+        GameHarness.Click(Node(stage));
         Assert.True(Map.Find("AnchorCenter/LevelDetail").activeSelf);
     }
 
     private static string StateName()
     {
         return Singleton<GameStateMgr>.Instance.Current.GetType().Name;
-    }
-
-    private static void AssertNoErrors()
-    {
-        Assert.DoesNotContain(Debug.Logs, l => l.StartsWith("[error]"));
     }
 
     [Fact]
@@ -117,7 +107,7 @@ public class MapWindowTests
         Click("AnchorBL/panel/BTN-Return");
         Assert.False(Map.IsOpened);
         Assert.True(MainWindow.Instance.Find("Bottom").activeSelf);
-        AssertNoErrors();
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
@@ -141,7 +131,7 @@ public class MapWindowTests
 
         Click("AnchorCenter/LevelDetail/Bg/Btn_return");
         Assert.False(Map.Find("AnchorCenter/LevelDetail").activeSelf);
-        AssertNoErrors();
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
@@ -152,24 +142,24 @@ public class MapWindowTests
         OpenDetail(1);
         // the use toggle of an item flips its start flag
         GameObject toggle = Cell(21002).transform.Find("BTN_Open").gameObject;
-        Click(toggle);
+        GameHarness.Click(toggle);
         Assert.True(ItemShopDataMgr.TaskStartUsingItemDict[21002]);
         Assert.True(toggle.transform.Find("BG").gameObject.activeSelf);
-        Click(toggle);
+        GameHarness.Click(toggle);
         Assert.False(ItemShopDataMgr.TaskStartUsingItemDict[21002]);
 
         // buying an item takes its price, adds one and switches it on
-        Click(Cell(21001).transform.Find("btn_buy").gameObject);
+        GameHarness.Click(Cell(21001).transform.Find("btn_buy").gameObject);
         Assert.Equal(500, GameData.gold);
         Assert.Equal(1, GameData.GetItemNum(21001));
         Assert.True(ItemShopDataMgr.TaskStartUsingItemDict[21001]);
         Assert.Equal("1", Cell(21001).transform.Find("count").GetComponent<UILabel>().text);
-        Click(Cell(21003).transform.Find("btn_buy").gameObject);
+        GameHarness.Click(Cell(21003).transform.Find("btn_buy").gameObject);
         Assert.Equal(10, GameData.diamond);
         Assert.Equal(1, GameData.GetItemNum(21003));
 
         // a blessing costs 10 diamonds and rolls one of the buffs of item 22001
-        Click(Cell(22001).transform.Find("btn_buy").gameObject);
+        GameHarness.Click(Cell(22001).transform.Find("btn_buy").gameObject);
         Assert.Equal(0, GameData.diamond);
         Assert.Contains(GameData.globalData.bless_task, new[] { 24001, 24002, 29001 });
         UILabel bless = Map.Find<UILabel>("AnchorCenter/LevelDetail/Bg/bless");
@@ -177,14 +167,14 @@ public class MapWindowTests
         Assert.Equal(ConfigBuffDataMgr.Get(GameData.globalData.bless_task).desc, bless.text);
         // an owned blessing card is used instead of diamonds
         GameData.SetItemNum(22001, 1);
-        Click(Cell(22001).transform.Find("btn_buy").gameObject);
+        GameHarness.Click(Cell(22001).transform.Find("btn_buy").gameObject);
         Assert.Equal(0, GameData.GetItemNum(22001));
         Assert.Equal(0, GameData.diamond);
         Assert.NotEqual(0, GameData.globalData.bless_task);
         // no card and no diamonds left: the bound diamond pack is offered
-        Click(Cell(22001).transform.Find("btn_buy").gameObject);
+        GameHarness.Click(Cell(22001).transform.Find("btn_buy").gameObject);
         Assert.Equal("钻石不足", MessageBox.Instance.Find<UILabel>("AnchorCenter/lb_caption").text);
-        AssertNoErrors();
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
@@ -193,10 +183,10 @@ public class MapWindowTests
         GameData.gold = 100;
         OpenDetail(1);
         GameObject buy = Cell(21001).transform.Find("btn_buy").gameObject;
-        Click(buy);
+        GameHarness.Click(buy);
         Assert.True(MessageBox.Instance.IsOpened);
         Assert.Equal("金币不足", MessageBox.Instance.Find<UILabel>("AnchorCenter/lb_caption").text);
-        Click(MessageBox.Instance.Find("AnchorCenter/Btn_ok"));
+        GameHarness.Click(MessageBox.Instance.Find("AnchorCenter/Btn_ok"));
         Assert.Contains(AndroidStandIn.Calls, c => c.StartsWith("CallStatic:onPurchase(") && c.Contains("40060201"));
         EngineLoop.Step();
         Assert.Equal("购买失败", MessageBox.Instance.Find<UILabel>("AnchorCenter/lb_caption").text);
@@ -206,14 +196,14 @@ public class MapWindowTests
 
         // paid: the 2000 gold pack arrives and the item is bought with it
         AndroidStandIn.PayNextPurchase();
-        Click(buy);
-        Click(MessageBox.Instance.Find("AnchorCenter/Btn_ok"));
+        GameHarness.Click(buy);
+        GameHarness.Click(MessageBox.Instance.Find("AnchorCenter/Btn_ok"));
         EngineLoop.Step();
         Assert.Equal(100 + 2000 - 500, GameData.gold);
         Assert.Equal(1, GameData.GetItemNum(21001));
         Assert.True(ItemShopDataMgr.TaskStartUsingItemDict[21001]);
         Assert.True(SingletonWindow<RewardWindow>.Instance.IsOpened);
-        AssertNoErrors();
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
@@ -237,7 +227,7 @@ public class MapWindowTests
         Assert.Equal(1001002, MapWindow.curDungeonId);
         Assert.True(SingletonWindow<HUDWindow>.Instance.IsOpened);
         Assert.Contains("DCLevels.begin(1001002)", DataEyeLog.Calls);
-        AssertNoErrors();
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
@@ -247,14 +237,14 @@ public class MapWindowTests
         OpenDetail(1);
         Click("AnchorCenter/LevelDetail/Bg/BTN-Play");
         Assert.Equal("体力不足", MessageBox.Instance.Find<UILabel>("AnchorCenter/lb_caption").text);
-        Click(MessageBox.Instance.Find("AnchorCenter/Btn_ok"));
+        GameHarness.Click(MessageBox.Instance.Find("AnchorCenter/Btn_ok"));
         Assert.True(SingletonWindow<ShopWindow>.Instance.IsOpened);
         Transform packs = SingletonWindow<ShopWindow>.Instance.Find("AnchorCenter/ItemList").transform;
         Assert.Equal(new[] { "40060101", "40060205" }, Enumerable.Range(0, packs.childCount).Select(i => packs.GetChild(i).name));   // the stamina tab
         EngineLoop.Run(100);
         Assert.Equal("GameState_Main", StateName());
         Assert.Equal(0, GameData.globalData.tili);
-        AssertNoErrors();
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
@@ -267,11 +257,11 @@ public class MapWindowTests
         Click("AnchorCenter/LevelDetail/Bg/BTN-Play");
         Assert.Equal("生命不足", MessageBox.Instance.Find<UILabel>("AnchorCenter/lb_caption").text);
         Assert.Equal(tili, GameData.globalData.tili);
-        Click(MessageBox.Instance.Find("AnchorCenter/Btn_middle"));
+        GameHarness.Click(MessageBox.Instance.Find("AnchorCenter/Btn_middle"));
         Assert.Equal(tili - 1, GameData.globalData.tili);
         EngineLoop.Run(100);
         Assert.Equal("GameState_Task", StateName());
-        AssertNoErrors();
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
@@ -285,14 +275,14 @@ public class MapWindowTests
         Assert.Equal("领取当前奖励需要星星数：3", stars.Find<UILabel>("AnchorCenter/lb_needstar").text);
         Assert.False(stars.Find("AnchorCenter/Btn_sure").activeSelf);
         Assert.True(stars.Find("AnchorCenter/Btn_hasget").activeSelf);
-        Click(stars.Find("AnchorCenter/btn_reback"));
+        GameHarness.Click(stars.Find("AnchorCenter/btn_reback"));
         Assert.False(stars.IsOpened);
 
         GameData.SetDungeonStar(1001002, 1);
         int gold = GameData.gold;
         Click("AnchorBR/panel/btn_star");
         Assert.True(stars.Find("AnchorCenter/Btn_sure").activeSelf);
-        Click(stars.Find("AnchorCenter/Btn_sure"));
+        GameHarness.Click(stars.Find("AnchorCenter/Btn_sure"));
         Assert.Equal(gold + 500, GameData.gold);
         Assert.Equal(1, GameData.dungeonData.Cur_StarReward_Lv);
         Assert.True(SingletonWindow<RewardWindow>.Instance.IsOpened);
@@ -300,7 +290,7 @@ public class MapWindowTests
         Assert.Equal("领取当前奖励需要星星数：6", stars.Find<UILabel>("AnchorCenter/lb_needstar").text);
         Assert.False(stars.Find("AnchorCenter/Btn_sure").activeSelf);
         Assert.Equal("3/6", Map.Find<UILabel>("AnchorBR/panel/btn_star/Label").text);
-        AssertNoErrors();
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
@@ -313,7 +303,7 @@ public class MapWindowTests
         Assert.True(badge.activeSelf);
         Assert.Equal("1001003", badge.transform.Find("offest/BG/level").GetComponent<UILabel>().text);
         Assert.True(Node(3).transform.Find("getplayer").gameObject.activeSelf);
-        Click(badge.transform.Find("offest/Icon").gameObject);
+        GameHarness.Click(badge.transform.Find("offest/Icon").gameObject);
         Assert.True(MessageBox.Instance.IsOpened);
         Assert.Equal(0, GameData.GetPlayerLevel(10006));
         MessageBox.Instance.Close();
@@ -322,14 +312,14 @@ public class MapWindowTests
         GameData.SetDungeonStar(1001003, 1);
         Click("AnchorBL/panel/BTN-Return");
         OpenMap();
-        Click(badge.transform.Find("offest/Icon").gameObject);
+        GameHarness.Click(badge.transform.Find("offest/Icon").gameObject);
         Assert.Equal(1, GameData.GetPlayerLevel(10006));
         Assert.False(badge.activeSelf);
         Click("AnchorBL/panel/BTN-Return");
         OpenMap();
         Assert.False(badge.activeSelf);
         Assert.False(Node(3).transform.Find("getplayer").gameObject.activeSelf);
-        AssertNoErrors();
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
@@ -346,17 +336,17 @@ public class MapWindowTests
         Assert.Equal("点击第一关", guide.Find<UILabel>("AnchorCenter/lb_tips").text);
 
         // Each tap on the guide presses what it points at.
-        Click(guide.Find("AnchorCenter/Mask"));
+        GameHarness.Click(guide.Find("AnchorCenter/Mask"));
         Assert.Equal(1001001, MapWindow.curDungeonId);
         Assert.True(Map.Find("AnchorCenter/LevelDetail").activeSelf);
         Assert.Equal("开始游戏", guide.Find<UILabel>("AnchorCenter/lb_tips").text);
         Assert.Contains("DCEvent.onEvent(新手引导开始)", DataEyeLog.Calls);
-        Click(guide.Find("AnchorCenter/Mask"));
+        GameHarness.Click(guide.Find("AnchorCenter/Mask"));
         Assert.False(GuideWindow.HasNewbieGuide);
         Assert.False(GuideWindow.isActive);
         Assert.Contains("DCEvent.onEvent(新手引导结束)", DataEyeLog.Calls);
         EngineLoop.Run(100);
         Assert.Equal("GameState_Task", StateName());
-        AssertNoErrors();
+        GameHarness.AssertNoErrors();
     }
 }

@@ -12,12 +12,6 @@ public class PluginTests
         GameHarness.Start();
     }
 
-    private static void Click(GameObject root, string path)
-    {
-        GameObject go = root.transform.Find(path).gameObject;
-        UIEventListener.Get(go).onClick(go);
-    }
-
     private static void PaidPurchase(PurchaseAction action, int purchaseId)
     {
         ConfigPurchaseData data = ConfigPurchaseDataMgr.Get(purchaseId);
@@ -77,9 +71,9 @@ public class PluginTests
         int potions = GameData.GetItemNum(21005);
         hud.purchaseDlg.itemId = 21005;
         hud.purchaseDlg.Open();
-        Click(hud.Wnd, "Panel_Center/PurchaseDialog/btn_purchase");
+        GameHarness.Click(hud.Wnd, "Panel_Center/PurchaseDialog/btn_purchase");
         AndroidStandIn.PayNextPurchase();
-        Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_ok");
+        GameHarness.Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_ok");
         EngineLoop.Step();
         Assert.Equal(potions + 1, GameData.GetItemNum(21005));
         Assert.Equal(20 - 5, GameData.GetItemNum(1));
@@ -95,7 +89,7 @@ public class PluginTests
         // 老三 is rescued with the paid 救援角色 pack (60 diamonds)
         hud.OpenFriendShipDialog(10004, 21006, null);
         AndroidStandIn.PayNextPurchase();
-        Click(hud.Wnd, "Panel_Center/FriendshipDialog/btn_save");
+        GameHarness.Click(hud.Wnd, "Panel_Center/FriendshipDialog/btn_save");
         Assert.Contains(AndroidStandIn.Calls, c => c.StartsWith("CallStatic:onPurchase(") && c.EndsWith(",40060320)"));
         EngineLoop.Step();
         Assert.Equal(1, GameData.GetPlayerLevel(10004));
@@ -113,7 +107,7 @@ public class PluginTests
         GameObject exit = hud.Wnd.transform.Find("Panel_Center/ReviveDialog/btn_exit").gameObject;
 
         BusyWindow.Instance.Open();
-        Click(hud.Wnd, "Panel_Center/ReviveDialog/btn_tehui");
+        GameHarness.Click(hud.Wnd, "Panel_Center/ReviveDialog/btn_tehui");
         EngineLoop.Step();
         Assert.False(BusyWindow.isOpened);
         Assert.True(MessageBox.Instance.IsOpened);
@@ -121,13 +115,13 @@ public class PluginTests
         Assert.Equal("购买失败，请稍后再试", MessageBox.Instance.Find<UILabel>("AnchorCenter/lb_content").text);
         EngineLoop.Run(6 * 60);
         Assert.False(exit.activeSelf);   // the countdown waits for the purchase
-        Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_ok");
+        GameHarness.Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_ok");
         EngineLoop.Run(6 * 60);
         Assert.True(exit.activeSelf);    // resumed and ran out
         Assert.True(Player.Instance.isDead);
 
         AndroidStandIn.PayNextPurchase();
-        Click(hud.Wnd, "Panel_Center/ReviveDialog/btn_tehui");
+        GameHarness.Click(hud.Wnd, "Panel_Center/ReviveDialog/btn_tehui");
         EngineLoop.Step();
         Assert.False(hud.reviveDlg.opened);
         Assert.False(Player.Instance.isDead);
@@ -172,14 +166,14 @@ public class PluginTests
         EngineLoop.Step();
         Assert.True(MessageBox.Instance.IsOpened);
         Assert.Equal("退出游戏", MessageBox.Instance.Find<UILabel>("AnchorCenter/lb_caption").text);
-        Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_ok");   // 继续游戏
+        GameHarness.Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_ok");   // 继续游戏
         EngineLoop.Step();
         Assert.DoesNotContain("Call:ExitGame()", AndroidStandIn.Calls);
         Assert.False(Application.isQuit);
 
         Input.Press(KeyCode.Escape);
         EngineLoop.Step();
-        Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_cancel");   // 退出游戏
+        GameHarness.Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_cancel");   // 退出游戏
         Assert.Contains("Call:ExitGame()", AndroidStandIn.Calls);
         Assert.Contains(AndroidStandIn.Calls, c => c.StartsWith("CallStatic:SumbitPlayerInfo(" + SystemInfo.deviceUniqueIdentifier + ",") && c.EndsWith(",3)"));
         EngineLoop.Step();   // the SDK answers OnExit

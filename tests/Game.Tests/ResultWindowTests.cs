@@ -11,11 +11,6 @@ public class ResultWindowTests
     private const string Boxes = "AnchorCenter/RewardPanel/ItemList/box_item_";
     private const string KupaoButtons = "AnchorTop/Background/SCV_Items/";
 
-    private static void Click(GameObject go)
-    {
-        UIEventListener.Get(go).onClick(go);
-    }
-
     // Steps frames until the condition holds (at most maxFrames).
     private static void RunUntil(Func<bool> condition, int maxFrames = 600)
     {
@@ -61,12 +56,7 @@ public class ResultWindowTests
 
     private static void CloseReward()
     {
-        Click(SingletonWindow<RewardWindow>.Instance.Find("AnchorCenter/Btn_sure"));
-    }
-
-    private static void NoErrors()
-    {
-        lock (Debug.Logs) Assert.DoesNotContain(Debug.Logs, l => l.StartsWith("[error]"));
+        GameHarness.Click(SingletonWindow<RewardWindow>.Instance.Find("AnchorCenter/Btn_sure"));
     }
 
     // The game on a fresh save, its start-up time sync answered by the server stand-in.
@@ -92,7 +82,7 @@ public class ResultWindowTests
         Player.Instance.playerInfo.hp = 0f;
         EngineLoop.Step();
         HUDWindow hud = SingletonWindow<HUDWindow>.Instance;
-        Click(hud.Find("Panel_Center/ReviveDialog/btn_exit"));
+        GameHarness.Click(hud.Find("Panel_Center/ReviveDialog/btn_exit"));
         KupaoResultWindow wnd = SingletonWindow<KupaoResultWindow>.Instance;
         Assert.True(wnd.IsOpened);
         return wnd;
@@ -114,7 +104,7 @@ public class ResultWindowTests
         {
             Player.Instance.playerInfo.hp = 0f;
             EngineLoop.Step();
-            Click(SingletonWindow<HUDWindow>.Instance.Find("Panel_Center/ReviveDialog/btn_exit"));
+            GameHarness.Click(SingletonWindow<HUDWindow>.Instance.Find("Panel_Center/ReviveDialog/btn_exit"));
         }
         Assert.True(wnd.IsOpened);
         return wnd;
@@ -126,7 +116,7 @@ public class ResultWindowTests
     {
         GameObject box = wnd.Find(Boxes + index + "/box_close");
         RunUntil(() => box.GetComponent<BoxCollider>().enabled);
-        Click(box);
+        GameHarness.Click(box);
         RunUntil(() => clickTime() == 1);
     }
 
@@ -149,7 +139,7 @@ public class ResultWindowTests
         Assert.True(wnd.Find("AnchorCenter").activeSelf);
         Assert.False(wnd.Find("AnchorCenter/RewardPanel/btn_allget").activeSelf);
         Assert.Equal(0, wnd.ClickTime);
-        NoErrors();
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
@@ -169,10 +159,10 @@ public class ResultWindowTests
         RunUntil(() => Enumerable.Range(1, 6).All(i => wnd.Find(Boxes + i + "/box_open").activeSelf));
 
         // leaving the boxes shows the free prize in the reward window
-        Click(wnd.Find("AnchorCenter/RewardPanel/Panel/btn_left"));
+        GameHarness.Click(wnd.Find("AnchorCenter/RewardPanel/Panel/btn_left"));
         RunUntil(RewardShown);
         Assert.Equal(new[] { prize.ToString() }, RewardNums());
-        NoErrors();
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
@@ -182,7 +172,7 @@ public class ResultWindowTests
         PickBox(wnd, 1, () => wnd.ClickTime);
         int gold = GameData.gold, diamonds = GameData.diamond, potions = GameData.GetItemNum(21005);
         AndroidStandIn.PayNextPurchase();
-        Click(wnd.Find("AnchorCenter/RewardPanel/btn_allget"));
+        GameHarness.Click(wnd.Find("AnchorCenter/RewardPanel/btn_allget"));
         Assert.Contains(AndroidStandIn.Calls, c => c.Contains("onPurchase(") && c.Contains("40060314"));
         EngineLoop.Step();
         // the five closed boxes get the gifts of 40060314: 500 gold, 10 diamonds, 5 stamina, 1 potion, 1000 gold
@@ -192,7 +182,7 @@ public class ResultWindowTests
         // on to the results: the bought items first (gold merged), then the free prize
         RunUntil(RewardShown);
         Assert.Equal(new[] { "1500", "10", "5", "1" }, RewardNums());
-        NoErrors();
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
@@ -202,7 +192,7 @@ public class ResultWindowTests
         PickBox(wnd, 2, () => wnd.ClickTime);
         int gold = GameData.gold, diamonds = GameData.diamond;
         // after the free pick a tap on another box asks for the same buy-all purchase
-        Click(wnd.Find(Boxes + "5/box_close"));
+        GameHarness.Click(wnd.Find(Boxes + "5/box_close"));
         Assert.Contains(AndroidStandIn.Calls, c => c.Contains("onPurchase(") && c.Contains("40060314"));
         EngineLoop.Step();
         Assert.True(SingletonWindow<MessageBox>.Instance.IsOpened);
@@ -211,7 +201,7 @@ public class ResultWindowTests
         Assert.Equal(diamonds, GameData.diamond);
         Assert.True(wnd.Find("AnchorCenter").activeSelf);
         Assert.Equal(1, wnd.ClickTime);
-        NoErrors();
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
@@ -226,14 +216,14 @@ public class ResultWindowTests
             GameData.diamond = 9;
             GameObject box = wnd.Find(Boxes + "3/box_close");
             RunUntil(() => box.GetComponent<BoxCollider>().enabled);
-            Click(box);
+            GameHarness.Click(box);
             EngineLoop.Run(90);
             Assert.Equal(9, GameData.diamond);
             Assert.Equal(0, wnd.ClickTime);
             Assert.True(box.activeSelf);
 
             GameData.diamond = 15;
-            Click(box);
+            GameHarness.Click(box);
             RunUntil(() => wnd.ClickTime == 1);
             int prize = GameData.diamond - 5;   // a diamond prize comes on top of what is left
             Assert.Contains(prize, new[] { 0, 5 });
@@ -243,7 +233,7 @@ public class ResultWindowTests
         {
             cost.value = free;
         }
-        NoErrors();
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
@@ -252,7 +242,7 @@ public class ResultWindowTests
         KupaoResultWindow wnd = EndKupaoRun(4567, 0);
         int best = GameData.resultData.LastKuapoHighScore;
         PickBox(wnd, 1, () => wnd.ClickTime);
-        Click(wnd.Find("AnchorCenter/RewardPanel/Panel/btn_left"));
+        GameHarness.Click(wnd.Find("AnchorCenter/RewardPanel/Panel/btn_left"));
         // the score counts up from 100 (a round value below it) to the run's 4567
         var shown = Watch(wnd.Find<UILabel>(KupaoButtons + "ResultPanel/Panel/LB_Score"), RewardShown).Where(t => t != "").Select(int.Parse).ToList();
         Assert.Equal(100, shown.First());
@@ -271,16 +261,16 @@ public class ResultWindowTests
 
         // a lower score next run is not sent: the panel shows the board already held
         CloseReward();
-        Click(wnd.Find(KupaoButtons + "BTN_Back"));
+        GameHarness.Click(wnd.Find(KupaoButtons + "BTN_Back"));
         wnd = EndKupaoRun(100, 0, false);
         PickBox(wnd, 1, () => wnd.ClickTime);
-        Click(wnd.Find("AnchorCenter/RewardPanel/Panel/btn_left"));
+        GameHarness.Click(wnd.Find("AnchorCenter/RewardPanel/Panel/btn_left"));
         RunUntil(RewardShown);
         Assert.Equal(4567, GameData.resultData.LastKuapoHighScore);
         Assert.False(BusyWindow.isOpened);
         Assert.Single(Debug.Logs, l => l.Contains("action=sendScore"));
         Assert.Equal(own.score.ToString(), OwnRankRow(wnd).Find("Container/Score").GetComponent<UILabel>().text);
-        NoErrors();
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
@@ -288,11 +278,11 @@ public class ResultWindowTests
     {
         KupaoResultWindow wnd = EndKupaoRun(4567, 0);
         PickBox(wnd, 1, () => wnd.ClickTime);
-        Click(wnd.Find("AnchorCenter/RewardPanel/Panel/btn_left"));
+        GameHarness.Click(wnd.Find("AnchorCenter/RewardPanel/Panel/btn_left"));
         RunUntil(RewardShown);
         CloseReward();
         Assert.True(wnd.Find(KupaoButtons + "BTN_Restart").activeSelf);
-        Click(wnd.Find(KupaoButtons + "BTN_Restart"));
+        GameHarness.Click(wnd.Find(KupaoButtons + "BTN_Restart"));
         EngineLoop.Step();
         Assert.Null(Singleton<KupaoData>.Instance);
         Assert.True(SingletonWindow<MainWindow>.Instance.IsOpened);
@@ -300,15 +290,15 @@ public class ResultWindowTests
 
         wnd = EndKupaoRun(4567, 0, false);
         PickBox(wnd, 1, () => wnd.ClickTime);
-        Click(wnd.Find("AnchorCenter/RewardPanel/Panel/btn_left"));
+        GameHarness.Click(wnd.Find("AnchorCenter/RewardPanel/Panel/btn_left"));
         RunUntil(RewardShown);
         CloseReward();
-        Click(wnd.Find(KupaoButtons + "BTN_Back"));
+        GameHarness.Click(wnd.Find(KupaoButtons + "BTN_Back"));
         EngineLoop.Step();
         Assert.Null(Singleton<KupaoData>.Instance);
         Assert.True(SingletonWindow<MainWindow>.Instance.IsOpened);
         Assert.False(SingletonWindow<KupaoShopWindow>.Instance.IsOpened);
-        NoErrors();
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
@@ -320,7 +310,7 @@ public class ResultWindowTests
         Assert.Contains("DCLevels.complete(1001001)", DataEyeLog.Calls);
         PickBox(wnd, 2, () => wnd.ClickTime);
         int gold = GameData.gold, diamonds = GameData.diamond;
-        Click(wnd.Find("AnchorCenter/RewardPanel/Panel/btn_left"));
+        GameHarness.Click(wnd.Find("AnchorCenter/RewardPanel/Panel/btn_left"));
         // the score counts up from 100 to 3456; then the first-pass reward of 1001001 (200 gold and
         // 5 diamonds), then the free prize
         var shown = Watch(wnd.Find<UILabel>("AnchorTop/ResultPanel/LB_Score"), RewardShown).Where(t => t != "").Select(int.Parse).ToList();
@@ -336,7 +326,7 @@ public class ResultWindowTests
         CloseReward();
         Assert.Equal(3, GameData.GetDungeonStar(1001001));
         Assert.True(wnd.Find("AnchorTop/Background/BTN_Back").activeSelf);
-        NoErrors();
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
@@ -346,12 +336,12 @@ public class ResultWindowTests
         PickBox(wnd, 4, () => wnd.ClickTime);
         int gold = GameData.gold;
         AndroidStandIn.PayNextPurchase();
-        Click(wnd.Find("AnchorCenter/RewardPanel/btn_allget"));
+        GameHarness.Click(wnd.Find("AnchorCenter/RewardPanel/btn_allget"));
         EngineLoop.Step();
         Assert.Equal(gold + 1500, GameData.gold);
         RunUntil(RewardShown);
         Assert.Equal(new[] { "1500", "10", "5", "1" }, RewardNums());
-        NoErrors();
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
@@ -366,7 +356,7 @@ public class ResultWindowTests
         Assert.False(wnd.Find("AnchorCenter").activeSelf);
         Assert.Equal(Singleton<KupaoData>.Instance.GetTotalScore(true) + "/2000", wnd.Find<UILabel>("AnchorTop/FailPanel/lb_task").text);
         Assert.Equal(0, GameData.GetDungeonStar(1001002));
-        NoErrors();
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
@@ -374,11 +364,11 @@ public class ResultWindowTests
     {
         LevelResultWindow wnd = EndLevel(1001001, 3456, 0);
         PickBox(wnd, 1, () => wnd.ClickTime);
-        Click(wnd.Find("AnchorCenter/RewardPanel/Panel/btn_left"));
+        GameHarness.Click(wnd.Find("AnchorCenter/RewardPanel/Panel/btn_left"));
         RunUntil(RewardShown);
         CloseReward();
         CloseReward();
-        Click(wnd.Find("AnchorTop/Background/BTN_Strong"));
+        GameHarness.Click(wnd.Find("AnchorTop/Background/BTN_Strong"));
         EngineLoop.Step();
         Assert.Equal(1001002, MapWindow.curDungeonId);
         Assert.True(SingletonWindow<MapWindow>.Instance.IsOpened);
@@ -386,10 +376,10 @@ public class ResultWindowTests
 
         wnd = EndLevel(1001002, 100, 0);
         RunUntil(() => wnd.Find("AnchorTop/Background/BTN_Back").activeSelf);
-        Click(wnd.Find("AnchorTop/Background/BTN_Back"));
+        GameHarness.Click(wnd.Find("AnchorTop/Background/BTN_Back"));
         EngineLoop.Step();
         Assert.True(SingletonWindow<MainWindow>.Instance.IsOpened);
         Assert.False(SingletonWindow<MapWindow>.Instance.IsOpened);
-        NoErrors();
+        GameHarness.AssertNoErrors();
     }
 }

@@ -14,8 +14,7 @@ public class RunTests
 
     private static void Click(HUDWindow hud, string path)
     {
-        GameObject go = hud.Wnd.transform.Find(path).gameObject;
-        UIEventListener.Get(go).onClick(go);
+        GameHarness.Click(hud.Wnd, path);
     }
 
     [Fact]

@@ -18,8 +18,7 @@ public class SwitchWindowTests
 
     private static void Click(string path)
     {
-        GameObject go = Carousel.Find(path);
-        UIEventListener.Get(go).onClick(go);
+        GameHarness.Click(Carousel.Find(path));
     }
 
     private static void Drag(float fromX, float toX)
@@ -47,11 +46,6 @@ public class SwitchWindowTests
     private static int Cur
     {
         get { return GameData.globalData.curPlayerId; }
-    }
-
-    private static void NoErrors()
-    {
-        Assert.DoesNotContain(Debug.Logs, l => l.StartsWith("[error]"));
     }
 
     [Fact]
@@ -92,7 +86,7 @@ public class SwitchWindowTests
         Assert.Equal("bg-fy001", Slot(3));
         WaitForModel();
         EngineLoop.Run(300);   // idles and the arrow pulse
-        NoErrors();
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
@@ -148,7 +142,7 @@ public class SwitchWindowTests
             Singleton<GameStateMgr>.Instance.ChangeState("GameState_Main");
             Assert.Equal(10001, Cur);
             WaitForModel();
-            NoErrors();
+            GameHarness.AssertNoErrors();
         }
         finally
         {

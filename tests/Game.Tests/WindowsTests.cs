@@ -10,12 +10,6 @@ public class WindowsTests
         GameHarness.Start();
     }
 
-    private static void Click(GameObject root, string path)
-    {
-        GameObject go = root.transform.Find(path).gameObject;
-        UIEventListener.Get(go).onClick(go);
-    }
-
     [Fact]
     public void PaidShopPurchaseAddsThePackItems()
     {
@@ -43,12 +37,12 @@ public class WindowsTests
     {
         int ok = 0, cancel = 0, closed = 0, middle = 0;
         MessageBox.Open("t", "c", "ok", "cancel", MessageBox.Mode.OkCancel, a => ok++, a => cancel++, () => closed++);
-        Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_ok");
+        GameHarness.Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_ok");
         Assert.Equal((1, 0, 0), (ok, cancel, closed));
         Assert.False(MessageBox.Instance.IsOpened);
 
         MessageBox.Open("t", "c", "ok", "cancel", MessageBox.Mode.OkCancel, a => ok++, a => cancel++, () => closed++);
-        Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_cancel");
+        GameHarness.Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_cancel");
         Assert.Equal((1, 1, 1), (ok, cancel, closed));
 
         // the back key closes through Close(): onClose only
@@ -60,7 +54,7 @@ public class WindowsTests
         // three buttons: the second one runs the third callback
         MessageBox.Open("t", "c", "b1", "b2", string.Empty, MessageBox.Mode.OkMultilingual, a => ok++, null, () => middle++, () => closed++);
         Assert.False(MessageBox.Instance.Wnd.transform.Find("AnchorCenter/Btn_cancel").gameObject.activeSelf);
-        Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_middle");
+        GameHarness.Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_middle");
         Assert.Equal((1, 1, 2, 1), (ok, cancel, closed, middle));
     }
 
@@ -81,7 +75,7 @@ public class WindowsTests
         Assert.Equal(gold + 5000, GameData.gold);
         Assert.Equal(diamond + 50, GameData.diamond);
         EngineLoop.Step();
-        Click(SingletonWindow<RewardWindow>.Instance.Wnd, "AnchorCenter/Btn_sure");
+        GameHarness.Click(SingletonWindow<RewardWindow>.Instance.Wnd, "AnchorCenter/Btn_sure");
         Assert.Equal(1, reopened);
         Assert.True(SingletonWindow<RewardWindow>.Instance.IsOpened);
         SingletonWindow<RewardWindow>.Instance.Close();
