@@ -9,6 +9,7 @@ public class GameState_Main : GameState
     {
         base.Enter();
         SingletonWindow<MainWindow>.Instance.Open();
+        SingletonWindow<MainFrameTopWindow>.Instance.Open();
         SingletonWindow<SwitchWindow>.Instance.Open();
 
         // The map reads ReturnToMap while it opens (no gift-bag popup then), so it is cleared after.

@@ -759,7 +759,7 @@ public class KupaoResultPassPanel
         }
         else
         {
-           SingletonWindow<KupaoResultWindow>.Instance.RefreshRankInfo(); 
+           SendAgent.GetRankInfoReq();
         }
         lb_History.gameObject.SetActive(true);
         lb_History.text = string.Format(ConfigMultilingualDataMgr.Get(60).value, GameData.resultData.LastKuapoHighScore);

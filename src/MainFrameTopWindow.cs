@@ -17,6 +17,12 @@ public class MainFrameTopWindow : SingletonWindow<MainFrameTopWindow>
         }
     }
 
+    protected override void OnStart()
+    {
+        base.OnStart();
+        this.Register("AnchorTop/lb_name").onClick = new UIEventListener.VoidDelegate(this.OnClickName);
+    }
+
     /// <summary>
     /// Now in unix seconds, corrected by the server time.
     /// </summary>
@@ -37,5 +43,13 @@ public class MainFrameTopWindow : SingletonWindow<MainFrameTopWindow>
     public void RefleshName()
     {
         Find<UILabel>("AnchorTop/lb_name").text = GameData.globalData.name;
+    }
+
+    private void OnClickName(GameObject go)
+    {
+        if (GameData.globalData.canModifyName == 1)
+        {
+            SingletonWindow<SetNameWindow>.Instance.Open();
+        }
     }
 }

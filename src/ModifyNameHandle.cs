@@ -16,6 +16,7 @@ public class ModifyNameHandle : HttpHandleBase
         // The name setter saves and refreshes MainFrameTopWindow; the name can be changed once.
         GameData.globalData.name = ack.name;
         GameData.globalData.canModifyName = 0;
+        SingletonWindow<SetNameWindow>.Instance.Close();
 
         return true;
     }

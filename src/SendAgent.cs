@@ -14,4 +14,22 @@ public static class SendAgent
         BusyWindow.Instance.Open();
         Framework.Dispatch.Send(new SendScorePktReq(score));
     }
+
+    /// <summary>
+    /// Asks for the leaderboard; the reply refreshes an open KupaoResultWindow.
+    /// </summary>
+    public static void GetRankInfoReq()
+    {
+        BusyWindow.Instance.Open();
+        Framework.Dispatch.Send(new GetRankInfoPktReq());
+    }
+
+    /// <summary>
+    /// Asks the server for that name; the reply sets it.
+    /// </summary>
+    public static void ModifyNameReq(string name)
+    {
+        BusyWindow.Instance.Open();
+        Framework.Dispatch.Send(new ModifyNamePktReq(name));
+    }
 }

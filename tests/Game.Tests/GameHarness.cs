@@ -8,11 +8,12 @@ using Xunit;
 // fresh engine and an empty save folder.
 public static class GameHarness
 {
-    public static GameMgr Start()
+    /// <summary>The game on a fresh save, or restarted on that save folder.</summary>
+    public static GameMgr Start(string save = null)
     {
         EngineLoop.Reset();
         Debug.Logs.Clear();
-        PlayerPrefs.DataFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        PlayerPrefs.DataFolder = save ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         new GameObject("PluginRequest").AddComponent<PluginRequest>();
         new GameObject("PluginResponse").AddComponent<PluginResponse>();
         new GameObject("BusyWindow").AddComponent<BusyWindow>();

@@ -33,7 +33,7 @@ public class ResultWindowTests
         return seen;
     }
 
-    private static bool RewardShown()
+    internal static bool RewardShown()
     {
         return SingletonWindow<RewardWindow>.Instance.IsOpened;
     }
@@ -47,7 +47,7 @@ public class ResultWindowTests
     }
 
     // The rank panel's row of this device (drawn on its own background).
-    private static Transform OwnRankRow(KupaoResultWindow wnd)
+    internal static Transform OwnRankRow(KupaoResultWindow wnd)
     {
         Transform rankInfo = wnd.Find(KupaoButtons + "RankPanel/RankBg/rankInfo").transform;
         return Enumerable.Range(0, rankInfo.childCount).Select(i => rankInfo.GetChild(i))
@@ -70,7 +70,7 @@ public class ResultWindowTests
 
     // An endless run ended through the HUD: the revive dialog's exit opens the result window. The
     // server stand-in answers the score the result panel sends.
-    private static KupaoResultWindow EndKupaoRun(int score, int coins, bool fresh = true)
+    internal static KupaoResultWindow EndKupaoRun(int score, int coins, bool fresh = true)
     {
         if (fresh)
             StartGame();
@@ -112,7 +112,7 @@ public class ResultWindowTests
 
     // Waits for the boxes to become clickable, then opens box `index` (1..6) and waits until the
     // window counts the pick (the other boxes then turn to show their gifts).
-    private static void PickBox<T>(SingletonWindow<T> wnd, int index, Func<int> clickTime) where T : SingletonWindow<T>, new()
+    internal static void PickBox<T>(SingletonWindow<T> wnd, int index, Func<int> clickTime) where T : SingletonWindow<T>, new()
     {
         GameObject box = wnd.Find(Boxes + index + "/box_close");
         RunUntil(() => box.GetComponent<BoxCollider>().enabled);
@@ -259,16 +259,16 @@ public class ResultWindowTests
         Assert.Equal(own.rank, GameData.globalData.lastRank);
         Assert.Equal(own.score.ToString(), OwnRankRow(wnd).Find("Container/Score").GetComponent<UILabel>().text);
 
-        // a lower score next run is not sent: the panel shows the board already held
-        CloseReward();
-        GameHarness.Click(wnd.Find(KupaoButtons + "BTN_Back"));
+        // after a restart (the board empty) a lower score is not sent: the panel shows the server's board
+        GameHarness.Start(PlayerPrefs.DataFolder);
+        GameHarness.StepUntil(() => SingletonWindow<SignGiftWindow>.Instance.IsOpened);
         wnd = EndKupaoRun(100, 0, false);
         PickBox(wnd, 1, () => wnd.ClickTime);
         GameHarness.Click(wnd.Find("AnchorCenter/RewardPanel/Panel/btn_left"));
         RunUntil(RewardShown);
+        GameHarness.StepUntil(() => !BusyWindow.isOpened);
         Assert.Equal(4567, GameData.resultData.LastKuapoHighScore);
-        Assert.False(BusyWindow.isOpened);
-        Assert.Single(Debug.Logs, l => l.Contains("action=sendScore"));
+        Assert.DoesNotContain(Debug.Logs, l => l.Contains("action=sendScore"));
         Assert.Equal(own.score.ToString(), OwnRankRow(wnd).Find("Container/Score").GetComponent<UILabel>().text);
         GameHarness.AssertNoErrors();
     }
