@@ -172,7 +172,7 @@ public class RewardWindow : SingletonWindow<RewardWindow>
     }
 
     // A character is unlocked (never lowered), anything else is added as items.
-    private static void Grant(int id, int num)
+    public static void Grant(int id, int num)
     {
         if (ConfigItemDataMgr.Get(id) == null && ConfigPlayerDataMgr.IsPlayer(id))
         {

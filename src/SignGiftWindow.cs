@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The daily sign-in gift, opened after each server time sync: shows the signed days
-/// (GameData.signData) and whether today was signed already.
+/// (GameData.signData) and whether today was signed already; once a day it grants the next day's
+/// login reward (ConfigLoginRewardData).
 /// </summary>
 public class SignGiftWindow : SingletonWindow<SignGiftWindow>
 {
@@ -24,6 +25,7 @@ public class SignGiftWindow : SingletonWindow<SignGiftWindow>
     {
         base.OnStart();
         this.Register("AnchorCenter/btn_close").onClick = new UIEventListener.VoidDelegate(this.OnClickClose);
+        this.Register("AnchorCenter/btn_get").onClick = new UIEventListener.VoidDelegate(this.OnClickGet);
     }
 
 
@@ -36,17 +38,40 @@ public class SignGiftWindow : SingletonWindow<SignGiftWindow>
         }
     }
 
+    // The clock has the server time here, so "today" is the server's day.
+    private static bool SignedToday()
+    {
+        SignData sign = GameData.signData;
+        return sign.Login_Reward_TimeStamp != 0 && GameMgr.DiffDay(sign.Login_Reward_TimeStamp) == 0;
+    }
+
     private void Refresh()
     {
         SignData sign = GameData.signData;
-        // The clock has the server time here, so "today" is the server's day.
-        bool signedToday = sign.Login_Reward_TimeStamp != 0 && GameMgr.DiffDay(sign.Login_Reward_TimeStamp) == 0;
         Find<UILabel>("AnchorCenter/lb_day").text = sign.Login_Reward_Day.ToString();
-        Find("AnchorCenter/lb_signed").SetActive(signedToday);
+        Find("AnchorCenter/lb_signed").SetActive(SignedToday());
         for (int day = 1; day <= DayCount; day++)
         {
             Find(string.Format("AnchorCenter/Day{0}/got", day)).SetActive(sign.GetDayRewardFlag(day) != 0);
         }
+    }
+
+    private void OnClickGet(GameObject go)
+    {
+        SoundManager.PlayBtnClickSnd();
+        SignData sign = GameData.signData;
+        int day = sign.Login_Reward_Day + 1;
+        ConfigLoginRewardData reward = ConfigLoginRewardDataMgr.Get(day);
+        if (SignedToday() || reward == null)
+        {
+            TipsWindow.Open("今天的奖励已经领取过了", 0f, 0f);
+            return;
+        }
+        RewardWindow.Grant(reward.item_id, reward.num);
+        sign.SetDayRewardFlag(day, 1);
+        sign.Login_Reward_Day = day;
+        sign.Login_Reward_TimeStamp = MainFrameTopWindow.GetNowSeconds();
+        Refresh();
     }
 
     private void OnClickClose(GameObject go)
