@@ -11,8 +11,6 @@ public class CameraController : MonoBehaviour
 
 	List<string> m_states = new List<string>();
 
-	public string curState { get { return m_states.Count > 0 ? m_states[m_states.Count - 1] : string.Empty; } }
-
 	void Awake()
 	{
 		s_instance = this;

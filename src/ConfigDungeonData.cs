@@ -8,7 +8,6 @@ public class ConfigDungeonData : ConfigBase
 {
     public enum RewardType
     {
-        Normal,
         FirstSuccess,
     }
 

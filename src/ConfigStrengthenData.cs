@@ -6,6 +6,4 @@ public class ConfigStrengthenData : ConfigBase
     public int id;
     public int prop_id;
     public int lv;
-    public int cost;
-    public float value;
 }

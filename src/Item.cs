@@ -34,7 +34,6 @@ public class Item : MonoBehaviour
 	bool m_enabledScripts = true;
 
 	public ItemDef.Types type { get { return m_type; } }
-	public ItemDef.SubTypes subType { get { return m_subType; } }
 	public Row data { get { return m_data; } }
 	public Transform moveTrans { get { return m_moveTrans != null ? m_moveTrans : transform; } }
 	public bool isAttracted { get { return m_isAttracted; } set { m_isAttracted = value; } }

@@ -22,13 +22,6 @@ public class KupaoData : Singleton<KupaoData>
 
         public PlayerInfo()
         { }
-        public PlayerInfo(int _id, int _level, float _hpMax)
-        {
-            id = _id;
-            level = _level;
-            hpMax = _hpMax;
-            hp = _hpMax;
-        }
 
         public float energy
         {

@@ -5,7 +5,6 @@ public class KupaoModeMgr : Module<KupaoModeMgr>
 {
 	IKupaoMode m_mode;
 
-	public IKupaoMode mode { get { return m_mode; } }
 	public bool taskMode { get { return m_mode != null && m_mode.type == IKupaoMode.Types.Task; } }
 	public bool infiniteMode { get { return m_mode != null && m_mode.type == IKupaoMode.Types.Infinite; } }
 

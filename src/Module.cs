@@ -5,11 +5,4 @@
 /// </summary>
 public class Module<T> : Singleton<T> where T : class, new()
 {
-    /// <summary>
-    /// This module seen as U; modules that hold a current part (KupaoModeMgr) give that instead.
-    /// </summary>
-    public U To<U>() where U : class
-    {
-        return this as U;
-    }
 }

@@ -1,5 +1,5 @@
-// Namespaces that src files import without using any type from them (see shared/gaps/engine.md);
-// declared here, in the game's own assembly, so those usings compile.
+// Namespaces that src files import without using any type from them (engine namespaces the engine
+// stand-in does not fill, and the game's own libraries); declared here so those usings compile.
 namespace UnityEngine.UI { }
 namespace UnityEngine.EventSystems { }
 namespace UnityEngine.Events { }

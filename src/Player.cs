@@ -26,7 +26,6 @@ public class Player : MonoBehaviour
 	List<Skill> m_skills = new List<Skill>();
 	int m_shieldCount;
 	float m_alpha = 1f;
-	float m_scale = 1f;
 	float m_drainTime;
 
 	public bool isDead;
@@ -46,7 +45,6 @@ public class Player : MonoBehaviour
 	public bool hasShield { get { return m_shieldCount > 0; } }
 	public int shieldCount { get { return m_shieldCount; } }
 	public float alpha { get { return m_alpha; } }
-	public float scale { get { return m_scale; } }
 
 	/// <summary>
 	/// 按角色表建立主角：生命 = 角色等级表 life + 全角色加成生命。
@@ -247,7 +245,6 @@ public class Player : MonoBehaviour
 
 	public void SetScale(float scale)
 	{
-		m_scale = scale;
 		m_cachedTr.localScale = Vector3.one * scale;
 	}
 

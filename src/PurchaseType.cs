@@ -3,6 +3,5 @@
 /// </summary>
 public enum PurchaseType
 {
-    RMB = 1,
     Diamond = 2,
 }

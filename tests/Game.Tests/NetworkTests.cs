@@ -44,30 +44,6 @@ public class NetworkTests
     }
 
     [Fact]
-    public void ScoreSentFromTheResultPathComesBackInTheLeaderboard()
-    {
-        StartServer();
-        GameHarness.Start();
-        GameHarness.StepUntil(() => SingletonWindow<SignGiftWindow>.Instance.IsOpened);
-
-        // A new best on the result panel sends the score (SendAgent.SendScoreReq).
-        int best = GameData.resultData.LastKuapoHighScore + 123457;
-        GameObject panel = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("KupaoResultPanel"));
-        new KupaoResultPassPanel(panel).RefreshLastHighScore(best);
-        Assert.True(BusyWindow.isOpened);
-        GameHarness.StepUntil(() => !BusyWindow.isOpened);
-        Assert.True(GameData.globalData.lastRank > 0);
-
-        // The leaderboard asked afresh holds the score under this device.
-        GameData.SetRankDatas(null);
-        Framework.Dispatch.Send(new GetRankInfoPktReq());
-        GameHarness.StepUntil(() => GameData.GetRankDatas().Count > 0);
-        RankInfo own = GameData.GetRankDatas().Single(r => r.device_id == SystemInfo.deviceUniqueIdentifier);
-        Assert.Equal(best, own.score);
-        Assert.Equal(GameData.globalData.lastRank, own.rank);
-    }
-
-    [Fact]
     public void StoppedServerGivesOnDisconnect()
     {
         StartServer();

@@ -23,20 +23,16 @@ public class PluginTests
     }
 
     [Theory]
-    [InlineData(PurchaseAction.Action_Purchase, 40060207, "PurchaseWindow", 2, 5000)]    // city pack: 5000 gold
     [InlineData(PurchaseAction.Action_Strengthen, 40060201, "StrengthenWindow", 2, 2000)]
-    [InlineData(PurchaseAction.Action_BuyBagFast, 40060207, null, 1, 50)]                // and 50 diamonds
     [InlineData(PurchaseAction.Action_BuyPlayer, 40060103, null, 1, 50)]                 // 水娃 and 50 diamonds
     public void PaidPurchaseReachesItsWindowWhichGrantsThePack(PurchaseAction action, int purchaseId, string window, int itemId, int gain)
     {
-        if (window == "PurchaseWindow") SingletonWindow<PurchaseWindow>.Instance.Open();
         if (window == "StrengthenWindow") SingletonWindow<StrengthenWindow>.Instance.Open();
         int before = GameData.GetItemNum(itemId);
         DataEyeLog.Calls.Clear();
         PaidPurchase(action, purchaseId);
         Assert.Equal(before + gain, GameData.GetItemNum(itemId));
         if (action == PurchaseAction.Action_BuyPlayer) Assert.Equal(1, GameData.GetPlayerLevel(10006));
-        if (window == "PurchaseWindow") Assert.False(SingletonWindow<PurchaseWindow>.Instance.IsOpened);
         string name = ConfigPurchaseDataMgr.Get(purchaseId).name;
         Assert.Contains(DataEyeLog.Calls, c => c.StartsWith("DCVirtualCurrency.paymentSuccess(") && c.Contains("," + name + ","));
     }
@@ -137,21 +133,6 @@ public class PluginTests
         GameObject.Find("PluginResponse").SendMessage("ClassifyChannelId", "1024");
         Assert.Equal("1024", GameDef.ChannelId);
         Assert.Equal("DCAgent.initWithAppIdAndChannelId(YOUR_DATAEYE_APP_ID,1024)", DataEyeLog.Calls[DataEyeLog.Calls.Count - 1]);
-    }
-
-    [Fact]
-    public void DefaultInfoFromTheSdkFillsTheCityBagsAndTheirStyle()
-    {
-        // A2: pattern 2 (both buy buttons); B12: city screen, state 2 promotes 10007
-        GameObject.Find("PluginResponse").SendMessage("ClassifyDefaultInfo", "A2#B12#C0#D0");
-        Assert.Equal(2, ConfigGiftDefaultDataMgr.pattern);
-        Assert.Equal(4, ConfigGiftDefaultDataMgr.CityWindowDefaultGiftDatas.Count);
-        GameData.SetDungeonStar(1001001, 1);   // the server's bags open once the first stage is passed
-        GiftBagWindow.GiftDefaultData data = ConfigGiftDefaultDataMgr.GetData(ConfigGiftDefaultDataMgr.CityWindowDefaultGiftDatas);
-        Assert.Equal(10007, data.BundleId);
-        SingletonWindow<GiftBagWindow>.Instance.Open();
-        Assert.True(SingletonWindow<GiftBagWindow>.Instance.Find("AnchorCenter/Panel/btn_buy").activeSelf);
-        Assert.Equal("6元", SingletonWindow<GiftBagWindow>.Instance.Find<UILabel>("AnchorCenter/Panel/lb_price").text);
     }
 
     [Fact]

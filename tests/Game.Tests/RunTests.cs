@@ -129,8 +129,6 @@ public class RunTests
         Assert.Equal(1, data.save_cost[0]);
         Assert.True(GameData.GetPlayerLevel(playerId) <= 0);
         GameData.SetItemNum(data.save_cost[1], data.save_cost[2] + 7);
-        // the HUD prefab holds a TextPicture_UILabel there (the placeholder would add a plain UILabel)
-        hud.Wnd.transform.Find("Panel_Center/FriendshipDialog/skill/lb_tips").gameObject.AddComponent<TextPicture_UILabel>();
         hud.OpenFriendShipDialog(playerId, 21006, null);
         Assert.True(hud.friendDlg.opened);
         Click(hud, "Panel_Center/FriendshipDialog/btn_save");

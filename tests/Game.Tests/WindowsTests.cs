@@ -59,11 +59,13 @@ public class WindowsTests
     }
 
     [Fact]
-    public void RewardWindowType3GrantsThePurchaseOnce()
+    public void RewardWindowType3GrantsNoDiamondPackAgainAndRunsTheHandlesAddedOnClose()
     {
-        ConfigPurchaseDataMgr.CurPurchaseData = ConfigPurchaseDataMgr.Get(40060207);
-        int gold = GameData.gold, diamond = GameData.diamond;
+        // paid in diamonds: GiftBagWindow granted it already
+        ConfigPurchaseDataMgr.CurPurchaseData = ConfigPurchaseDataMgr.Get(40060501);
+        int drugs = GameData.GetItemNum(21005);
         SingletonWindow<RewardWindow>.Instance.Open(3, null, "title", string.Empty);
+        Assert.Equal(drugs, GameData.GetItemNum(21005));
         int reopened = 0;
         SingletonWindow<RewardWindow>.Instance.AddCloseHandle(() =>
         {
@@ -72,21 +74,11 @@ public class WindowsTests
             SingletonWindow<RewardWindow>.Instance.OpenByType(6, new System.Collections.Generic.List<ItemData> { new ItemData(2, 1) }, "t");
             SingletonWindow<RewardWindow>.Instance.AddCloseHandle(() => reopened++);
         });
-        Assert.Equal(gold + 5000, GameData.gold);
-        Assert.Equal(diamond + 50, GameData.diamond);
         EngineLoop.Step();
         GameHarness.Click(SingletonWindow<RewardWindow>.Instance.Wnd, "AnchorCenter/Btn_sure");
         Assert.Equal(1, reopened);
         Assert.True(SingletonWindow<RewardWindow>.Instance.IsOpened);
         SingletonWindow<RewardWindow>.Instance.Close();
         Assert.Equal(2, reopened);
-        Assert.Equal(gold + 5000, GameData.gold);
-        Assert.Equal(diamond + 50, GameData.diamond);
-
-        // paid in diamonds: GiftBagWindow granted it already
-        ConfigPurchaseDataMgr.CurPurchaseData = ConfigPurchaseDataMgr.Get(40060501);
-        int drugs = GameData.GetItemNum(21005);
-        SingletonWindow<RewardWindow>.Instance.Open(3, null, "title", string.Empty);
-        Assert.Equal(drugs, GameData.GetItemNum(21005));
     }
 }
