@@ -21,12 +21,6 @@ public class MainManager : Module<MainManager>
         {
             go = Utils.Instantiate(Singleton<AssetMgr>.Instance.LoadPrefab(string.Format("CityPlayer_{0}", playerId)), null);
             go.SetActive(false);
-            // CityPlayer reads the animator of the model's first child in Awake (the placeholder
-            // model makes the child on Find).
-            if (go.transform.childCount == 0)
-            {
-                go.transform.Find("model");
-            }
             if (go.GetComponent<CityPlayer>() == null)
             {
                 go.AddComponent<CityPlayer>();

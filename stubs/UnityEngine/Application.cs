@@ -2,6 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -102,7 +104,8 @@ namespace UnityEngine
         static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
 
         /// <summary>No assets exist: a blank placeholder prefab GameObject named after the last path segment
-        /// (not in the scene; see GameObject.isPlaceholder). The same path gives the same asset.</summary>
+        /// (not in the scene; see GameObject.isPlaceholder), holding the nodes that the game's layout data
+        /// gives for it (see Layout). The same path gives the same asset.</summary>
         public static Object Load(string path) { return Load(path, typeof(GameObject)); }
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
         public static Object Load(string path, Type type)
@@ -114,7 +117,7 @@ namespace UnityEngine
             if (s_cache.TryGetValue(key, out o) && !o.destroyed) return o;
             string name = path.Substring(path.LastIndexOf('/') + 1);
             if (type == typeof(GameObject) || type == typeof(Object))
-                o = new GameObject(name) { asset = true, isPlaceholder = true };
+                o = Layout(new GameObject(name) { asset = true, isPlaceholder = true }, path);
             else if (type == typeof(Texture) || type == typeof(Texture2D))
                 o = new Texture2D(1, 1);
             else if (type == typeof(AudioClip))
@@ -126,6 +129,31 @@ namespace UnityEngine
             o.name = name;
             s_cache[key] = o;
             return o;
+        }
+        /// <summary>Builds the prefab's nodes given in StreamingAssets/PrefabComponents.json,
+        /// {"prefab": {"node/path": ["Component type", ...]}}, in order, with their components. A node whose
+        /// children are given holds just those, as the real prefab (Find of another gives null); the
+        /// other nodes stay placeholders.</summary>
+        static GameObject Layout(GameObject prefab, string path)
+        {
+            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "PrefabComponents.json"))))
+            {
+                JsonElement nodes;
+                if (!doc.RootElement.TryGetProperty(path, out nodes)) return prefab;
+                foreach (JsonProperty node in nodes.EnumerateObject())
+                {
+                    GameObject go = prefab.transform.Find(node.Name).gameObject;
+                    foreach (JsonElement typeName in node.Value.EnumerateArray())
+                        go.AddComponent(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName.GetString())).First(t => t != null));
+                }
+                foreach (JsonProperty node in nodes.EnumerateObject())
+                {
+                    int slash = node.Name.LastIndexOf('/');
+                    if (slash > 0 && nodes.TryGetProperty(node.Name.Substring(0, slash), out _))
+                        prefab.transform.Find(node.Name).parent.gameObject.isPlaceholder = false;
+                }
+            }
+            return prefab;
         }
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
         internal static void ClearCache() { s_cache.Clear(); }

@@ -15,7 +15,7 @@ namespace UnityEngine
 
         /// <summary>Blank placeholder (from Resources, a clone of one, or a child made by Find on one):
         /// Transform.Find creates missing children and GetComponent adds missing components.</summary>
-        public bool isPlaceholder { get; internal set; }
+        internal bool isPlaceholder { get; set; }
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
 
