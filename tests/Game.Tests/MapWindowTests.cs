@@ -15,22 +15,6 @@ public class MapWindowTests
         // the start's time sync opens the sign-in gift; the player closes it
         GameHarness.StepUntil(() => SingletonWindow<SignGiftWindow>.Instance.IsOpened);
         SingletonWindow<SignGiftWindow>.Instance.Close();
-        // The map prefab's stage nodes, theater "1001", stages "001".."006", built as the real prefab
-        // holds them: only stage 3, which wins a character, has a "getplayer" child.
-        Transform theater = Resources.Load<GameObject>("MapWindow").transform.Find("AnchorCenter/MapScroll/Dungeon/1001");
-        for (int i = 1; i <= 6; i++)
-        {
-            Transform node = new GameObject(i.ToString("000"), typeof(UISprite), typeof(BoxCollider), typeof(UIButtonColor)).transform;
-            node.parent = theater;
-            foreach (string part in i == 3 ? new[] { "point", "star", "lock", "getplayer" } : new[] { "point", "star", "lock" })
-                new GameObject(part).transform.parent = node;
-            new GameObject("name", typeof(UILabel)).transform.parent = node;
-            for (int s = 0; s < 3; s++)
-                new GameObject("s" + s, typeof(UISprite)).transform.parent = node.Find("star");
-        }
-        // the detail panel's three stars
-        for (int i = 1; i <= 3; i++)
-            theater.root.Find("AnchorCenter/LevelDetail/star/" + i);
     }
 
     private static MapWindow Map { get { return SingletonWindow<MapWindow>.Instance; } }
@@ -72,6 +56,44 @@ public class MapWindowTests
     private static string StateName()
     {
         return Singleton<GameStateMgr>.Instance.Current.GetType().Name;
+    }
+
+    [Fact]
+    public void StageOnePlayedFromTheMapShowsItsStarsOpensStageTwoAndEarnsTheStarReward()
+    {
+        OpenMap();
+        Assert.Equal(6, Map.Find("AnchorCenter/MapScroll/Dungeon/1001").transform.childCount);
+        Click("AnchorBL/panel/BTN-Return");
+        OpenDetail(1);
+        Assert.Equal(3, Map.Find("AnchorCenter/LevelDetail/star").transform.childCount);
+        Click("AnchorCenter/LevelDetail/Bg/BTN-Play");
+        EngineLoop.Run(100);
+        Assert.Equal("GameState_Task", StateName());
+        Singleton<KupaoData>.Instance.AddScore(3456f / GameData.globalData.scoringMultiple);   // the third star ends the level
+        EngineLoop.Step();
+        LevelResultWindow result = SingletonWindow<LevelResultWindow>.Instance;
+        Assert.True(result.IsOpened);
+        GameHarness.StepUntil(() => result.Find("AnchorCenter/RewardPanel/ItemList/box_item_1/box_close").GetComponent<BoxCollider>().enabled);
+        GameHarness.Click(result.Find("AnchorCenter/RewardPanel/ItemList/box_item_1/box_close"));
+        GameHarness.StepUntil(() => result.ClickTime == 1);
+        GameHarness.Click(result.Find("AnchorCenter/RewardPanel/Panel/btn_left"));
+        for (int i = 0; i < 2; i++)
+        {
+            GameHarness.StepUntil(() => SingletonWindow<RewardWindow>.Instance.IsOpened);
+            GameHarness.Click(SingletonWindow<RewardWindow>.Instance.Find("AnchorCenter/Btn_sure"));
+        }
+        GameHarness.Click(result.Find("AnchorTop/Background/BTN_Strong"));
+        EngineLoop.Run(60);
+        Assert.True(Map.IsOpened);
+        Assert.All(Enumerable.Range(0, 3), i => Assert.Equal("lab-dengji001", Node(1).transform.Find("star").GetChild(i).GetComponent<UISprite>().spriteName));
+        Assert.True(Node(2).GetComponent<BoxCollider>().enabled);
+        Assert.False(Node(2).transform.Find("lock").gameObject.activeSelf);
+        int gold = GameData.gold;
+        Click("AnchorBR/panel/btn_star");
+        GameHarness.Click(SingletonWindow<StarRewardWindow>.Instance.Find("AnchorCenter/Btn_sure"));
+        Assert.Equal(gold + 500, GameData.gold);
+        Click("AnchorBL/panel/BTN-Return");   // back on the main screen (clears the level result's return flag)
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
