@@ -131,9 +131,9 @@ namespace UnityEngine
             return o;
         }
         /// <summary>Builds the prefab's nodes given in StreamingAssets/PrefabComponents.json,
-        /// {"prefab": {"node/path": ["Component type", ...]}}, in order, with their components. A node whose
-        /// children are given holds just those, as the real prefab (Find of another gives null); the
-        /// other nodes stay placeholders.</summary>
+        /// {"prefab": {"node/path": ["Component type", ...]}}, in order, with their components. Nodes given
+        /// with their parent are real, as in the real prefab (Find of a child or GetComponent of a component
+        /// not given gives null); a node given alone stays a placeholder holding those components.</summary>
         static GameObject Layout(GameObject prefab, string path)
         {
             using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "PrefabComponents.json"))))
@@ -150,7 +150,10 @@ namespace UnityEngine
                 {
                     int slash = node.Name.LastIndexOf('/');
                     if (slash > 0 && nodes.TryGetProperty(node.Name.Substring(0, slash), out _))
-                        prefab.transform.Find(node.Name).parent.gameObject.isPlaceholder = false;
+                    {
+                        Transform t = prefab.transform.Find(node.Name);
+                        t.gameObject.isPlaceholder = t.parent.gameObject.isPlaceholder = false;
+                    }
                 }
             }
             return prefab;
