@@ -61,6 +61,8 @@ public class GameMgr : SingletonMonoBehaviour<GameMgr>
     // 初始化其它不在框架内的初始化工作
     private void InitOther()
     {
+        // 存档加载后登入SDK
+        PluginRequest.Instance.Login();
     }
 
     /// <summary>

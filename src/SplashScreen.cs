@@ -66,6 +66,7 @@ public class SplashScreen : MonoBehaviour {
                     // from the load and not from Awake.
                     _alpha = 0;
                     _status = FadeStatus.FadeIn;
+                    Logger.Debug("SplashScreen FadeIn " + sprite.name);
                 }));
             }
 		}
@@ -107,6 +108,7 @@ public class SplashScreen : MonoBehaviour {
 			// key with waitForInput".
 			if (!waitForInput && TimeMgr.time >= _timeFadingInFinished + waitTime || waitForInput && Input.anyKey){
 				_status = FadeStatus.FadeOut;
+				Logger.Debug("SplashScreen FadeOut");
 			}
 			break;
 		case FadeStatus.FadeOut:

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's Android bridge (no Unity runs here): the phone's activity records each call and
-// answers as the phone SDK would, by SendMessage to the "PluginResponse" object on a later frame.
+// answers as the phone SDK would, by SendMessage to the "PluginResponse" object on a later frame; after the channel id
+// it sends what the SDK sends by itself (ClassifyDefaultInfo, SetExitFlag) as settings.json configures it.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -73,6 +74,11 @@ namespace UnityEngine
                     break;
                 case "GetOwnChannelId":
                     Answer("ClassifyChannelId", "0");
+                    using (JsonDocument doc = Settings())
+                    {
+                        Answer("ClassifyDefaultInfo", doc.RootElement.GetProperty("sdk_default_info").GetString());
+                        if (doc.RootElement.GetProperty("sdk_exit_flag").GetBoolean()) Answer("SetExitFlag", "");
+                    }
                     break;
                 case "ExitGame":
                     Answer("OnExit", "");
@@ -90,10 +96,13 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The game server's address, from the game's settings.json (the SDK is configured with it).</summary>
+        /// <summary>The game's settings.json: the SDK is configured with the server address and with what it sends by itself.</summary>
+        static JsonDocument Settings() { return JsonDocument.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "settings.json"))); }
+
+        /// <summary>The game server's address, from the settings.</summary>
         static string ServerUrl()
         {
-            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "settings.json"))))
+            using (JsonDocument doc = Settings())
                 return "http://" + doc.RootElement.GetProperty("server_host").GetString() + ":" + doc.RootElement.GetProperty("server_port").GetInt32();
         }
 

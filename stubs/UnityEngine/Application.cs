@@ -24,11 +24,20 @@ namespace UnityEngine
             EngineLoop.Broadcast("OnApplicationQuit", null);
         }
 
-        /// <summary>No scene is written: destroys every object not marked DontDestroyOnLoad (end of frame).</summary>
+        static readonly Dictionary<string, Action> s_scenes = new Dictionary<string, Action>();
+
+        /// <summary>The host's part of the build's scenes: build creates what the scene of that name holds.</summary>
+        public static void RegisterScene(string name, Action build) { s_scenes[name] = build; }
+
+        /// <summary>No scene file is read: destroys every object not marked DontDestroyOnLoad (end of frame),
+        /// then builds the scene registered under that name on the next frame.</summary>
         public static void LoadLevel(string name)
         {
+            Debug.Log("Application.LoadLevel " + name);
             loadedLevelName = name;
             EngineLoop.UnloadScene();
+            Action build;
+            if (s_scenes.TryGetValue(name, out build)) EngineLoop.Post(build);
         }
 
         internal static void ResetApp() { isQuit = false; loadedLevelName = ""; }

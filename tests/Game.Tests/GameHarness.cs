@@ -4,8 +4,9 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Starts the game as its first scene would: the plugin objects, the busy window and GameMgr, on a
-// fresh engine and an empty save folder.
+// Starts the game as the program does once its splash has loaded the game scene (example/Scenes.cs;
+// FrameworkTests plays the splash): the game scene on a fresh engine and an empty save folder, and the
+// first frame, which brings the SDK's messages.
 public static class GameHarness
 {
     public static GameMgr Start()
@@ -13,19 +14,15 @@ public static class GameHarness
         EngineLoop.Reset();
         Debug.Logs.Clear();
         PlayerPrefs.DataFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-        new GameObject("PluginRequest").AddComponent<PluginRequest>();
-        new GameObject("PluginResponse").AddComponent<PluginResponse>();
-        new GameObject("BusyWindow").AddComponent<BusyWindow>();
-        GameMgr mgr = new GameObject("GameMgr").AddComponent<GameMgr>();
-        // A returning player: the newbie guide is done (GuideTests plays it).
-        GameData.guideData.guide_id = 0;
         // What the phone's SDK sets lives as long as the process: each game starts as a fresh one.
         GameDef.HasExitOwnFlag = false;
         GameDef.ChannelId = "0";
         ConfigGiftDefaultDataMgr.auto_choose_prop = 0;
-        ConfigGiftDefaultDataMgr.ClassifySystemConfig();
+        Scenes.BuildGame();
+        // A returning player: the newbie guide is done (GuideTests plays it).
+        GameData.guideData.guide_id = 0;
         EngineLoop.Step();
-        return mgr;
+        return GameMgr.Instance;
     }
 
     /// <summary>The one game server stand-in of the test run, on the port of settings.json.</summary>

@@ -252,6 +252,7 @@ public class MapWindowTests
     {
         for (int id = 1001001; id <= 1001003; id++)
             GameData.SetDungeonStar(id, 1);
+        ConfigGiftDefaultDataMgr.auto_choose_prop = 0;   // no start items picked by chance (the SDK's B10)
         OpenDetail(4);   // recommends 4 life, the first character has 3
         int tili = GameData.globalData.tili;
         Click("AnchorCenter/LevelDetail/Bg/BTN-Play");
