@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -15,22 +16,6 @@ public class FrameworkTests
     }
 
     [Fact]
-    public void EscapeOnTheMainWindowExitsTheGame()
-    {
-        GameHarness.StartServer();
-        GameHarness.Start();
-        GameHarness.StepUntil(() => SingletonWindow<SignGiftWindow>.Instance.IsOpened);
-        // The first back closes the sign-in gift that the time sync opened; the next one exits.
-        Input.Press(KeyCode.Escape);
-        EngineLoop.Step();
-        Assert.False(SingletonWindow<SignGiftWindow>.Instance.IsOpened);
-        Assert.DoesNotContain("Call:ExitGame()", AndroidStandIn.Calls);
-        Input.Press(KeyCode.Escape);
-        EngineLoop.Step();
-        Assert.Contains("Call:ExitGame()", AndroidStandIn.Calls);
-    }
-
-    [Fact]
     public void CachePoolsGivesBackAFreedObjectForTheSamePrefab()
     {
         EngineLoop.Reset();
@@ -43,36 +28,31 @@ public class FrameworkTests
     }
 
     [Fact]
-    public void SplashFadesInWaitsAndLoadsItsSceneOnce()
+    public void TheSplashSceneFadesItsLogoInAndOutThenLoadsTheGameSceneOnce()
     {
         EngineLoop.Reset();
-        GameObject go = new GameObject("Splash");
-        go.SetActive(false);
-        SplashScreen splash = go.AddComponent<SplashScreen>();
-        splash.showSplash = true;
-        splash.fadeSpeed = 2f;
-        splash.waitTime = 0.5f;
-        splash.sceneWaitLoad = "Main";
-        GameObject tex = new GameObject("Texture");
-        tex.transform.parent = go.transform;
-        splash.splashSprite = tex.AddComponent<UITexture>();
-        GameObject.DontDestroyOnLoad(go);
-        go.SetActive(true);
+        Debug.Logs.Clear();
+        PlayerPrefs.DataFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Scenes.Register();
+        Application.LoadLevel(Scenes.Splash);   // the first scene, as the program starts
+        EngineLoop.Step();
+        UITexture logo = GameObject.Find("SplashScreen").GetComponent<SplashScreen>().splashSprite;
 
         float maxAlpha = 0f;
-        int loads = 0, loadFrame = 0;
-        for (int frame = 1; frame <= 200; frame++)
+        int frames = 0;
+        for (; frames < 400 && GameMgr.Instance == null; frames++)
         {
-            GameObject marker = new GameObject("marker");   // a scene object: a level load destroys it
             EngineLoop.Step();
-            maxAlpha = Math.Max(maxAlpha, splash.splashSprite.color.a);
-            if (marker == null) { loads++; loadFrame = frame; }
-            else GameObject.Destroy(marker);
+            maxAlpha = Math.Max(maxAlpha, logo.color.a);
         }
+        Assert.Equal("logo1", logo.mainTexture.name);
         Assert.Equal(1f, maxAlpha);
-        Assert.Equal(1, loads);
-        Assert.True(loadFrame > 80, "loaded at frame " + loadFrame);   // 0.5 s in, 0.5 s wait, 0.5 s out
-        Assert.Equal("Main", Application.loadedLevelName);
+        Assert.InRange(frames, 150, 250);   // 1 s in, 1 s held, 1 s out
+        Assert.True(GameObject.Find("SplashScreen") == null);
+        EngineLoop.Run(100);
+        Assert.Single(Debug.Logs, "[log] Application.LoadLevel " + Scenes.Game);
+        Assert.IsType<GameState_Main>(Singleton<GameStateMgr>.Instance.Current);
+        Assert.Equal(Scenes.Game, Application.loadedLevelName);
     }
 
     [Fact]

@@ -13,6 +13,7 @@ public static class GameHarness
     {
         EngineLoop.Reset();
         Debug.Logs.Clear();
+        DataEyeLog.Calls.Clear();
         PlayerPrefs.DataFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         // What the phone's SDK sets lives as long as the process: each game starts as a fresh one.
         GameDef.HasExitOwnFlag = false;

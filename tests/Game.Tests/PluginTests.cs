@@ -1,10 +1,12 @@
 using System;
+using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 using PurchaseAction = PluginResponse.PurchaseAction;
 
 // The SDK round trip through PluginRequest / PluginResponse: paid purchases reaching their windows, the
-// failure tip, the channel id, the server's gift config, the exit flag and the exit, the analytics.
+// failure tip, the channel id, the login, the SDK's gift config from the setting, the exit flag and the exit, the analytics.
 public class PluginTests
 {
     public PluginTests()
@@ -140,18 +142,40 @@ public class PluginTests
     }
 
     [Fact]
-    public void DefaultInfoFromTheSdkFillsTheCityBagsAndTheirStyle()
+    public void TheStartLogsInToTheSdkAndDataEyeOnce()
     {
-        // A2: pattern 2 (both buy buttons); B12: city screen, state 2 promotes 10007
-        GameObject.Find("PluginResponse").SendMessage("ClassifyDefaultInfo", "A2#B12#C0#D0");
-        Assert.Equal(2, ConfigGiftDefaultDataMgr.pattern);
-        Assert.Equal(4, ConfigGiftDefaultDataMgr.CityWindowDefaultGiftDatas.Count);
-        GameData.SetDungeonStar(1001001, 1);   // the server's bags open once the first stage is passed
-        GiftBagWindow.GiftDefaultData data = ConfigGiftDefaultDataMgr.GetData(ConfigGiftDefaultDataMgr.CityWindowDefaultGiftDatas);
-        Assert.Equal(10007, data.BundleId);
-        SingletonWindow<GiftBagWindow>.Instance.Open();
-        Assert.True(SingletonWindow<GiftBagWindow>.Instance.Find("AnchorCenter/Panel/btn_buy").activeSelf);
-        Assert.Equal("6元", SingletonWindow<GiftBagWindow>.Instance.Find<UILabel>("AnchorCenter/Panel/lb_price").text);
+        Assert.Single(AndroidStandIn.Calls, "Call:Login()");
+        Assert.Single(AndroidStandIn.Calls, "CallStatic:SumbitPlayerInfo(" + SystemInfo.deviceUniqueIdentifier + ",,1,1)");
+        Assert.Single(DataEyeLog.Calls, "DCAccount.login(" + SystemInfo.deviceUniqueIdentifier + ")");
+    }
+
+    private static bool CityBagOnReturnFromTheEndlessShop()
+    {
+        GameData.SetDungeonStar(1001001, 1);   // the SDK's bags open once the first stage is passed
+        GameHarness.Click(MainWindow.Instance.Wnd, "Bottom/BtnKupao");
+        GameHarness.Click(SingletonWindow<KupaoShopWindow>.Instance.Wnd, "AnchorCenter/Bg/Btn_return");
+        return SingletonWindow<GiftBagWindow>.Instance.IsOpened;
+    }
+
+    [Fact]
+    public void TheSdkConfigurationFromTheSettingTurnsOnTheCityBagsTheSwitchAndAutoSelect()
+    {
+        Assert.True(CityBagOnReturnFromTheEndlessShop());
+        Assert.Equal((1, 1), (ConfigGiftDefaultDataMgr.player_change_flag, ConfigGiftDefaultDataMgr.auto_choose_prop));
+
+        string path = Path.Combine(Application.streamingAssetsPath, "settings.json");
+        string shipped = File.ReadAllText(path);
+        try
+        {
+            File.WriteAllText(path, Regex.Replace(shipped, "\"sdk_default_info\": \"[^\"]*\"", "\"sdk_default_info\": \"A0#C0#D0\""));
+            GameHarness.Start();
+            Assert.False(CityBagOnReturnFromTheEndlessShop());
+            Assert.Equal((0, 0), (ConfigGiftDefaultDataMgr.player_change_flag, ConfigGiftDefaultDataMgr.auto_choose_prop));
+        }
+        finally
+        {
+            File.WriteAllText(path, shipped);
+        }
     }
 
     [Fact]
@@ -160,8 +184,7 @@ public class PluginTests
         // the time sync has answered (or found no server); the sign-in gift it opens is closed first
         GameHarness.StepUntil(() => Debug.Logs.Exists(l => l.Contains("Clock.SetGameTime") || l == "[error] OnDisconnect" || l == "[error] OnTimeOut"));
         SingletonWindow<SignGiftWindow>.Instance.Close();
-        GameObject.Find("PluginResponse").SendMessage("SetExitFlag", "");
-        Assert.True(GameDef.HasExitOwnFlag);
+        Assert.True(GameDef.HasExitOwnFlag);   // the SDK sent SetExitFlag at the start
         Input.Press(KeyCode.Escape);
         EngineLoop.Step();
         Assert.True(MessageBox.Instance.IsOpened);
@@ -185,7 +208,6 @@ public class PluginTests
     {
         PluginRequest r = PluginRequest.Instance;
         DataEyeLog.Calls.Clear();
-        r.Login();
         r.BeginLevel("1001001");
         r.CompleteLevel("1001001");
         r.FailLevel("1001002", "hp");
@@ -204,7 +226,6 @@ public class PluginTests
         r.OnEvent("e2", "l2");
         Assert.Equal(new[]
         {
-            "DCAccount.login(" + SystemInfo.deviceUniqueIdentifier + ")",
             "DCLevels.begin(1001001)",
             "DCLevels.complete(1001001)",
             "DCLevels.fail(1001002,hp)",
@@ -222,6 +243,5 @@ public class PluginTests
             "DCEvent.onEvent(e1)",
             "DCEvent.onEvent(e2,l2)",
         }, DataEyeLog.Calls);
-        Assert.Contains("Call:Login()", AndroidStandIn.Calls);
     }
 }
