@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// The framework and the start: GameMgr up to GameState_Main, the back key, pools, splash, days.
+// The framework and the start: the splash scene, GameMgr up to GameState_Main, pools, days.
 public class FrameworkTests
 {
     [Fact]

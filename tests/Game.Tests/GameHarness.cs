@@ -15,13 +15,13 @@ public static class GameHarness
         Debug.Logs.Clear();
         DataEyeLog.Calls.Clear();
         PlayerPrefs.DataFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Scenes.BuildGame();
+        // A returning player: the newbie guide is done (GuideTests plays it).
+        GameData.guideData.guide_id = 0;
         // What the phone's SDK sets lives as long as the process: each game starts as a fresh one.
         GameDef.HasExitOwnFlag = false;
         GameDef.ChannelId = "0";
         ConfigGiftDefaultDataMgr.auto_choose_prop = 0;
-        Scenes.BuildGame();
-        // A returning player: the newbie guide is done (GuideTests plays it).
-        GameData.guideData.guide_id = 0;
         EngineLoop.Step();
         return GameMgr.Instance;
     }
