@@ -850,6 +850,7 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 		private void OnClickExit(GameObject go)
 		{
 			Close();
+			SingletonWindow<HUDWindow>.Instance.Close();
 			KupaoModeInfinite.DisableSceneObjects(true);
 			Time.timeScale = 1f;
 			if (Module<KupaoModeMgr>.Instance.infiniteMode)

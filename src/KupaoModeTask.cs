@@ -83,6 +83,7 @@ public class KupaoModeTask : KupaoModeInfinite
 		Pause(true, true);
 		DisableSceneObjects(true);
 		Time.timeScale = 1f;
+		SingletonWindow<HUDWindow>.Instance.Close();
 		SingletonWindow<LevelResultWindow>.Instance.Open();
 	}
 }

@@ -382,4 +382,33 @@ public class ResultWindowTests
         Assert.False(SingletonWindow<MapWindow>.Instance.IsOpened);
         GameHarness.AssertNoErrors();
     }
+
+    // Back on a result does nothing until its buttons show (the boxes still come), then goes to the
+    // main screen: after an endless run's exit and after a level's third star.
+    [Fact]
+    public void BackOnAResultWaitsForItsButtonsThenGoesToTheMainScreen()
+    {
+        KupaoResultWindow kupao = EndKupaoRun(4567, 0);
+        Input.Press(KeyCode.Escape);
+        PickBox(kupao, 1, () => kupao.ClickTime);
+        GameHarness.Click(kupao.Find("AnchorCenter/RewardPanel/Panel/btn_left"));
+        RunUntil(RewardShown);
+        CloseReward();
+        GameHarness.StepUntil(() => !BusyWindow.isOpened);   // the score sent
+        Input.Press(KeyCode.Escape);
+        EngineLoop.Step();
+        Assert.True(SingletonWindow<MainWindow>.Instance.IsOpened);
+
+        LevelResultWindow level = EndLevel(1001001, 3456, 0);
+        Input.Press(KeyCode.Escape);
+        PickBox(level, 1, () => level.ClickTime);
+        GameHarness.Click(level.Find("AnchorCenter/RewardPanel/Panel/btn_left"));
+        RunUntil(RewardShown);
+        CloseReward();
+        CloseReward();
+        Input.Press(KeyCode.Escape);
+        EngineLoop.Step();
+        Assert.True(SingletonWindow<MainWindow>.Instance.IsOpened);
+        GameHarness.AssertNoErrors();
+    }
 }
