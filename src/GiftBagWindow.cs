@@ -117,6 +117,8 @@ public class GiftBagWindow : SingletonWindow<GiftBagWindow>
 
     public override void Open()
     {
+        if (!IsOpened)
+            _onClose = _onSuc = null;
         base.Open();
    
         if (_giftDefaultData.PopupFreq == 1)
@@ -614,14 +616,14 @@ public class GiftBagWindow : SingletonWindow<GiftBagWindow>
    
     public void Open(Action onClose,Action onSuc)
     {
+        Open(onClose);
         _onSuc = onSuc;
-        _onClose = onClose;
-        Open(_onClose);
     }
 
     public void Open(Action onClose)
     {
         _onClose = onClose;
+        _onSuc = null;
         base.Open();
     }
 
