@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -19,6 +20,9 @@ public class ConfigTests
         Assert.Null(ConfigItemDataMgr.Get(10001));
         Assert.Equal(5, ConfigPurchaseDataMgr.Get(40060314).GetGiftItems().Count);
         Assert.Equal("1", ConfigPurchaseDataMgr.Get(40060101).app_product_id);
+        // one purchase row per id: the 大宝 bag sells its own row
+        Assert.Equal(ConfigManager.Rows<ConfigPurchaseData>().Length, ConfigManager.Rows<ConfigPurchaseData>().Select(p => p.id).Distinct().Count());
+        Assert.Equal("大宝礼包", ConfigPurchaseDataMgr.Get(ConfigGiftBagUIDataMgr.Get(10012).purchase_id).name);
         Assert.Equal(30, ConfigConstantDataMgr.GetInt("tili_max"));
         Assert.Contains("{0}", ConfigMultilingualDataMgr.Get(60).value);
         Assert.NotNull(ConfigTipsDataMgr.Get(10037).caption);

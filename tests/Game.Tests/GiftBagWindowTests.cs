@@ -82,7 +82,7 @@ public class GiftBagWindowTests
     }
 
     [Theory]
-    [InlineData(GiftBagWindow.GiftBagType.GiftBagType_CZ_Invented, 21001, 3)]       // the skill gift: its items one by one
+    [InlineData(GiftBagWindow.GiftBagType.GiftBagType_CZ_Invented, 21001, 3)]       // the item bag: its items through the reward window
     [InlineData(GiftBagWindow.GiftBagType.GiftBagType_CZ_FourBrothers, 10002, 1)]   // the four-brothers pack: its characters
     public void PaidBagOfTheOtherKindsGrantsItsContent(GiftBagWindow.GiftBagType type, int id, int gain)
     {

@@ -191,4 +191,42 @@ public class KupaoShopWindowTests
         Assert.Equal("GameState_Main", State);
         GameHarness.AssertNoErrors();
     }
+
+    // A bag's callbacks are its opening's own: the item bag closed, the city bag bought on leaving
+    // the shop does not start a run. The item bag has a purchase of its own: bought, its reward's
+    // close refreshes the rows and starts the run.
+    [Fact]
+    public void ItemBagCallbacksStayWithItsOpeningAndBuyingItStartsTheRun()
+    {
+        GiftBagWindow bag = SingletonWindow<GiftBagWindow>.Instance;
+        GameObject.Find("PluginResponse").SendMessage("ClassifyDefaultInfo", "A0#B14");   // the SDK's city bag: 10008
+        GameData.SetDungeonStar(1001001, 3);   // shown once the first level is passed
+        GameHarness.Click(Row(Jet), "BTN_Open");
+        GameHarness.Click(shop.Wnd, "AnchorBottom/btn_start");
+        GameHarness.Click(bag.Wnd, "AnchorCenter/Panel/btn_close");
+        GameHarness.Click(shop.Wnd, "AnchorCenter/Bg/Btn_return");
+        Assert.True(bag.IsOpened);   // the city bag
+        int tili = GameData.globalData.tili;
+        AndroidStandIn.PayNextPurchase();
+        GameHarness.Click(bag.Wnd, "AnchorCenter/Panel/BtnOk");
+        EngineLoop.Step();
+        GameHarness.Click(SingletonWindow<RewardWindow>.Instance.Wnd, "AnchorCenter/Btn_sure");
+        EngineLoop.Run(100);
+        Assert.Equal("GameState_Main", State);
+        Assert.Equal(tili + 10, GameData.globalData.tili);   // the bag's 10, none spent
+
+        GameHarness.Click(SingletonWindow<MainWindow>.Instance.Wnd, "Bottom/BtnKupao");
+        GameHarness.Click(Row(Jet), "BTN_Open");
+        GameHarness.Click(shop.Wnd, "AnchorBottom/btn_start");
+        AndroidStandIn.PayNextPurchase();
+        GameHarness.Click(bag.Wnd, "AnchorCenter/Panel/BtnOk");
+        Assert.Contains(AndroidStandIn.Calls, c => c.StartsWith("CallStatic:onPurchase(17,600,道具礼包,道具礼包,40060603"));
+        EngineLoop.Step();
+        Assert.Equal(1, GameData.GetPurchaseDataById(40060603).buy_num);
+        GameHarness.Click(SingletonWindow<RewardWindow>.Instance.Wnd, "AnchorCenter/Btn_sure");
+        Assert.Equal("3", Label(Row(Jet), "count"));   // the rows refreshed
+        EngineLoop.Run(100);
+        Assert.Equal("GameState_Kupao", State);
+        GameHarness.AssertNoErrors();
+    }
 }
