@@ -34,7 +34,7 @@ public class KupaoModeInfinite : IKupaoMode
 	public virtual void Enter()
 	{
 		m_elapsedTime = 0f;
-		m_reviveCount = 0;
+		m_reviveCount = GameData.globalData.everyGameCanReFullLife;
 		m_activeRoleId = GameData.globalData.curPlayerId;
 		m_scene = SceneController.Create(sceneType);
 		SetSceneHelper(m_scene);

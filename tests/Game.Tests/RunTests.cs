@@ -104,11 +104,17 @@ public class RunTests
         Assert.Equal(1f, Time.timeScale);
     }
 
+    // A run started from the endless shop has the save's free revives per run (one on a new save);
+    // once used, the next death offers the paid revive.
     [Fact]
-    public void FreeReviveRestoresHpAndContinues()
+    public void ARunStartsWithItsFreeReviveWhichRestoresHpAndContinues()
     {
-        HUDWindow hud = StartRun();
-        Module<KupaoModeMgr>.Instance.To<KupaoModeInfinite>().reviveCount = 1;
+        GameHarness.Start();
+        GameHarness.Click(SingletonWindow<MainWindow>.Instance.Wnd, "Bottom/BtnKupao");
+        GameHarness.Click(SingletonWindow<KupaoShopWindow>.Instance.Wnd, "AnchorBottom/btn_start");
+        EngineLoop.Run(100);
+        HUDWindow hud = SingletonWindow<HUDWindow>.Instance;
+        Assert.Equal(1, GameData.globalData.everyGameCanReFullLife);
         Player.Instance.playerInfo.hp = 0f;
         EngineLoop.Step();
         Assert.True(hud.reviveDlg.opened);
@@ -117,7 +123,10 @@ public class RunTests
         Assert.False(Player.Instance.isDead);
         Assert.Equal(Player.Instance.playerInfo.hpMax, Player.Instance.playerInfo.hp);
         Assert.Equal(1f, Time.timeScale);
-        Assert.Equal(0, Module<KupaoModeMgr>.Instance.To<KupaoModeInfinite>().reviveCount);
+        Player.Instance.playerInfo.hp = 0f;
+        EngineLoop.Step();
+        Assert.False(hud.Wnd.transform.Find("Panel_Center/ReviveDialog/btn_free").gameObject.activeSelf);
+        Assert.True(hud.Wnd.transform.Find("Panel_Center/ReviveDialog/btn_tehui").gameObject.activeSelf);
     }
 
     [Fact]
