@@ -59,7 +59,7 @@ public class KupaoData : Singleton<KupaoData>
     {
         public float scoreRatio = 1f;
         public float coinsRatio = 1f;
-        public float scoreRatio2 = 1f;
+        public float scoreRatio2 = 0f;   // a blessing's addition to the multiple (26xxx)
         public float coinsRatio2 = 1f;
         public float scoreRatio3 = 1f;
         public float hpRatio = 1f;
@@ -77,7 +77,7 @@ public class KupaoData : Singleton<KupaoData>
 
     public float totalScoreRatio
     {
-        get { return buffParms.scoreRatio * buffParms.scoreRatio2 * buffParms.scoreRatio3; }
+        get { return buffParms.scoreRatio * buffParms.scoreRatio3; }
     }
 
     public float totalCoinsRatio
@@ -120,12 +120,12 @@ public class KupaoData : Singleton<KupaoData>
     }
 
     /// <summary>
-    /// 本局分数；withMultiple 为 true 时乘上存档的积分倍数（globalData.scoringMultiple）。
+    /// 本局分数；withMultiple 为 true 时乘上积分倍数（globalData.scoringMultiple 加祝福的加成，同无尽商店所示）。
     /// </summary>
     public int GetTotalScore(bool withMultiple)
     {
         if (withMultiple && GameData.globalData != null)
-            return (int)(m_score * GameData.globalData.scoringMultiple);
+            return (int)(m_score * (GameData.globalData.scoringMultiple + buffParms.scoreRatio2));
         return (int)m_score;
     }
 

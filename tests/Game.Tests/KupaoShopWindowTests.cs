@@ -229,4 +229,23 @@ public class KupaoShopWindowTests
         Assert.Equal("GameState_Kupao", State);
         GameHarness.AssertNoErrors();
     }
+
+    // The run scores with the multiple the shop shows: the save's multiple plus the blessing's.
+    [Fact]
+    public void TheRunScoresWithTheMultipleTheShopShows()
+    {
+        GameData.diamond = 10;
+        GameHarness.Click(Row(Bless), "btn_buy");
+        int shown = int.Parse(shop.Find<UILabel>("AnchorCenter/Bg/Bei/num").text);
+        GameHarness.Click(shop.Wnd, "AnchorBottom/btn_start");
+        EngineLoop.Run(100);
+        HUDWindow hud = SingletonWindow<HUDWindow>.Instance;
+        GameHarness.Click(hud.Wnd, "Panel_BottomLeft/btn_pause");   // no running meanwhile
+        EngineLoop.Step();
+        int before = int.Parse(hud.Find<UILabel>("Panel_TopRight/lab_score").text);
+        Singleton<KupaoData>.Instance.AddScore(100);
+        EngineLoop.Step();
+        Assert.InRange(int.Parse(hud.Find<UILabel>("Panel_TopRight/lab_score").text) - before, 100 * shown - 1, 100 * shown + 1);
+        GameHarness.AssertNoErrors();
+    }
 }
