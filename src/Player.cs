@@ -9,7 +9,7 @@ public class Player : MonoBehaviour
 {
 	public const float BaseSpeed = 10f;			// 基础跑速（米/秒）
 	public const float HpDrainInterval = 20f;	// 每隔多少秒掉一次血
-	public const float HpDrainAmount = 1f;		// 每次掉血量
+	public const float HpDrainAmount = 10f;		// 每次掉血量
 	public const float ScorePerMeter = 5f;		// 每米得分
 
 	static Player s_instance;

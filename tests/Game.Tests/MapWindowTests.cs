@@ -122,8 +122,8 @@ public class MapWindowTests
         Assert.Equal("2000", stars.Find("2/num").GetComponent<UILabel>().text);
         Assert.True(stars.Find("2/Bg/Sprite").gameObject.activeSelf);
         Assert.False(stars.Find("3/Bg/Sprite").gameObject.activeSelf);
-        // first character at level 1: life 3 against the recommended 2
-        Assert.Equal("推荐生命2，当前生命[FFFFFF]3[-]", Map.Find<UILabel>("AnchorCenter/LevelDetail/Bg/tili").text);
+        // first character at level 1: life 30 against the recommended 20
+        Assert.Equal("推荐生命20，当前生命[FFFFFF]30[-]", Map.Find<UILabel>("AnchorCenter/LevelDetail/Bg/tili").text);
         // the start items of the level mode, with price and owned count
         Assert.Equal("500", Cell(21001).transform.Find("btn_buy/Label").GetComponent<UILabel>().text);
         Assert.Equal("祝福", Cell(22001).transform.Find("name").GetComponent<UILabel>().text);
@@ -252,7 +252,7 @@ public class MapWindowTests
     {
         for (int id = 1001001; id <= 1001003; id++)
             GameData.SetDungeonStar(id, 1);
-        OpenDetail(4);   // recommends 4 life, the first character has 3
+        OpenDetail(4);   // recommends 40 life, the first character has 30
         int tili = GameData.globalData.tili;
         Click("AnchorCenter/LevelDetail/Bg/BTN-Play");
         Assert.Equal("生命不足", MessageBox.Instance.Find<UILabel>("AnchorCenter/lb_caption").text);

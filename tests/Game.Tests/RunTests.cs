@@ -12,6 +12,16 @@ public class RunTests
         return SingletonWindow<HUDWindow>.Instance;
     }
 
+    // A run as the player starts it: the main screen's endless button, then the shop's start.
+    private static HUDWindow StartFromTheShop()
+    {
+        GameHarness.Start();
+        GameHarness.Click(SingletonWindow<MainWindow>.Instance.Wnd, "Bottom/BtnKupao");
+        GameHarness.Click(SingletonWindow<KupaoShopWindow>.Instance.Wnd, "AnchorBottom/btn_start");
+        EngineLoop.Run(100);
+        return SingletonWindow<HUDWindow>.Instance;
+    }
+
     private static void Click(HUDWindow hud, string path)
     {
         GameHarness.Click(hud.Wnd, path);
@@ -109,11 +119,7 @@ public class RunTests
     [Fact]
     public void ARunStartsWithItsFreeReviveWhichRestoresHpAndContinues()
     {
-        GameHarness.Start();
-        GameHarness.Click(SingletonWindow<MainWindow>.Instance.Wnd, "Bottom/BtnKupao");
-        GameHarness.Click(SingletonWindow<KupaoShopWindow>.Instance.Wnd, "AnchorBottom/btn_start");
-        EngineLoop.Run(100);
-        HUDWindow hud = SingletonWindow<HUDWindow>.Instance;
+        HUDWindow hud = StartFromTheShop();
         Assert.Equal(1, GameData.globalData.everyGameCanReFullLife);
         Player.Instance.playerInfo.hp = 0f;
         EngineLoop.Step();
@@ -127,6 +133,24 @@ public class RunTests
         EngineLoop.Step();
         Assert.False(hud.Wnd.transform.Find("Panel_Center/ReviveDialog/btn_free").gameObject.activeSelf);
         Assert.True(hud.Wnd.transform.Find("Panel_Center/ReviveDialog/btn_tehui").gameObject.activeSelf);
+    }
+
+    // Life is on the HUD's scale (warning below 30): a full-life player shows no warning until the
+    // run's drain takes a level-1 player below it.
+    [Fact]
+    public void FullLifeShowsNoLowLifeWarningUntilTheDrainTakesItBelow()
+    {
+        HUDWindow hud = StartFromTheShop();
+        UISprite warning = hud.Find<UISprite>("Panel_TopLeft/HpBar/spr_warning");
+        float blink = 0f;
+        for (int i = 0; i < 18 * 60; i++, EngineLoop.Step())
+            blink = Mathf.Max(blink, warning.alpha);
+        Assert.Equal(0f, blink);
+        Assert.Equal(30f, Player.Instance.playerInfo.hp);
+        for (int i = 0; i < 3 * 60; i++, EngineLoop.Step())
+            blink = Mathf.Max(blink, warning.alpha);
+        Assert.True(blink > 0f);
+        Assert.Equal(20f, Player.Instance.playerInfo.hp);
     }
 
     [Fact]
