@@ -240,6 +240,7 @@ public class SwitchWindow : SingletonWindow<SwitchWindow>
 		Module<MainManager>.Instance.LoadPlayer (playerLists [curIndex], (GameObject go) => {
 			if(obj == null)
 			{
+				Module<MainManager>.Instance.HideAllPlayer ();
 				obj = go;
 				obj.SetActive (true);
 				obj.GetComponent<CityPlayer> ().PlayIn ();

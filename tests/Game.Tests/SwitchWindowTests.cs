@@ -152,4 +152,35 @@ public class SwitchWindowTests
             SwitchWindow.Succeed = true;
         }
     }
+
+    // An endless run quit from its pause, the main screen switches to a player not owned (the SDK's
+    // switch on, a certain chance): the city shows that player's model alone.
+    [Fact]
+    public void AfterARunThatSwitchesThePlayerTheCityShowsOneModel()
+    {
+        ConfigConstantData chance = ConfigConstantDataMgr.Get("succeed_change_player_chance");
+        string value = chance.value;
+        try
+        {
+            PluginResponse.Instance.ClassifyDefaultInfo("A0#C1#D0");
+            chance.value = "100";
+            GameData.SetDungeonStar(ConfigConstantDataMgr.GetInt("succeed_change_player_level"), 1);
+            WaitForModel();
+            GameHarness.Click(SingletonWindow<MainWindow>.Instance.Wnd, "Bottom/BtnKupao");
+            GameHarness.Click(SingletonWindow<KupaoShopWindow>.Instance.Wnd, "AnchorBottom/btn_start");
+            EngineLoop.Run(100);
+            GameHarness.Click(SingletonWindow<HUDWindow>.Instance.Find("Panel_BottomLeft/btn_pause"));
+            GameHarness.Click(SingletonWindow<HUDWindow>.Instance.Find("Panel_Center/PauseDialog/btn_quit"));
+            GameHarness.Click(MessageBox.Instance.Find("AnchorCenter/Btn_cancel"));
+            WaitForModel();
+            Assert.NotEqual(10001, Cur);
+            Assert.Equal(new[] { Cur }, ConfigPlayerDataMgr.PlayerLists.FindAll(p => GameObject.Find("CityPlayer_" + p.id) != null).ConvertAll(p => p.id));
+            GameHarness.AssertNoErrors();
+        }
+        finally
+        {
+            chance.value = value;
+            ConfigGiftDefaultDataMgr.player_change_flag = 0;
+        }
+    }
 }
