@@ -199,13 +199,14 @@ public class KupaoShopWindowTests
     public void ItemBagCallbacksStayWithItsOpeningAndBuyingItStartsTheRun()
     {
         GiftBagWindow bag = SingletonWindow<GiftBagWindow>.Instance;
-        GameObject.Find("PluginResponse").SendMessage("ClassifyDefaultInfo", "A0#B14");   // the SDK's city bag: 10008
+        GameObject.Find("PluginResponse").SendMessage("ClassifyDefaultInfo", "A1#B14");   // the SDK's city bag 10008, custom-text button
         GameData.SetDungeonStar(1001001, 3);   // shown once the first level is passed
         GameHarness.Click(Row(Jet), "BTN_Open");
         GameHarness.Click(shop.Wnd, "AnchorBottom/btn_start");
         GameHarness.Click(bag.Wnd, "AnchorCenter/Panel/btn_close");
         GameHarness.Click(shop.Wnd, "AnchorCenter/Bg/Btn_return");
         Assert.True(bag.IsOpened);   // the city bag
+        Assert.Equal("确定", bag.Find<UILabel>("AnchorCenter/Panel/BtnOk/Label").text);   // row 20, as the exit box's confirm
         int tili = GameData.globalData.tili;
         AndroidStandIn.PayNextPurchase();
         GameHarness.Click(bag.Wnd, "AnchorCenter/Panel/BtnOk");

@@ -173,7 +173,8 @@ public class PluginTests
 
         Input.Press(KeyCode.Escape);
         EngineLoop.Step();
-        GameHarness.Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_cancel");   // 退出游戏
+        Assert.Equal("确定", MessageBox.Instance.Find<UILabel>("AnchorCenter/Btn_cancel/Label").text);   // row 20, as a bag's custom buy button
+        GameHarness.Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_cancel");
         Assert.Contains("Call:ExitGame()", AndroidStandIn.Calls);
         Assert.Contains(AndroidStandIn.Calls, c => c.StartsWith("CallStatic:SumbitPlayerInfo(" + SystemInfo.deviceUniqueIdentifier + ",") && c.EndsWith(",3)"));
         EngineLoop.Step();   // the SDK answers OnExit
