@@ -59,7 +59,7 @@ public class KupaoData : Singleton<KupaoData>
     {
         public float scoreRatio = 1f;
         public float coinsRatio = 1f;
-        public float scoreRatio2 = 0f;   // a blessing's addition to the multiple (26xxx)
+        public float scoreRatio2 = 0f;  // 祝福（26xxx）加在积分倍数上的值
         public float coinsRatio2 = 1f;
         public float scoreRatio3 = 1f;
         public float hpRatio = 1f;
