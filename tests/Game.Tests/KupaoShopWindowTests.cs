@@ -191,4 +191,62 @@ public class KupaoShopWindowTests
         Assert.Equal("GameState_Main", State);
         GameHarness.AssertNoErrors();
     }
+
+    // A bag's callbacks are its opening's own: the item bag closed, the city bag bought on leaving
+    // the shop does not start a run. The item bag has a purchase of its own: bought, its reward's
+    // close refreshes the rows and starts the run.
+    [Fact]
+    public void ItemBagCallbacksStayWithItsOpeningAndBuyingItStartsTheRun()
+    {
+        GiftBagWindow bag = SingletonWindow<GiftBagWindow>.Instance;
+        GameObject.Find("PluginResponse").SendMessage("ClassifyDefaultInfo", "A1#B14");   // the SDK's city bag 10008, custom-text button
+        GameData.SetDungeonStar(1001001, 3);   // shown once the first level is passed
+        GameHarness.Click(Row(Jet), "BTN_Open");
+        GameHarness.Click(shop.Wnd, "AnchorBottom/btn_start");
+        GameHarness.Click(bag.Wnd, "AnchorCenter/Panel/btn_close");
+        GameHarness.Click(shop.Wnd, "AnchorCenter/Bg/Btn_return");
+        Assert.True(bag.IsOpened);   // the city bag
+        Assert.Equal("确定", bag.Find<UILabel>("AnchorCenter/Panel/BtnOk/Label").text);   // row 20, as the exit box's confirm
+        int tili = GameData.globalData.tili;
+        AndroidStandIn.PayNextPurchase();
+        GameHarness.Click(bag.Wnd, "AnchorCenter/Panel/BtnOk");
+        EngineLoop.Step();
+        GameHarness.Click(SingletonWindow<RewardWindow>.Instance.Wnd, "AnchorCenter/Btn_sure");
+        EngineLoop.Run(100);
+        Assert.Equal("GameState_Main", State);
+        Assert.Equal(tili + 10, GameData.globalData.tili);   // the bag's 10, none spent
+
+        GameHarness.Click(SingletonWindow<MainWindow>.Instance.Wnd, "Bottom/BtnKupao");
+        GameHarness.Click(Row(Jet), "BTN_Open");
+        GameHarness.Click(shop.Wnd, "AnchorBottom/btn_start");
+        AndroidStandIn.PayNextPurchase();
+        GameHarness.Click(bag.Wnd, "AnchorCenter/Panel/BtnOk");
+        Assert.Contains(AndroidStandIn.Calls, c => c.StartsWith("CallStatic:onPurchase(17,600,道具礼包,道具礼包,40060603"));
+        EngineLoop.Step();
+        Assert.Equal(1, GameData.GetPurchaseDataById(40060603).buy_num);
+        GameHarness.Click(SingletonWindow<RewardWindow>.Instance.Wnd, "AnchorCenter/Btn_sure");
+        Assert.Equal("3", Label(Row(Jet), "count"));   // the rows refreshed
+        EngineLoop.Run(100);
+        Assert.Equal("GameState_Kupao", State);
+        GameHarness.AssertNoErrors();
+    }
+
+    // The run scores with the multiple the shop shows: the save's multiple plus the blessing's.
+    [Fact]
+    public void TheRunScoresWithTheMultipleTheShopShows()
+    {
+        GameData.diamond = 10;
+        GameHarness.Click(Row(Bless), "btn_buy");
+        int shown = int.Parse(shop.Find<UILabel>("AnchorCenter/Bg/Bei/num").text);
+        GameHarness.Click(shop.Wnd, "AnchorBottom/btn_start");
+        EngineLoop.Run(100);
+        HUDWindow hud = SingletonWindow<HUDWindow>.Instance;
+        GameHarness.Click(hud.Wnd, "Panel_BottomLeft/btn_pause");   // no running meanwhile
+        EngineLoop.Step();
+        int before = int.Parse(hud.Find<UILabel>("Panel_TopRight/lab_score").text);
+        Singleton<KupaoData>.Instance.AddScore(100);
+        EngineLoop.Step();
+        Assert.InRange(int.Parse(hud.Find<UILabel>("Panel_TopRight/lab_score").text) - before, 100 * shown - 1, 100 * shown + 1);
+        GameHarness.AssertNoErrors();
+    }
 }

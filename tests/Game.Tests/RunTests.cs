@@ -12,6 +12,16 @@ public class RunTests
         return SingletonWindow<HUDWindow>.Instance;
     }
 
+    // A run as the player starts it: the main screen's endless button, then the shop's start.
+    private static HUDWindow StartFromTheShop()
+    {
+        GameHarness.Start();
+        GameHarness.Click(SingletonWindow<MainWindow>.Instance.Wnd, "Bottom/BtnKupao");
+        GameHarness.Click(SingletonWindow<KupaoShopWindow>.Instance.Wnd, "AnchorBottom/btn_start");
+        EngineLoop.Run(100);
+        return SingletonWindow<HUDWindow>.Instance;
+    }
+
     private static void Click(HUDWindow hud, string path)
     {
         GameHarness.Click(hud.Wnd, path);
@@ -104,11 +114,13 @@ public class RunTests
         Assert.Equal(1f, Time.timeScale);
     }
 
+    // A run started from the endless shop has the save's free revives per run (one on a new save);
+    // once used, the next death offers the paid revive.
     [Fact]
-    public void FreeReviveRestoresHpAndContinues()
+    public void ARunStartsWithItsFreeReviveWhichRestoresHpAndContinues()
     {
-        HUDWindow hud = StartRun();
-        Module<KupaoModeMgr>.Instance.To<KupaoModeInfinite>().reviveCount = 1;
+        HUDWindow hud = StartFromTheShop();
+        Assert.Equal(1, GameData.globalData.everyGameCanReFullLife);
         Player.Instance.playerInfo.hp = 0f;
         EngineLoop.Step();
         Assert.True(hud.reviveDlg.opened);
@@ -117,7 +129,28 @@ public class RunTests
         Assert.False(Player.Instance.isDead);
         Assert.Equal(Player.Instance.playerInfo.hpMax, Player.Instance.playerInfo.hp);
         Assert.Equal(1f, Time.timeScale);
-        Assert.Equal(0, Module<KupaoModeMgr>.Instance.To<KupaoModeInfinite>().reviveCount);
+        Player.Instance.playerInfo.hp = 0f;
+        EngineLoop.Step();
+        Assert.False(hud.Wnd.transform.Find("Panel_Center/ReviveDialog/btn_free").gameObject.activeSelf);
+        Assert.True(hud.Wnd.transform.Find("Panel_Center/ReviveDialog/btn_tehui").gameObject.activeSelf);
+    }
+
+    // Life is on the HUD's scale (warning below 30): a full-life player shows no warning until the
+    // run's drain takes a level-1 player below it.
+    [Fact]
+    public void FullLifeShowsNoLowLifeWarningUntilTheDrainTakesItBelow()
+    {
+        HUDWindow hud = StartFromTheShop();
+        UISprite warning = hud.Find<UISprite>("Panel_TopLeft/HpBar/spr_warning");
+        float blink = 0f;
+        for (int i = 0; i < 18 * 60; i++, EngineLoop.Step())
+            blink = Mathf.Max(blink, warning.alpha);
+        Assert.Equal(0f, blink);
+        Assert.Equal(30f, Player.Instance.playerInfo.hp);
+        for (int i = 0; i < 3 * 60; i++, EngineLoop.Step())
+            blink = Mathf.Max(blink, warning.alpha);
+        Assert.True(blink > 0f);
+        Assert.Equal(20f, Player.Instance.playerInfo.hp);
     }
 
     [Fact]
