@@ -16,13 +16,10 @@ namespace CodeTitans.JSon
         IEnumerable<IJSonObject> ArrayItems { get; }
         int Count { get; }
         bool IsArray { get; }
-        bool IsNull { get; }
         string StringValue { get; }
         int Int32Value { get; }
-        long Int64Value { get; }
         float SingleValue { get; }
         double DoubleValue { get; }
-        bool BooleanValue { get; }
     }
 
     /// <summary>Thrown when the text is not valid JSON.</summary>
@@ -109,7 +106,6 @@ namespace CodeTitans.JSon
         }
 
         public bool IsArray { get { return e.ValueKind == JsonValueKind.Array; } }
-        public bool IsNull { get { return e.ValueKind == JsonValueKind.Null; } }
 
         /// <summary>A string's value, a null's null, anything else its JSON text (so a number gives "12").</summary>
         public string StringValue
@@ -124,18 +120,8 @@ namespace CodeTitans.JSon
 
         // Numbers read from a number or from a numeric string ("123"); anything else throws.
         public int Int32Value { get { return e.ValueKind == JsonValueKind.String ? int.Parse(e.GetString(), CultureInfo.InvariantCulture) : e.GetInt32(); } }
-        public long Int64Value { get { return e.ValueKind == JsonValueKind.String ? long.Parse(e.GetString(), CultureInfo.InvariantCulture) : e.GetInt64(); } }
         public float SingleValue { get { return (float)DoubleValue; } }
         public double DoubleValue { get { return e.ValueKind == JsonValueKind.String ? double.Parse(e.GetString(), CultureInfo.InvariantCulture) : e.GetDouble(); } }
-
-        public bool BooleanValue
-        {
-            get
-            {
-                if (e.ValueKind == JsonValueKind.String) return bool.Parse(e.GetString());
-                return e.GetBoolean();
-            }
-        }
 
         /// <summary>The JSON text of this value.</summary>
         public override string ToString() { return e.GetRawText(); }

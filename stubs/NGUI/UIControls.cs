@@ -76,12 +76,8 @@ public class UIScrollView : MonoBehaviour
     }
 }
 
-/// <summary>Spring that moves a panel toward a target after a drag; there is no dragging here, so it only holds its state.</summary>
-public class SpringPanel : MonoBehaviour
-{
-    public Vector3 target;
-    public float strength = 10f;
-}
+/// <summary>Spring that moves a panel toward a target after a drag; there is no dragging here, so it does nothing.</summary>
+public class SpringPanel : MonoBehaviour { }
 
 /// <summary>Lays its active children out in cells; it does so on the frame after it is enabled, then disables itself (as NGUI).</summary>
 public class UIGrid : MonoBehaviour
@@ -151,7 +147,7 @@ public class UITable : MonoBehaviour
     }
 }
 
-/// <summary>Holds the delegates that a click, press or drag on its object calls; NGUI's camera sends OnClick/OnPress/OnDragStart/OnDragEnd, tests may send them or call the delegates.</summary>
+/// <summary>Holds the delegates that a click, press or drag on its object calls; tests and the example click by calling them.</summary>
 public class UIEventListener : MonoBehaviour
 {
     public delegate void VoidDelegate(GameObject go);
@@ -161,11 +157,6 @@ public class UIEventListener : MonoBehaviour
     public BoolDelegate onPress;
     public VoidDelegate onDragStart;
     public VoidDelegate onDragEnd;
-
-    private void OnClick() { if (onClick != null) onClick(gameObject); }
-    private void OnPress(bool isPressed) { if (onPress != null) onPress(gameObject, isPressed); }
-    private void OnDragStart() { if (onDragStart != null) onDragStart(gameObject); }
-    private void OnDragEnd() { if (onDragEnd != null) onDragEnd(gameObject); }
 
     /// <summary>The listener of the object, added when it has none.</summary>
     public static UIEventListener Get(GameObject go)

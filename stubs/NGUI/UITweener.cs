@@ -44,8 +44,6 @@ public abstract class UITweener : MonoBehaviour
     private float mFactor = 0f;
     private float mDirection = 1f;
 
-    public float tweenFactor { get { return mFactor; } }
-
     protected void Awake()
     {
         if (gameObject.isPlaceholder)
@@ -77,8 +75,6 @@ public abstract class UITweener : MonoBehaviour
     }
 
     public void PlayForward() { Play(true); }
-
-    public void PlayReverse() { Play(false); }
 
     public void Play(bool forward)
     {

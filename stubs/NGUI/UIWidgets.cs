@@ -51,8 +51,6 @@ public class UISpriteData
     public string name;
     public int paddingLeft;
     public int paddingRight;
-    public int paddingTop;
-    public int paddingBottom;
 }
 
 public class UISprite : UIWidget

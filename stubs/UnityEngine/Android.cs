@@ -18,9 +18,7 @@ namespace UnityEngine
         public AndroidJavaObject(string className, params object[] args) { this.className = className; }
 
         public void Call(string methodName, params object[] args) { AndroidStandIn.OnCall(this, "Call", methodName, args); }
-        public T Call<T>(string methodName, params object[] args) { AndroidStandIn.OnCall(this, "Call", methodName, args); return default(T); }
         public void CallStatic(string methodName, params object[] args) { AndroidStandIn.OnCall(this, "CallStatic", methodName, args); }
-        public T CallStatic<T>(string methodName, params object[] args) { AndroidStandIn.OnCall(this, "CallStatic", methodName, args); return default(T); }
         public T GetStatic<T>(string fieldName)
         {
             if (className == "com.unity3d.player.UnityPlayer" && fieldName == "currentActivity" && typeof(T) == typeof(AndroidJavaObject))

@@ -10,9 +10,7 @@ namespace UnityEngine
     public static class Application
     {
         public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
-        public static string persistentDataPath { get { return PlayerPrefs.DataFolder; } }
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isPlaying { get { return true; } }
         /// <summary>True once Quit() was called (EngineLoop.Run stops).</summary>
         public static bool isQuit { get; private set; }
         public static string loadedLevelName { get; private set; } = "";
@@ -45,15 +43,10 @@ namespace UnityEngine
         internal static void ResetApp() { isQuit = false; loadedLevelName = ""; }
     }
 
-    public enum ScreenOrientation
-    {
-        Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, Landscape = 3, LandscapeRight = 4, AutoRotation = 5
-    }
+    public enum ScreenOrientation { Portrait = 1 }
 
     public static class Screen
     {
-        public static int width { get { return 720; } }
-        public static int height { get { return 1280; } }
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
         public static bool autorotateToLandscapeLeft { get; set; }
         public static bool autorotateToLandscapeRight { get; set; }
@@ -105,7 +98,6 @@ namespace UnityEngine
             "Skybox", "Model", "UI_Inner", "Model_Mid", "OverlayUI", "Floor"
         };
         public static int NameToLayer(string layerName) { return Array.IndexOf(s_names, layerName); }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < s_names.Length ? s_names[layer] ?? "" : ""; }
     }
 
     public static class Resources
@@ -115,7 +107,6 @@ namespace UnityEngine
         /// <summary>No assets exist: a blank placeholder prefab GameObject named after the last path segment
         /// (not in the scene; see GameObject.isPlaceholder), holding the nodes that the game's layout data
         /// gives for it (see Layout). The same path gives the same asset.</summary>
-        public static Object Load(string path) { return Load(path, typeof(GameObject)); }
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
         public static Object Load(string path, Type type)
         {

@@ -4,13 +4,8 @@ namespace UnityEngine
 {
     public class Animation : Behaviour
     {
-        string m_playing;
-        public bool isPlaying { get { return m_playing != null; } }
-        public bool Play() { m_playing = ""; return true; }
-        public bool Play(string animation) { m_playing = animation ?? ""; return true; }
-        public void Stop() { m_playing = null; }
-        public void Stop(string name) { if (m_playing == name) m_playing = null; }
-        public bool IsPlaying(string name) { return m_playing != null && m_playing == name; }
+        public bool Play() { return true; }
+        public void Stop() { }
     }
 
     public struct AnimatorStateInfo
@@ -18,7 +13,6 @@ namespace UnityEngine
         internal string state;
         /// <summary>Time in the state in units of its length (each state is taken as 1 second long).</summary>
         public float normalizedTime { get; internal set; }
-        public float length { get { return 1f; } }
         /// <summary>Matches the full path ("Base Layer.idle") or the short name ("idle").</summary>
         public bool IsName(string name)
         {
@@ -33,8 +27,6 @@ namespace UnityEngine
         float m_startTime, m_startNormalized;
         public float speed { get; set; } = 1f;
 
-        public void Play(string stateName) { Play(stateName, -1, 0f); }
-        public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
         public void Play(string stateName, int layer, float normalizedTime)
         {
             m_state = stateName;
@@ -42,8 +34,6 @@ namespace UnityEngine
             m_startNormalized = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
             m_startTime = Time.time;
         }
-        public void CrossFade(string stateName, float transitionDuration) { Play(stateName, -1, 0f); }
-        public void CrossFade(string stateName, float transitionDuration, int layer) { Play(stateName, layer, 0f); }
         public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime)
         {
             Play(stateName, layer, normalizedTime);
@@ -64,46 +54,31 @@ namespace UnityEngine
         }
     }
 
-    public class AudioClip : Object
-    {
-        public float length { get; internal set; }
-    }
+    public class AudioClip : Object { }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
         public bool playOnAwake { get; set; } = true;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public float volume { get; set; } = 1f;
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = clip != null; }
-        public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
-        public void PlayOneShot(AudioClip c) { }
+        public void Play() { }
+        public void Stop() { }
     }
 
     public static class AudioListener
     {
         public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
-        public void Play(bool withChildren) { isPlaying = true; }
         public void Stop() { isPlaying = false; }
-        public void Stop(bool withChildren) { isPlaying = false; }
     }
 
     public class Collider : Behaviour { }
-    public class BoxCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public Vector3 size { get; set; } = Vector3.one;
-    }
+    public class BoxCollider : Collider { }
 
     public class Camera : Behaviour
     {

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Component, Behaviour and MonoBehaviour (no Unity runs here): coroutines and messages.
+// Stand-in for the Unity engine's Component, Behaviour and MonoBehaviour (no Unity runs here): coroutines.
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
@@ -16,20 +16,10 @@ namespace UnityEngine
             get { return m_gameObject != null ? m_gameObject.name : base.name; }
             set { if (m_gameObject != null) m_gameObject.name = value; else base.name = value; }
         }
-        public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
         internal override bool IsAlive { get { return !destroyed && m_gameObject != null && !m_gameObject.destroyed; } }
 
         public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
-        public Component GetComponent(System.Type type) { return m_gameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
-        public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>() { return m_gameObject.GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public bool CompareTag(string t) { return m_gameObject.tag == t; }
-
-        public void SendMessage(string methodName) { m_gameObject.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { m_gameObject.SendMessage(methodName, value); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { m_gameObject.SendMessage(methodName, value, options); }
     }
 
     public class Behaviour : Component
@@ -48,7 +38,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public Coroutine StartCoroutine(IEnumerator routine) { return StartCoroutine(routine, null); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
         public Coroutine StartCoroutine(string methodName, object value)
         {
@@ -60,13 +49,13 @@ namespace UnityEngine
                     int n = m.GetParameters().Length;
                     if (n > 1) continue;
                     var routine = (IEnumerator)m.Invoke(this, n == 0 ? null : new object[] { value });
-                    return StartCoroutine(routine, methodName);
+                    return StartCoroutine(routine);
                 }
             }
             Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
             return null;
         }
-        Coroutine StartCoroutine(IEnumerator routine, string methodName)
+        public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) throw new System.NullReferenceException("routine is null");
             if (m_gameObject == null || !m_gameObject.activeInHierarchy)
@@ -74,26 +63,13 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine(this, routine, methodName);
+            var co = new Coroutine(this, routine);
             EngineLoop.coroutines.Add(co);
             co.Advance();
             return co;
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in EngineLoop.coroutines.ToArray())
-                if (co.owner == this && co.first == routine) co.Stop();
-        }
-        public void StopCoroutine(Coroutine routine) { if (routine != null && routine.owner == this) routine.Stop(); }
-        public void StopCoroutine(string methodName)
-        {
-            foreach (Coroutine co in EngineLoop.coroutines.ToArray())
-                if (co.owner == this && co.methodName == methodName) co.Stop();
-        }
         public void StopAllCoroutines() { EngineLoop.StopCoroutines(this); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction { }
@@ -102,28 +78,21 @@ namespace UnityEngine
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone { get { return true; } }
-        public float progress { get { return 1f; } }
-    }
+    public class AsyncOperation : YieldInstruction { }
 
     /// <summary>A running coroutine: a stack of iterators (nested IEnumerators) and what it waits for.</summary>
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator first;
-        internal readonly string methodName;
         readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
         int m_resumeFrame;
         float m_resumeTime;
         object m_wait;
         internal bool done;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            this.owner = owner; first = routine; this.methodName = methodName;
+            this.owner = owner;
             m_stack.Push(routine);
         }
 

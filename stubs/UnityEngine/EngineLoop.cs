@@ -61,9 +61,6 @@ namespace UnityEngine
             return n;
         }
 
-        /// <summary>Sends OnApplicationPause(paused) to every active behaviour (the phone's home button).</summary>
-        public static void SendPause(bool paused) { Broadcast("OnApplicationPause", new object[] { paused }); }
-
         /// <summary>For tests: destroys every object at once and clears time, input, quit flag, coroutines,
         /// pending messages, the Android call log and the Resources cache.</summary>
         public static void Reset()

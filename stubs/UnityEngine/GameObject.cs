@@ -16,19 +16,12 @@ namespace UnityEngine
         /// <summary>Blank placeholder (from Resources, a clone of one, or a child made by Find on one):
         /// Transform.Find creates missing children and GetComponent adds missing components.</summary>
         internal bool isPlaceholder { get; set; }
-        public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
             AttachRaw(new Transform());
             EngineLoop.objects.Add(this);
-        }
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components) AddComponent(t);
         }
 
         public Transform transform { get { return (Transform)components[0]; } }
@@ -46,8 +39,6 @@ namespace UnityEngine
             EngineLoop.RefreshTree(this);
         }
         internal void SetActiveRaw(bool value) { m_active = value; }
-
-        public bool CompareTag(string t) { return tag == t; }
 
         // ---- components ----
         internal void AttachRaw(Component c)
@@ -84,11 +75,6 @@ namespace UnityEngine
                 if (c is T && !c.destroyed) list.Add((T)(object)c);
             return list.ToArray();
         }
-        public T GetComponentInChildren<T>()
-        {
-            T[] all = GetComponentsInChildren<T>(false);
-            return all.Length > 0 ? all[0] : default(T);
-        }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
@@ -105,7 +91,6 @@ namespace UnityEngine
         }
 
         // ---- messages ----
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)

@@ -7,11 +7,7 @@ using System.Reflection;
 namespace UnityEngine
 {
     [Flags]
-    public enum HideFlags
-    {
-        None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8,
-        DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61
-    }
+    public enum HideFlags { None = 0, HideInHierarchy = 1 }
 
     public class Object
     {
@@ -26,7 +22,6 @@ namespace UnityEngine
         /// <summary>False once destroyed (components also need their GameObject).</summary>
         internal virtual bool IsAlive { get { return !destroyed; } }
 
-        public int GetInstanceID() { return m_id; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
         public override bool Equals(object o) { return ReferenceEquals(this, o) || (o == null && !IsAlive); }
         public override int GetHashCode() { return m_id; }
@@ -48,8 +43,6 @@ namespace UnityEngine
             if (IsNull(obj)) return;
             EngineLoop.QueueDestroy(obj, t);
         }
-        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) EngineLoop.DestroyNow(obj); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -59,20 +52,9 @@ namespace UnityEngine
         }
 
         // ---- Instantiate ----
-        public static Object Instantiate(Object original) { return Clone(original, null, false, null, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Clone(original, null, false, position, rotation);
-        }
-        public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, false, null, null); }
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return Clone(original, parent, instantiateInWorldSpace, null, null);
-        }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, false, null, null); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, false, null, null); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original); }
 
-        static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
+        static Object Clone(Object original)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject srcGo = original as GameObject ?? (original as Component)?.gameObject;
@@ -87,18 +69,7 @@ namespace UnityEngine
             GameObject root = CloneTree(srcGo, map);
             root.name = srcGo.name + "(Clone)";
             Transform st = srcGo.transform, rt = root.transform;
-            if (parent != null && !worldStays)
-            {
-                rt.SetParent(parent, false);
-                rt.localPosition = st.localPosition; rt.localRotation = st.localRotation; rt.localScale = st.localScale;
-            }
-            else
-            {
-                rt.localPosition = st.position; rt.localRotation = st.rotation; rt.localScale = st.localScale;
-                if (parent != null) rt.SetParent(parent, true);
-            }
-            if (pos.HasValue) rt.position = pos.Value;
-            if (rot.HasValue) rt.rotation = rot.Value;
+            rt.localPosition = st.position; rt.localRotation = st.rotation; rt.localScale = st.localScale;
             foreach (var kv in map)
             {
                 if (kv.Key is Component && !(kv.Key is Transform))
@@ -111,7 +82,7 @@ namespace UnityEngine
         static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
         {
             var go = new GameObject(src.name);
-            go.tag = src.tag; go.layer = src.layer; go.hideFlags = src.hideFlags;
+            go.hideFlags = src.hideFlags;
             go.isPlaceholder = src.isPlaceholder;
             go.SetActiveRaw(src.activeSelf);
             map[src] = go;

@@ -10,9 +10,7 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
-        public static int frameCount { get { return EngineLoop.frameCount; } }
         public static float timeScale { get { return s_timeScale; } set { s_timeScale = value < 0f ? 0f : value; } }
 
         internal static void Advance(float dt)
@@ -20,22 +18,16 @@ namespace UnityEngine
             unscaledDeltaTime = dt;
             deltaTime = dt * s_timeScale;
             time += deltaTime;
-            unscaledTime += dt;
             realtimeSinceStartup += dt;
         }
         internal static void ResetTime()
         {
             s_timeScale = 1f;
-            deltaTime = unscaledDeltaTime = time = unscaledTime = realtimeSinceStartup = 0f;
+            deltaTime = unscaledDeltaTime = time = realtimeSinceStartup = 0f;
         }
     }
 
-    public enum KeyCode
-    {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Menu = 319,
-        Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
-    }
+    public enum KeyCode { Escape = 27 }
 
     public static class Input
     {
@@ -47,11 +39,8 @@ namespace UnityEngine
         /// <summary>Host-settable pointer position in pixels.</summary>
         public static Vector3 mousePosition { get; set; }
 
-        public static bool GetKeyDown(KeyCode key) { return s_now.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return s_now.Contains(key); }
-        public static bool GetKey(KeyCode key) { return s_now.Contains(key); }
         public static bool anyKey { get { return s_now.Count > 0; } }
-        public static bool anyKeyDown { get { return s_now.Count > 0; } }
 
         internal static void BeginFrame() { s_now.Clear(); s_now.UnionWith(s_next); s_next.Clear(); }
         internal static void EndFrame() { s_now.Clear(); }

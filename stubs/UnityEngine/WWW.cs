@@ -2,7 +2,6 @@
 using System;
 using System.IO;
 using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -21,16 +20,6 @@ namespace UnityEngine
         /// <summary>Null on success, else the error text.</summary>
         public string error { get { return m_done ? m_error : null; } }
         public byte[] bytes { get { return m_done && m_bytes != null ? m_bytes : new byte[0]; } }
-        public string text
-        {
-            get
-            {
-                byte[] b = bytes;
-                int skip = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
-                return Encoding.UTF8.GetString(b, skip, b.Length - skip);
-            }
-        }
-        public float progress { get { return m_done ? 1f : 0f; } }
 
         /// <summary>The image's size read from a PNG header (1x1 otherwise); pixels are not decoded.</summary>
         public Texture2D texture
