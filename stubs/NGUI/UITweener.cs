@@ -42,7 +42,6 @@ public abstract class UITweener : MonoBehaviour
     public List<EventDelegate> onFinished = new List<EventDelegate>();
 
     private float mFactor = 0f;
-    private float mDirection = 1f;
 
     protected void Awake()
     {
@@ -53,8 +52,8 @@ public abstract class UITweener : MonoBehaviour
     protected void Update()
     {
         float delta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
-        mFactor += (duration > 0f ? 1f / duration : 1000f) * mDirection * delta;
-        if (duration == 0f || mFactor > 1f || mFactor < 0f)
+        mFactor += (duration > 0f ? 1f / duration : 1000f) * delta;
+        if (duration == 0f || mFactor > 1f)
         {
             mFactor = Mathf.Clamp01(mFactor);
             OnUpdate(mFactor, true);
@@ -67,18 +66,15 @@ public abstract class UITweener : MonoBehaviour
         }
     }
 
-    /// <summary>Puts the tween at its start (the "from" end when played forward) without playing it.</summary>
+    /// <summary>Puts the tween at its start (the "from" end) without playing it.</summary>
     public void ResetToBeginning()
     {
-        mFactor = mDirection < 0f ? 1f : 0f;
+        mFactor = 0f;
         OnUpdate(mFactor, false);
     }
 
-    public void PlayForward() { Play(true); }
-
-    public void Play(bool forward)
+    public void PlayForward()
     {
-        mDirection = forward ? 1f : -1f;
         enabled = true;
         Update();
     }
