@@ -162,8 +162,7 @@ public class SwitchWindowTests
         string value = chance.value;
         try
         {
-            PluginResponse.Instance.ClassifyDefaultInfo("A0#C1#D0");
-            chance.value = "100";
+            chance.value = "100";   // the SDK's shipped configuration has turned the switch on
             GameData.SetDungeonStar(ConfigConstantDataMgr.GetInt("succeed_change_player_level"), 1);
             WaitForModel();
             GameHarness.Click(SingletonWindow<MainWindow>.Instance.Wnd, "Bottom/BtnKupao");
@@ -180,7 +179,6 @@ public class SwitchWindowTests
         finally
         {
             chance.value = value;
-            ConfigGiftDefaultDataMgr.player_change_flag = 0;
         }
     }
 }
