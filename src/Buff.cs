@@ -158,11 +158,14 @@ public class Buff
         m_remainSeconds = System.Math.Max(m_remainSeconds, 0.1f);
 
         // The sound loads asynchronously; if the clip arrives after OnStart has already called
-        // SetSndEffect, the source exists but is not played for this run.
+        // SetSndEffect, the source exists but is not played for this run. A clip that arrives
+        // after the buff has ended makes no source, since Destroy would not release it.
         if(!string.IsNullOrEmpty(m_data.snd) && m_audioSource == null)
         {
             Singleton<AssetMgr>.Instance.LoadSound(m_data.snd, (clip) =>
             {
+                if (isEnd)
+                    return;
                 GameObject go = new GameObject(m_data.snd);
                 m_audioSource = go.AddComponent<AudioSource>();
                 m_audioSource.transform.parent = SoundManager.Instance.transform;

@@ -102,8 +102,10 @@ public class CachePools : Singleton<CachePools>
 		}
 
         // Detaching before deactivating keeps the pooled object from being destroyed with its
-        // former parent.
+        // former parent; detached, it is a root of that parent's scene again, so it is marked to
+        // survive scene loads once more.
         go.transform.parent = null;
+        GameObject.DontDestroyOnLoad(go);
         go.hideFlags = HideFlags.HideInHierarchy;
         go.SetActive(false);
 

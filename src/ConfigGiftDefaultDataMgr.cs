@@ -102,6 +102,8 @@ public class ConfigGiftDefaultDataMgr
         ConfigGiftDefaultDataMgr.FlyAwayDefaultGiftDatas.Clear();
         ConfigGiftDefaultDataMgr.LevelPassDefaultGiftDatas.Clear();
         ConfigGiftDefaultDataMgr.PurchaseDefaultGiftDatas.Clear();
+        ConfigGiftDefaultDataMgr.LevelInsideDefaultGiftDatas.Clear();
+        ConfigGiftDefaultDataMgr.StrengthenDefaultGiftDatas.Clear();
         // Local ids restart at 1 on every classify, so an Id is only meaningful until the next
         // classify call.
         giftDefaultLocalId = 1;
@@ -227,10 +229,8 @@ public class ConfigGiftDefaultDataMgr
                                     data.PriceStyle = GetFuzzyFlagByPurchaseId(t_gift.purchase_id);
                                     data.PopupFreq = 3;
                                     data.Priority = 130;
-                                    // This branch does not advance giftDefaultLocalId, so the next
-                                    // entry built will reuse the same Id. GetDefaultData returns
-                                    // whichever list it searches first.
                                     ConfigGiftDefaultDataMgr.GoldSceneDefaultGiftDatas.Add(data);
+                                    giftDefaultLocalId++;
                                 }
                                 break;
                             case 4://金币底栏 1金币2钻石
@@ -244,6 +244,7 @@ public class ConfigGiftDefaultDataMgr
                                     data.PopupFreq = 3;
                                     data.Priority = 130;
                                     ConfigGiftDefaultDataMgr.DiamondSceneDefaultGiftDatas.Add(data);
+                                    giftDefaultLocalId++;
                                 }
                                 break;
                             case 5://体力底栏 1体力
@@ -257,6 +258,7 @@ public class ConfigGiftDefaultDataMgr
                                     data.Priority = 130;
                                     data.PopupFreq = 3;
                                     ConfigGiftDefaultDataMgr.TiliSceneDefaultGiftDatas.Add(data);
+                                    giftDefaultLocalId++;
                                 }
                                 break;
                             case 6://强化 暂时没用
@@ -270,6 +272,7 @@ public class ConfigGiftDefaultDataMgr
                                     data.Priority = 130;
                                     data.PopupFreq = 3;
                                     ConfigGiftDefaultDataMgr.StrengthenDefaultGiftDatas.Add(data);
+                                    giftDefaultLocalId++;
                                 }
                                 break;
                             case 7://关卡结算 1城市背包 2体力礼包 3主题背包
@@ -545,7 +548,7 @@ public class ConfigGiftDefaultDataMgr
         if (_giftDefaultData == null)
             ConfigGiftDefaultDataMgr.Load();
 
-        if (_giftDefaultData.ContainsKey(id))
+        if (_giftDefaultData != null && _giftDefaultData.ContainsKey(id))
             return _giftDefaultData[id];
         return null;
     }
@@ -560,6 +563,8 @@ public class ConfigGiftDefaultDataMgr
     {
         if (_giftDefaultData == null)
             ConfigGiftDefaultDataMgr.Load();
+        if (_giftDefaultData == null)
+            return null;
         foreach (var item in _giftDefaultData)
         {
             if (item.Value.id == (int)giftDefaultId)
@@ -602,6 +607,8 @@ public class ConfigGiftDefaultDataMgr
     {
         if (_giftDefaultData == null)
             ConfigGiftDefaultDataMgr.Load();
+        if (_giftDefaultData == null)
+            return null;
         foreach (var item in _giftDefaultData)
         {
             if (item.Value.bundle_id == bundle_id)

@@ -28,7 +28,7 @@ public class ExchangeWindow : SingletonWindow<ExchangeWindow>
     }
 
     void onModifyExchangeNum(GameObject go) {
-        if (Utils.IsNullOrWhiteSpace(_input.label.text))
+        if (Utils.IsNullOrWhiteSpace(_input.label.text) || _input.label.text == "请输入兑换码")
         {
             return;
         }

@@ -120,6 +120,9 @@ public class GiftBagWindow : SingletonWindow<GiftBagWindow>
         if (!IsOpened)
             _onClose = _onSuc = null;
         base.Open();
+        // Activation closes a bag it cannot show, which clears its data: nothing was shown.
+        if (_giftDefaultData == null)
+            return;
    
         if (_giftDefaultData.PopupFreq == 1)
         {
@@ -632,10 +635,10 @@ public class GiftBagWindow : SingletonWindow<GiftBagWindow>
         base.OnActive(active);
         if (active)
         {
-            Logger.Debug("_giftDefaultData.BundleId == " + _giftDefaultData.BundleId);
+            Logger.Debug("_giftDefaultData.BundleId == " + (_giftDefaultData != null ? _giftDefaultData.BundleId : 0));
 
             isPurchaseSuc = false;
-            ConfigGiftBagUIData uiData = ConfigGiftBagUIDataMgr.Get(_giftDefaultData.BundleId);
+            ConfigGiftBagUIData uiData = _giftDefaultData != null ? ConfigGiftBagUIDataMgr.Get(_giftDefaultData.BundleId) : null;
        
             if (_giftDefaultData != null)
             {
@@ -762,7 +765,7 @@ public class GiftBagWindow : SingletonWindow<GiftBagWindow>
     {
         if (_purchaseData != null)
         { 
-            int itemCount = _purchaseData.GetGiftItems().Count;
+            int itemCount = _purchaseData.GetGiftItems() != null ? _purchaseData.GetGiftItems().Count : 0;
             int scale = itemCount >= 5 ? 4 : itemCount - 1;
 
         if (_currGift._uiData.id != 10002
@@ -1390,7 +1393,7 @@ public class GiftBagWindow : SingletonWindow<GiftBagWindow>
                 num = new int[3];
 
                 List<ConfigPurchaseData.GiftData> items = _purchaseData.GetGiftItems();
-                int itemCount = items.Count;
+                int itemCount = items != null ? items.Count : 0;
                 if (itemCount >= 3)
                 {
                     itemCount = 3;

@@ -501,7 +501,7 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 			SoundManager.PlayAudio("jineng");
 			SingletonWindow<HUDWindow>.Instance.RefreshSkills();
 			// The voice line uses the last digit of the player id to pick the clip set.
-			Scheduler.RegisterEvent(500f, () =>
+			Scheduler.RegisterEvent(0.5f, () =>
 			{
 				SoundManager.PlayVoice("wa" + (Player.Instance.playerInfo.id % 10).ToString() + "_1");
 			});
@@ -704,7 +704,7 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 						m_tick_2 = remainSeconds;
 						OnTickSound();
 					}
-					m_labTime.text = m_tick.ToString();
+					m_labTime.text = m_tick_2.ToString();
 					m_sprTime.fillAmount = remain / TimeMax;
 					if (m_progress != null)
 					{

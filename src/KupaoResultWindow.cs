@@ -186,9 +186,11 @@ public class KupaoResultWindow : SingletonWindow<KupaoResultWindow>
             m_lastdata.num = data.GetGiftItems()[i].num;
             datas.Add(m_lastdata);
         }
-        // The comparator returns -1 or 0 at random, so the box order varies from round to round.
-        datas.Sort((ItemData a, ItemData b) => { return (new System.Random().Next(-1, 1)); });
+        // The boxes are shuffled, so the box order varies from round to round.
+        datas = ConfigGiftDefaultDataMgr.RandomSortList(datas);
 
+        // A new round's boxes replace the last round's.
+        boxList.Clear();
         for (int i = 0; i < datas.Count; i++)
         {
             // Lays the boxes out in a grid three wide. For example, i = 4 gives column 1 and row
@@ -330,6 +332,8 @@ public class KupaoResultWindow : SingletonWindow<KupaoResultWindow>
 
             yield return new WaitForSeconds(0.01f);
         }
+        // Reset so that the next round's count-up starts again from zero.
+        StartTime = 0;
 
         kupaoPassPanel.RefreshScore(EndScore.ToString());
         kupaoPassPanel.RefreshGoldNum(EndGoldNum.ToString());
@@ -828,12 +832,17 @@ public class RankPanel
         rankItemList = new List<ResultRankItem>();
     }
     /// <summary>
-    /// Each call creates new rows and adds them to rankItemList. Rows are spaced 100 apart from y =
+    /// Each call replaces the rows of rankItemList with new ones. Rows are spaced 100 apart from y =
     /// -108, so row 4 sits at -508.
     /// </summary>
     public void RefreshData()
     {
         m_item_target.SetActive(true);
+        for (int i = 0; i < rankItemList.Count; i++)
+        {
+            rankItemList[i].Destroy();
+        }
+        rankItemList.Clear();
         if (GameData.GetRankDatas().Count > 0)
         {
             List<RankInfo> datas = GameData.GetFiveRankDatas(GameData.globalData.lastRank, GameData.GetRankDatas());
@@ -892,6 +901,12 @@ public class ResultRankItem
         player_name = Utils.Find<UILabel>(m_go, "Container/Name");
         Init();
     }
+
+    public void Destroy()
+    {
+        Utils.SafeDestroy(ref m_go);
+    }
+
     private void Init()
     {
         // With no previous rank, row 2 shows only the white point and hides its content.

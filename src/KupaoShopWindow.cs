@@ -81,6 +81,7 @@ public class KupaoShopWindow : SingletonWindow<KupaoShopWindow>
             // The start-item selection table must be built before Init, because every row reads
             // its entry by item id and the dictionary indexer needs that key to exist.
             ItemShopDataMgr.InitInfiniteStartUsingItemDict();
+            mask_enable = false;
             mask_panel.SetActive(false);
             Init();
             //引导
@@ -153,7 +154,7 @@ public class KupaoShopWindow : SingletonWindow<KupaoShopWindow>
         }
         else
         {
-            m_scroll_panel.enabled = true;
+            m_scroll_view.enabled = true;
         }
 
         descPanel.SetActive(false);
@@ -250,8 +251,7 @@ public class KupaoShopWindow : SingletonWindow<KupaoShopWindow>
         if (itemIsEnough)
         {
             GiftBagWindow.GiftDefaultData data = ConfigGiftDefaultDataMgr.GetGiftDefaultData(GiftBagWindow.GiftBagType.GiftBagType_CZ_Invented /* 无尽可选道具礼包 */);
-            // If the gift bag cannot be opened, neither callback runs, so the run does not start
-            // from this path.
+            // If the gift bag cannot be opened, the run starts without the missing items.
             if (SingletonWindow<GiftBagWindow>.Instance.CheckOpen(data))
             {
                 SingletonWindow<GiftBagWindow>.Instance.Open(delegate
@@ -281,6 +281,10 @@ public class KupaoShopWindow : SingletonWindow<KupaoShopWindow>
                     OnPlay();
                 });
             }
+            else
+            {
+                OnPlay();
+            }
         }
         else
         {
@@ -290,9 +294,9 @@ public class KupaoShopWindow : SingletonWindow<KupaoShopWindow>
 
     private void OnPlay()
     {
-        // Selected blessing items are used automatically only when no blessing is active yet. Each
-        // is used through _OnClickBuy with no callback, and because the stock is above zero this
-        // takes one from stock instead of charging currency.
+        // A selected blessing item is used automatically only while no blessing is active, so the
+        // first one makes it active. It is used through _OnClickBuy with no callback, and because
+        // the stock is above zero this takes one from stock instead of charging currency.
         if (GameData.globalData.bless_infinite == 0)
         {
             List<int> itemIds = new List<int>(ItemShopDataMgr.InfiniteStartUsingItemDict.Keys);
@@ -302,7 +306,7 @@ public class KupaoShopWindow : SingletonWindow<KupaoShopWindow>
                 {
                     for (int j = 0; j < m_ShopItemList.Count; j++)
                     {
-                        if (m_ShopItemList[j].m_data.GetItemId() == itemIds[i] && m_ShopItemList[j].m_data.bless != 0)
+                        if (m_ShopItemList[j].m_data.GetItemId() == itemIds[i] && m_ShopItemList[j].m_data.bless != 0 && GameData.globalData.bless_infinite == 0)
                         {
                             // 这里也是重要逻辑处理的地方
                             m_ShopItemList[j]._OnClickBuy(null, null);

@@ -218,11 +218,9 @@ public class LevelResultWindow : SingletonWindow<LevelResultWindow>
             tempItem.num = pData.GetGiftItems()[i].num;
             itemList.Add(tempItem);
         }
-        itemList.Sort(delegate(ItemData a, ItemData b)
-        {
-            System.Random ro = new System.Random();
-            return ro.Next(-1, 1);
-        });
+        itemList = ConfigGiftDefaultDataMgr.RandomSortList(itemList);
+        // A new level's boxes replace the last level's.
+        boxList.Clear();
         for (int i = 0; i < itemList.Count; i++)
         {
             // The boxes are laid out in a grid of three columns. Box i sits at x = -150 +
@@ -974,7 +972,7 @@ public class LevelResultWindow : SingletonWindow<LevelResultWindow>
         {
             Singleton<AssetMgr>.Instance.LoadEffect("ui_qianghuacg_effect001", (GameObject prefab) =>
             {
-                if (StrengthenWindow.Instance != null)
+                if (LevelResultWindow.Instance != null)
                 {
                     strengthenEffect = Utils.Instantiate(prefab, LevelResultWindow.Instance.m_wnd.transform);
                     strengthenEffect.SetActive(true);

@@ -312,7 +312,7 @@ public class MapWindow : SingletonWindow<MapWindow>
         ConfigDungeonStarRewardData currentStarRewardData = null;
         // Once every star reward tier has been claimed, the last tier is shown. Otherwise the next
         // tier (Cur_StarReward_Lv + 1) is shown.
-        if (GameData.dungeonData.Cur_StarReward_Lv > ConfigDungeonStarRewardDataMgr.GetCount())
+        if (GameData.dungeonData.Cur_StarReward_Lv >= ConfigDungeonStarRewardDataMgr.GetCount())
         {
             currentStarRewardData = ConfigDungeonStarRewardDataMgr.Get(ConfigDungeonStarRewardDataMgr.GetCount());
         }
@@ -689,7 +689,7 @@ public void OnClickInstrucMask(GameObject go)
         }
         // If the gift bag is shown, closing it turns off any toggled items the player still lacks
         // and reopens the detail panel. The second callback goes straight to OnPlay. If CheckOpen
-        // fails, nothing happens and play does not start.
+        // fails, play starts without the missing items.
         if (hasNoItem == true)
         {
             GiftBagWindow.GiftDefaultData data = ConfigGiftDefaultDataMgr.GetGiftDefaultData(GiftBagWindow.GiftBagType.GiftBagType_CZ_Invented);
@@ -711,6 +711,10 @@ public void OnClickInstrucMask(GameObject go)
                 }, () => {
                     OnPlay();
                 });
+            }
+            else
+            {
+                OnPlay();
             }
         }
         else
@@ -734,7 +738,7 @@ public void OnClickInstrucMask(GameObject go)
                     {
                         Transform tr = grid.transform.GetChild(j);
                         ItemShopCell cell = tr.gameObject.GetComponent<ItemShopCell>();
-                        if (cell.itemId == itemIdList[i] && cell.bless != 0)
+                        if (cell.itemId == itemIdList[i] && cell.bless != 0 && GameData.globalData.bless_task == 0)
                         {
                             GameObject go = tr.Find("btn_buy").gameObject;
                             _OnBuyClick(go, (BuyResult flag) => { });

@@ -24,7 +24,7 @@ public class PluginRequest : MonoBehaviour
 		}	
 	}
 	
-	void OnDestory ()
+	void OnDestroy ()
 	{		
 		_instance = null;
 		Logger.Debug ("haha OnDestory");

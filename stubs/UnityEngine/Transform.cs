@@ -26,6 +26,8 @@ namespace UnityEngine
             if (p == m_parent) return;
             Vector3 pos = position, scale = lossyScale;
             Quaternion rot = rotation;
+            // The object joins its new root's scene (a root keeps its scene): DontDestroyOnLoad holds only there.
+            gameObject.dontDestroyOnLoad = (p ?? this).root.gameObject.dontDestroyOnLoad;
             SetParentRaw(p);
             if (worldPositionStays)
             {

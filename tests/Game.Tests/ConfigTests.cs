@@ -74,6 +74,16 @@ public class ConfigTests
         GameData.globalData.doublegold_infinite = 1;
         ConfigGiftDefaultDataMgr.ClassifySystemConfig("A0#B11");
         Assert.Equal(10005, ConfigGiftDefaultDataMgr.GetData(ConfigGiftDefaultDataMgr.CityWindowDefaultGiftDatas).BundleId);
+
+        // a second classify replaces the in-level and strengthen bags too
+        ConfigGiftDefaultDataMgr.ClassifySystemConfig("A0#B111#B61");
+        ConfigGiftDefaultDataMgr.ClassifySystemConfig("A0#B111#B61");
+        Assert.Equal(3, ConfigGiftDefaultDataMgr.LevelInsideDefaultGiftDatas.Count);
+        Assert.Single(ConfigGiftDefaultDataMgr.StrengthenDefaultGiftDatas);
+        // every bag gets an id of its own, which finds it
+        ConfigGiftDefaultDataMgr.ClassifySystemConfig("A0#B31#B41#B51#B11");
+        foreach (var bag in new[] { ConfigGiftDefaultDataMgr.GoldSceneDefaultGiftDatas[0], ConfigGiftDefaultDataMgr.DiamondSceneDefaultGiftDatas[0], ConfigGiftDefaultDataMgr.TiliSceneDefaultGiftDatas[0] })
+            Assert.Same(bag, ConfigGiftDefaultDataMgr.GetDefaultData(bag.Id));
     }
 
     [Fact]

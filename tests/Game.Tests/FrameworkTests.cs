@@ -25,6 +25,12 @@ public class FrameworkTests
         Assert.Equal("fx_pool_test", first.name);
         pools.Free(first);
         Assert.Same(first, pools.Alloc(prefab, null));
+
+        // freed from under a scene object, it is still there after a scene load
+        pools.Free(pools.Alloc(prefab, new GameObject("scene").transform));
+        Application.LoadLevel("Main");
+        EngineLoop.Step();
+        Assert.True(pools.Alloc(prefab, null) != null);
     }
 
     [Fact]

@@ -183,6 +183,18 @@ public class GiftBagWindowTests
     }
 
     [Fact]
+    public void OpenWithoutABagClosesAgainAndRunsOnClose()
+    {
+        int closed = 0;
+        Bag.Open(() => closed++);
+        Assert.False(Bag.IsOpened);
+        Assert.Equal(1, closed);
+        Bag.Open();
+        Assert.False(Bag.IsOpened);
+        NoErrors();
+    }
+
+    [Fact]
     public void OncePerLoginBagIsShownOnceAndFreeAtQuitClearsTheRecord()
     {
         ConfigGiftDefaultDataMgr.ClassifyDefaultGiftBagData();

@@ -192,6 +192,18 @@ public class KupaoShopWindowTests
         GameHarness.AssertNoErrors();
     }
 
+    [Fact]
+    public void StartWithASelectedItemOutOfStockAndTheItemBagSoldOutStartsTheRun()
+    {
+        GameData.SetPurchaseData(40060603, 5);   // the item bag's limit of five reached
+        GameHarness.Click(Row(Jet), "BTN_Open");
+        GameHarness.Click(shop.Wnd, "AnchorBottom/btn_start");
+        Assert.False(SingletonWindow<GiftBagWindow>.Instance.IsOpened);
+        EngineLoop.Run(100);
+        Assert.Equal("GameState_Kupao", State);
+        GameHarness.AssertNoErrors();
+    }
+
     // A bag's callbacks are its opening's own: the item bag closed, the city bag bought on leaving
     // the shop does not start a run. The item bag has a purchase of its own: bought, its reward's
     // close refreshes the rows and starts the run.

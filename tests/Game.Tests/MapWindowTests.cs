@@ -253,6 +253,19 @@ public class MapWindowTests
     }
 
     [Fact]
+    public void PlayWithAToggledItemOutOfStockAndTheItemBagSoldOutStartsTheLevel()
+    {
+        GameData.SetPurchaseData(40060603, 5);   // the item bag's limit of five reached
+        OpenDetail(1);
+        GameHarness.Click(Cell(21002).transform.Find("BTN_Open").gameObject);
+        Click("AnchorCenter/LevelDetail/Bg/BTN-Play");
+        Assert.False(SingletonWindow<GiftBagWindow>.Instance.IsOpened);
+        EngineLoop.Run(100);
+        Assert.Equal("GameState_Task", StateName());
+        GameHarness.AssertNoErrors();
+    }
+
+    [Fact]
     public void NotEnoughStaminaOpensTheShopOnTheStaminaTabAndStaysOnTheMap()
     {
         GameData.globalData.tili = 0;
