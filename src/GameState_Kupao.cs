@@ -28,6 +28,8 @@ public class GameState_Kupao : GameState
 	{
 		Module<KupaoModeMgr>.Instance.StopMode();
 		Singleton<KupaoData>.Release();
+		// 本局登记的定时事件（HUD 的技能特效、语音）随本局结束
+		Scheduler.Clear();
 		base.Exit();
 	}
 }

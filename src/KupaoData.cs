@@ -54,7 +54,7 @@ public class KupaoData : Singleton<KupaoData>
         public float coinsRatio = 1f;
         public float scoreRatio2 = 0f;  // 祝福（26xxx）加在积分倍数上的值
         public float coinsRatio2 = 1f;
-        public float scoreRatio3 = 1f;
+        public float scoreRatio3 = 0f;  // 祝福（29xxx）加在积分倍数上的值
         public float hpRatio = 1f;
     }
 
@@ -70,7 +70,7 @@ public class KupaoData : Singleton<KupaoData>
 
     public float totalScoreRatio
     {
-        get { return buffParms.scoreRatio * buffParms.scoreRatio3; }
+        get { return buffParms.scoreRatio; }
     }
 
     public float totalCoinsRatio
@@ -113,12 +113,12 @@ public class KupaoData : Singleton<KupaoData>
     }
 
     /// <summary>
-    /// 本局分数；withMultiple 为 true 时乘上积分倍数（globalData.scoringMultiple 加祝福的加成，同无尽商店所示）。
+    /// 本局分数；withMultiple 为 true 时乘上积分倍数（globalData.scoringMultiple 加祝福的加成，同无尽商店和关卡详情所示）。
     /// </summary>
     public int GetTotalScore(bool withMultiple)
     {
         if (withMultiple && GameData.globalData != null)
-            return (int)(m_score * (GameData.globalData.scoringMultiple + buffParms.scoreRatio2));
+            return (int)(m_score * (GameData.globalData.scoringMultiple + buffParms.scoreRatio2 + buffParms.scoreRatio3));
         return (int)m_score;
     }
 

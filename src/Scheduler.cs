@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// 定时器: runs a callback once after a delay in seconds of game time; Framework.Update ticks it.
+/// 定时器: runs a callback once after a delay in seconds of game time; Framework.Update ticks it,
+/// and the end of a run (GameState_Kupao.Exit) clears what is still pending.
 /// </summary>
 public static class Scheduler
 {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Text;
 using UnityEngine;
 
@@ -171,17 +172,21 @@ public static class Utils
     /// </summary>
     public static void BindAutoFreePools(GameObject go, float seconds, Action onFree)
     {
-        Scheduler.RegisterEvent(seconds, () =>
+        // A coroutine of GameMgr rather than a Scheduler event, which the end of the run clears.
+        GameMgr.Instance.StartCoroutine(AutoFreePools(go, seconds, onFree));
+    }
+
+    private static IEnumerator AutoFreePools(GameObject go, float seconds, Action onFree)
+    {
+        yield return new WaitForSeconds(seconds);
+        if (Singleton<CachePools>.Instance != null)
         {
-            if (Singleton<CachePools>.Instance != null)
-            {
-                Singleton<CachePools>.Instance.Free(go);
-            }
-            if (onFree != null)
-            {
-                onFree();
-            }
-        });
+            Singleton<CachePools>.Instance.Free(go);
+        }
+        if (onFree != null)
+        {
+            onFree();
+        }
     }
 
     /// <summary>

@@ -207,6 +207,20 @@ public class RunTests
         Assert.Equal(2, mode.numStars);
     }
 
+    // The level blessing 开局得分+1 adds one to the multiple, as the map's detail panel shows it.
+    [Fact]
+    public void TaskRunWithTheStartScoreBlessingScoresAtTheMultipleThePanelShows()
+    {
+        GameHarness.Start();
+        MapWindow.curDungeonId = 1001001;
+        GameData.globalData.bless_task = 29001;
+        Singleton<GameStateMgr>.Instance.ChangeState("GameState_Task");
+        EngineLoop.Run(60);
+        KupaoData data = Singleton<KupaoData>.Instance;
+        int multiple = GameData.globalData.scoringMultiple + 1;
+        Assert.InRange(data.GetTotalScore(true), data.GetTotalScore(false) * multiple, (data.GetTotalScore(false) + 1) * multiple);
+    }
+
     [Fact]
     public void SkillButtonUsesASkillDrugAndCastsTheSkill()
     {
@@ -231,6 +245,32 @@ public class RunTests
         EngineLoop.Run((int)(skill.data.duration * 60f) + 2);
         Assert.False(skill.isCasting);
         Assert.True(skill.isCD);
+    }
+
+    // The skill's voice comes half a second after the cast, and not at all once the run is left by
+    // the pause dialog's quit.
+    [Fact]
+    public void SkillVoicePlaysHalfASecondAfterTheCastAndNotAfterTheRunIsLeft()
+    {
+        GameHarness.StartServer();
+        HUDWindow hud = StartRun();
+        GameData.SetItemNum(21005, 1);
+        hud.GuideClickSkill();
+        EngineLoop.Run(25);
+        Assert.DoesNotContain(Debug.Logs, l => l.Contains("[sound] voice wa"));
+        EngineLoop.Run(10);
+        Assert.Contains(Debug.Logs, l => l.Contains("[sound] voice wa"));
+
+        hud = StartRun();
+        GameData.SetItemNum(21005, 1);
+        hud.GuideClickSkill();
+        Click(hud, "Panel_BottomLeft/btn_pause");
+        Click(hud, "Panel_Center/PauseDialog/btn_quit");
+        GameHarness.Click(MessageBox.Instance.Wnd, "AnchorCenter/Btn_cancel");
+        EngineLoop.Run(60);
+        Assert.Null(Player.Instance);
+        Assert.DoesNotContain(Debug.Logs, l => l.Contains("[sound] voice wa"));
+        GameHarness.AssertNoErrors();
     }
 
     [Fact]
