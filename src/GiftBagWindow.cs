@@ -777,7 +777,7 @@ public class GiftBagWindow : SingletonWindow<GiftBagWindow>
         {
             for (int i = 0; i < itemCount; i++)
             {
-                GameObject obj = Utils.Instantiate(itemTemplate, itemTemplate.transform.parent) as GameObject;
+                GameObject obj = Utils.Instantiate(itemTemplate, itemTemplate.transform.parent);
                 obj.name = string.Format("Item{0}", i);
                 if (_currGift._uiData.id != 10001)
                 {
@@ -864,7 +864,7 @@ public class GiftBagWindow : SingletonWindow<GiftBagWindow>
         }
         else
         {
-            GameObject obj = Utils.Instantiate(itemTemplate, itemTemplate.transform.parent) as GameObject;
+            GameObject obj = Utils.Instantiate(itemTemplate, itemTemplate.transform.parent);
             obj.name = string.Format("Item{0}", 0);
             obj.transform.localPosition = new Vector3(initPos[0].x + interval[0].x * (0),
                                                                             initPos[0].y + interval[0].y * (0),
@@ -962,7 +962,7 @@ public class GiftBagWindow : SingletonWindow<GiftBagWindow>
 
         if (_currGift._uiData.btn_tr != string.Empty)
         {
-            btn_ok.transform.localPosition = new Vector3(((float)_currGift._uiData.GetBtnPosition()[0]), ((float)_currGift._uiData.GetBtnPosition()[1]), 0.0f);
+            btn_ok.transform.localPosition = new Vector3(_currGift._uiData.GetBtnPosition()[0], _currGift._uiData.GetBtnPosition()[1], 0.0f);
         }
         if (_currGift.btn_flag == 2)
         {
@@ -981,7 +981,7 @@ public class GiftBagWindow : SingletonWindow<GiftBagWindow>
             {
                 Singleton<AssetMgr>.Instance.LoadEffect("ui_goumaishouzhi_effect01", (prefab) =>
                 {
-                    m_effect = Utils.Instantiate(prefab, btn_ok.transform) as GameObject;
+                    m_effect = Utils.Instantiate(prefab, btn_ok.transform);
                     m_effect.transform.localPosition = new Vector3(45.0f, -60.0f, 0.0f);
                     m_effect.SetActive(true);
                 }, false);
