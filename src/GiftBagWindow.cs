@@ -766,7 +766,7 @@ public class GiftBagWindow : SingletonWindow<GiftBagWindow>
         if (_purchaseData != null)
         { 
             int itemCount = _purchaseData.GetGiftItems() != null ? _purchaseData.GetGiftItems().Count : 0;
-            int scale = itemCount >= 5 ? 4 : itemCount - 1;
+            int layoutIndex = itemCount >= 5 ? 4 : itemCount - 1;
 
         if (_currGift._uiData.id != 10002
             && _currGift._uiData.id != 10003
@@ -777,29 +777,29 @@ public class GiftBagWindow : SingletonWindow<GiftBagWindow>
         {
             for (int i = 0; i < itemCount; i++)
             {
-                GameObject obj = Utils.Instantiate(itemTemplate, itemTemplate.transform.parent);
-                obj.name = string.Format("Item{0}", i);
+                GameObject itemObj = Utils.Instantiate(itemTemplate, itemTemplate.transform.parent);
+                itemObj.name = string.Format("Item{0}", i);
                 if (_currGift._uiData.id != 10001)
                 {
-                    obj.transform.localPosition = new Vector3(initPos[scale].x + interval[scale].x * (i % 5),
-                                                                                    initPos[scale].y + interval[scale].y * (i / 5),
-                                                                                    initPos[scale].z);
+                    itemObj.transform.localPosition = new Vector3(initPos[layoutIndex].x + interval[layoutIndex].x * (i % 5),
+                                                                                    initPos[layoutIndex].y + interval[layoutIndex].y * (i / 5),
+                                                                                    initPos[layoutIndex].z);
                 }
                 else
                 {
-                    obj.transform.localPosition = new Vector3(initPos[scale].x + interval[scale].x * (i % 5),
+                    itemObj.transform.localPosition = new Vector3(initPos[layoutIndex].x + interval[layoutIndex].x * (i % 5),
                                                                                    160f,
-                                                                                   initPos[scale].z);
+                                                                                   initPos[layoutIndex].z);
                 }
-                obj.SetActive(true);
+                itemObj.SetActive(true);
                 pbRewardItem pbItem = new pbRewardItem();
                 pbItem.base_id = _purchaseData.GetGiftItems()[i].base_id;
                 pbItem.num = _purchaseData.GetGiftItems()[i].num;
 
-                RewardWindow.RewardItem rItem = new RewardWindow.RewardItem(obj, pbItem);
+                RewardWindow.RewardItem rItem = new RewardWindow.RewardItem(itemObj, pbItem);
                 rewardItemList.Add(rItem);
 
-                obj.transform.localScale = new Vector3(0.8f, 0.8f, 0.8f);
+                itemObj.transform.localScale = new Vector3(0.8f, 0.8f, 0.8f);
             }
 
 
@@ -864,17 +864,17 @@ public class GiftBagWindow : SingletonWindow<GiftBagWindow>
         }
         else
         {
-            GameObject obj = Utils.Instantiate(itemTemplate, itemTemplate.transform.parent);
-            obj.name = string.Format("Item{0}", 0);
-            obj.transform.localPosition = new Vector3(initPos[0].x + interval[0].x * (0),
+            GameObject itemObj = Utils.Instantiate(itemTemplate, itemTemplate.transform.parent);
+            itemObj.name = string.Format("Item{0}", 0);
+            itemObj.transform.localPosition = new Vector3(initPos[0].x + interval[0].x * (0),
                                                                             initPos[0].y + interval[0].y * (0),
                                                                             initPos[0].z);
-            obj.SetActive(true);
+            itemObj.SetActive(true);
             pbRewardItem pbItem = new pbRewardItem();
             pbItem.base_id = _currGift._uiData.item[0];
             pbItem.num = 1;
 
-            RewardWindow.RewardItem rItem = new RewardWindow.RewardItem(obj, pbItem);
+            RewardWindow.RewardItem rItem = new RewardWindow.RewardItem(itemObj, pbItem);
             rewardItemList.Add(rItem);
 
             ConfigPlayerData p_conf = ConfigPlayerDataMgr.Get(_currGift._uiData.item[0]);
