@@ -1444,18 +1444,15 @@ public class GiftBagWindow : SingletonWindow<GiftBagWindow>
             btn_flag = button_style;//0表示两个以上价格和 ：     1表示  自定义文字     2表示   免费购买
             if (btn_flag == 1)
             {
-                ConfigMultilingualData regult = ConfigMultilingualDataMgr.Get(20);
-                sp_btn = regult.value;
+                sp_btn = ConfigMultilingualDataMgr.Get(20).value;
             }
             else if (btn_flag == 2)
             {
-                ConfigMultilingualData regult = ConfigMultilingualDataMgr.Get(17);
-                sp_btn = regult.value;
+                sp_btn = ConfigMultilingualDataMgr.Get(17).value;
             }
             else
             {
-                ConfigMultilingualData regult = ConfigMultilingualDataMgr.Get(23);
-                sp_btn = string.Format("{0} {1}", lb_price, regult.value).Replace("\\n", "\n");
+                sp_btn = string.Format("{0} {1}", lb_price, ConfigMultilingualDataMgr.Get(23).value).Replace("\\n", "\n");
                 
             }
             
