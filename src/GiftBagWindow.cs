@@ -1448,7 +1448,7 @@ public class GiftBagWindow : SingletonWindow<GiftBagWindow>
             }
             else if (btn_flag == 2)
             {
-                sp_btn = ConfigMultilingualDataMgr.Get(17).value;
+                sp_btn = ConfigMultilingualDataMgr.Get((int)TextForMatType.TextForMat_GetReward).value;
             }
             else
             {
