@@ -1348,7 +1348,7 @@ public class GiftBagWindow : SingletonWindow<GiftBagWindow>
             _uiData = uiData;
            
             ConfigMultilingualData regult_1 = ConfigMultilingualDataMgr.Get(25);
-            ConfigMultilingualData regult_2 = ConfigMultilingualDataMgr.Get(19);
+            ConfigMultilingualData currencyUnit = ConfigMultilingualDataMgr.Get(19);
             ConfigMultilingualData regult_3 = ConfigMultilingualDataMgr.Get(78);
             ConfigPurchaseData _purchaseData = ConfigPurchaseDataMgr.Get(uiData.purchase_id);
             if (_purchaseData != null)
@@ -1359,15 +1359,15 @@ public class GiftBagWindow : SingletonWindow<GiftBagWindow>
                 }
                 else if (_purchaseData.price >= 100)
                 {
-                    lb_price = string.Format("{0}{1}", _purchaseData.price / 100, regult_2.value);
+                    lb_price = string.Format("{0}{1}", _purchaseData.price / 100, currencyUnit.value);
                 }
                 else if(_purchaseData.price >= 10)
                 {
-                    lb_price = string.Format("0.{0}{1}", _purchaseData.price / 10, regult_2.value);
+                    lb_price = string.Format("0.{0}{1}", _purchaseData.price / 10, currencyUnit.value);
                 }
                 else
                 {
-                    lb_price = string.Format("0.0{0}{1}", _purchaseData.price, regult_2.value);
+                    lb_price = string.Format("0.0{0}{1}", _purchaseData.price, currencyUnit.value);
                 }
 
                 if (_purchaseData.init_price == 0)
@@ -1376,15 +1376,15 @@ public class GiftBagWindow : SingletonWindow<GiftBagWindow>
                 }
                 else if (_purchaseData.init_price >= 100)
                 {
-                    lb_init_price = string.Format("{0}{1}", _purchaseData.init_price / 100, regult_2.value);
+                    lb_init_price = string.Format("{0}{1}", _purchaseData.init_price / 100, currencyUnit.value);
                 }
                 else if (_purchaseData.init_price >= 10)
                 {
-                    lb_init_price = string.Format("0.{0}{1}", _purchaseData.init_price / 10, regult_2.value);
+                    lb_init_price = string.Format("0.{0}{1}", _purchaseData.init_price / 10, currencyUnit.value);
                 }
                 else
                 {
-                    lb_init_price = string.Format("0.0{0}{1}", _purchaseData.init_price, regult_2.value);
+                    lb_init_price = string.Format("0.0{0}{1}", _purchaseData.init_price, currencyUnit.value);
                 }
 
 
