@@ -405,9 +405,9 @@ public class MapWindow : SingletonWindow<MapWindow>
         //点亮黄星
         if (star.gameObject.activeSelf)
         {
-            int s = GameData.GetDungeonStar(id);
+            int starCount = GameData.GetDungeonStar(id);
             for (int i = 0; i < star.childCount; ++i)
-                star.GetChild(i).gameObject.GetComponent<UISprite>().spriteName = s <= i ? "lab-dengji002" : "lab-dengji001";
+                star.GetChild(i).gameObject.GetComponent<UISprite>().spriteName = starCount <= i ? "lab-dengji002" : "lab-dengji001";
 
         }
 
@@ -820,13 +820,13 @@ public void OnClickInstrucMask(GameObject go)
         if (BornWindow.mapOpen == false && ConfigGiftDefaultDataMgr.IsVaild() && ConfigGiftDefaultDataMgr.LevelWindowDefaultGiftDatas.Count > 0)
         {
             Logger.Debug("LevelWindowDefaultGiftDatas");
-            List<GiftBagWindow.GiftDefaultData> MyList = new List<GiftBagWindow.GiftDefaultData>();
+            List<GiftBagWindow.GiftDefaultData> LevelCouldOpenList = new List<GiftBagWindow.GiftDefaultData>();
             for (int i = 0; i < ConfigGiftDefaultDataMgr.LevelWindowDefaultGiftDatas.Count; i++)
             {
-                MyList.Add(ConfigGiftDefaultDataMgr.LevelWindowDefaultGiftDatas[i]);
+                LevelCouldOpenList.Add(ConfigGiftDefaultDataMgr.LevelWindowDefaultGiftDatas[i]);
             }
 
-            GiftBagWindow.GiftDefaultData data = ConfigGiftDefaultDataMgr.GetData(ConfigGiftDefaultDataMgr.RandomSortList(MyList));
+            GiftBagWindow.GiftDefaultData data = ConfigGiftDefaultDataMgr.GetData(ConfigGiftDefaultDataMgr.RandomSortList(LevelCouldOpenList));
             if (SingletonWindow<GiftBagWindow>.Instance.CheckOpen(data))
             {
                 SingletonWindow<GiftBagWindow>.Instance.Open(() =>
@@ -887,7 +887,7 @@ public void OnClickInstrucMask(GameObject go)
 
     private void RefleshBeiNum()
     {
-        int bufflife = 0;
+        int buffMultiple = 0;
         if (GameData.globalData.bless_task != 0)
         {
             ConfigBuffData buffData = ConfigBuffDataMgr.Get(GameData.globalData.bless_task);
@@ -895,13 +895,13 @@ public void OnClickInstrucMask(GameObject go)
             // multiplier. The text match ties this rule to the buff's description string.
             if (buffData.desc.Contains("开局得分"))
             {
-                bufflife = (int)buffData.value;
+                buffMultiple = (int)buffData.value;
             }
         }
 
-        LabBeiNum.color = (bufflife > 0) ? Color.green : Color.white;
+        LabBeiNum.color = (buffMultiple > 0) ? Color.green : Color.white;
 
-        LabBeiNum.text = (GameData.globalData.scoringMultiple + bufflife) + "";
+        LabBeiNum.text = (GameData.globalData.scoringMultiple + buffMultiple) + "";
 
     }
 
