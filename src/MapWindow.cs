@@ -740,7 +740,7 @@ public void OnClickInstrucMask(GameObject go)
                         ItemShopCell cell = tr.gameObject.GetComponent<ItemShopCell>();
                         if (cell.itemId == itemIdList[i] && cell.bless != 0 && GameData.globalData.bless_task == 0)
                         {
-                            _OnBuyClick(tr.Find("btn_buy").gameObject, (BuyResult flag) => { });
+                            _OnBuyClick(tr.Find("btn_buy").gameObject, (BuyResult result) => { });
 
 
                         }
