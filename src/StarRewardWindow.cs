@@ -84,11 +84,11 @@ public class StarRewardWindow : SingletonWindow<StarRewardWindow>
             var datalist = this.data.GetRewardList();
             if (datalist != null)
             {
-                var num = datalist.Count;
+                var rewardCount = datalist.Count;
                 // For example, 2 items use layout 1: x = -100, then 80. With 6 items, layout 3
                 // puts items 0-3 in row y=150 and items 4-5 in row y=-20.
-                var index = num >= 4 ? 3 : num - 1;
-                for (var i = 0; i < num; i++)
+                var index = rewardCount >= 4 ? 3 : rewardCount - 1;
+                for (var i = 0; i < rewardCount; i++)
                 {
                     // Only slots beyond the existing itemList are created. Reopening without
                     // RemoveAll keeps the old items and their old data.
