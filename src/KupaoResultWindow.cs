@@ -222,13 +222,13 @@ public class KupaoResultWindow : SingletonWindow<KupaoResultWindow>
     /// </summary>
     private int GetNum(int num)
     {
-        int a = 1;
+        int powerOfTen = 1;
         while (num / 10 != 0)
         {
             num = num / 10;
-            a = a * 10;
+            powerOfTen = powerOfTen * 10;
         }
-        return a/10;
+        return powerOfTen/10;
     }
 
     /// <summary>

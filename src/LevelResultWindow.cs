@@ -310,13 +310,13 @@ public class LevelResultWindow : SingletonWindow<LevelResultWindow>
     /// </summary>
     private int GetNum(int num)
     {
-        int i = 1;
+        int powerOfTen = 1;
         while (num / 10 != 0)
         {
             num = num / 10;
-            i = i * 10;
+            powerOfTen = powerOfTen * 10;
         }
-        return i / 10;
+        return powerOfTen / 10;
     }
 
     public  void SaveDungeonStarInfo()
