@@ -172,31 +172,31 @@ public class KupaoResultWindow : SingletonWindow<KupaoResultWindow>
         GameData.gold += EndGoldNum;
         PluginRequest.Instance.GetItem("2", "金币", EndGoldNum, "无尽中获得");
         List<ConfigTreasureboxData> configTreasureList =  ConfigTreasureboxDataMgr.GetFinalBoxList(EndScore);
-        List<ItemData> datas = new List<ItemData>();
+        List<ItemData> boxItems = new List<ItemData>();
         ItemData tmpData = new ItemData();
         tmpData.id = configTreasureList[0].item_id;
         tmpData.num = configTreasureList[0].num;
-        datas.Add(tmpData);
+        boxItems.Add(tmpData);
 
         ConfigPurchaseData data = ConfigPurchaseDataMgr.Get(40060314);
         for (int i = 0; i < data.GetGiftItems().Count; i++)
         {
-            ItemData m_lastdata = new ItemData();
-            m_lastdata.id = data.GetGiftItems()[i].base_id;
-            m_lastdata.num = data.GetGiftItems()[i].num;
-            datas.Add(m_lastdata);
+            ItemData giftItem = new ItemData();
+            giftItem.id = data.GetGiftItems()[i].base_id;
+            giftItem.num = data.GetGiftItems()[i].num;
+            boxItems.Add(giftItem);
         }
         // The boxes are shuffled, so the box order varies from round to round.
-        datas = ConfigGiftDefaultDataMgr.RandomSortList(datas);
+        boxItems = ConfigGiftDefaultDataMgr.RandomSortList(boxItems);
 
         // A new round's boxes replace the last round's.
         boxList.Clear();
-        for (int i = 0; i < datas.Count; i++)
+        for (int i = 0; i < boxItems.Count; i++)
         {
             // Lays the boxes out in a grid three wide. For example, i = 4 gives column 1 and row
             // 1, which is x = -150 + 150 = 0 and y = 60 - 170 = -110.
             m_ItemPrefab[i].transform.localPosition = new Vector3(startX + intervalX * (i % 3), startY + intervalY * (i / 3), 0);       
-            boxList.Add(new BoxItem(m_ItemPrefab[i], datas[i],i));
+            boxList.Add(new BoxItem(m_ItemPrefab[i], boxItems[i],i));
         }
         m_ResultPanel.SetActive(false);
         m_RewardPanel.SetActive(true);
@@ -498,11 +498,11 @@ public class KupaoResultWindow : SingletonWindow<KupaoResultWindow>
             {
                 continue;
             }
-            ItemData m_lastdata = new ItemData();
-            m_lastdata.id = giftDatas[index].base_id;
-            m_lastdata.num = giftDatas[index].num;
+            ItemData giftItem = new ItemData();
+            giftItem.id = giftDatas[index].base_id;
+            giftItem.num = giftDatas[index].num;
             index++;
-            boxList[i].ShowLastAllBox(m_lastdata);
+            boxList[i].ShowLastAllBox(giftItem);
         }
         clickTime = 1;
         ShowLeftSp(true);
@@ -664,10 +664,10 @@ public class KupaoResultWindow : SingletonWindow<KupaoResultWindow>
             List<ItemData> readyData = new List<ItemData>();
             for (int i = 0; i < datas.Count;i++)
             {
-                ItemData _d =  FindItemData(readyData, datas[i].id);
-                if (_d != null)
+                ItemData existing =  FindItemData(readyData, datas[i].id);
+                if (existing != null)
                 {
-                    _d.num += datas[i].num;
+                    existing.num += datas[i].num;
                 }
                 else
                 {
