@@ -733,16 +733,16 @@ public class KupaoResultPassPanel
     /// timestamp, sends the score, and plays the effect. The effect is loaded once and reused after
     /// that.
     /// </summary>
-    public void RefreshLastHighScore(int StartScore)
+    public void RefreshLastHighScore(int score)
     {   
         //保存无尽最高分
-        if (GameData.resultData.LastKuapoHighScore <= StartScore)
+        if (GameData.resultData.LastKuapoHighScore <= score)
         {
             //创建特效
-            GameData.resultData.LastKuapoHighScore = StartScore;
+            GameData.resultData.LastKuapoHighScore = score;
             GameData.resultData.KuapoHighScoreTimestamp = (int)Singleton<Clock>.Instance.seconds;
 
-            SendAgent.SendScoreReq(StartScore);
+            SendAgent.SendScoreReq(score);
 
             if (m_effect == null)
             {
