@@ -604,7 +604,7 @@ public class KupaoResultWindow : SingletonWindow<KupaoResultWindow>
     {
         if (freeDatas != null && freeDatas.Count > 0)
         {
-            SingletonWindow<RewardWindow>.Instance.OpenByType(6, freeDatas, ConfigMultilingualDataMgr.Get(17).value);
+            SingletonWindow<RewardWindow>.Instance.OpenByType(RewardModel.RewardType.Type6, freeDatas, ConfigMultilingualDataMgr.Get(17).value);
             // Cleared right after being handed to the reward window so the rewards cannot be shown
             // twice.
             freeDatas.Clear();
@@ -679,7 +679,7 @@ public class KupaoResultWindow : SingletonWindow<KupaoResultWindow>
             // The list is cleared before the window opens, so a second call does not show the same
             // rewards again.
             datas.Clear();
-            SingletonWindow<RewardWindow>.Instance.OpenByType(6, readyData, ConfigMultilingualDataMgr.Get(89).value);
+            SingletonWindow<RewardWindow>.Instance.OpenByType(RewardModel.RewardType.Type6, readyData, ConfigMultilingualDataMgr.Get(89).value);
             SingletonWindow<RewardWindow>.Instance.AddCloseHandle(() =>
             {
                 OpenFreeBoxReward();
