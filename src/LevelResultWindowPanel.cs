@@ -60,13 +60,13 @@ public class LevelResultPassPanel
             && SingletonWindow<LevelResultWindow>.Instance.CurDungeonStar > 0)
         {
             //open first pass reward window
-            List<ConfigDungeonData.Reward> list = Module<KupaoModeMgr>.Instance.To<KupaoModeTask>().dungeonData.GetReward(ConfigDungeonData.RewardType.FirstSuccess);
+            List<ConfigDungeonData.Reward> rewardConfigs = Module<KupaoModeMgr>.Instance.To<KupaoModeTask>().dungeonData.GetReward(ConfigDungeonData.RewardType.FirstSuccess);
             List<ItemData> rewards = new List<ItemData>();
-            for(int i = 0; i < list.Count; i++)
+            for(int i = 0; i < rewardConfigs.Count; i++)
             {
                 ItemData data = new ItemData();
-                data.id = list[i].item_id;
-                data.num = list[i].count;
+                data.id = rewardConfigs[i].item_id;
+                data.num = rewardConfigs[i].count;
                 rewards.Add(data);
                 //加物品
                 GameData.AddItem(data.id, data.num);
