@@ -103,7 +103,7 @@ public class KupaoShopWindow : SingletonWindow<KupaoShopWindow>
         List<ConfigItemShopData> items = ConfigItemShopDataMgr.GetFlyAwayItemsList(IKupaoMode.Types.Infinite);
         for (int i = 0; i < items.Count; i++)
         {
-            GameObject panel = Utils.Instantiate(m_ItemPrefab, m_ItemList.transform) as GameObject;
+            GameObject panel = Utils.Instantiate(m_ItemPrefab, m_ItemList.transform);
             // Rows are stacked downward from y=205 in 141-unit steps, so rows 0..3 sit at 205, 64,
             // -77 and -218.
             panel.transform.localPosition = new Vector3(7, startPositionY - interval * i, 0);
