@@ -218,10 +218,10 @@ public class KupaoShopWindow : SingletonWindow<KupaoShopWindow>
             int consume = ConfigConstantDataMgr.GetInt("tili_wujing_cost");
             if (GameData.globalData.tili < consume)
             {
-                ConfigTipsData tips_44 = ConfigTipsDataMgr.Get(10026);
+                ConfigTipsData tipsData = ConfigTipsDataMgr.Get(10026);
 
-                string info1 = tips_44.caption;
-                string info2 = tips_44.content;
+                string info1 = tipsData.caption;
+                string info2 = tipsData.content;
                 string info3 = "去购买";
                 MessageBox.Open(info1, info2, info3, null, MessageBox.Mode.Cancel, delegate(Array args)
                 {
@@ -235,20 +235,20 @@ public class KupaoShopWindow : SingletonWindow<KupaoShopWindow>
 
     private void _OnClickPlay()
     {
-        bool itemIsEnough = false;
+        bool itemIsLacking = false;
         // The flag becomes true as soon as any item selected for the start has a count of zero.
         // The later gift bag offer depends on it.
         List<int> itemIds = new List<int>(ItemShopDataMgr.InfiniteStartUsingItemDict.Keys);
         for (int i = 0; i < itemIds.Count; i++)
         {
-            if ((!itemIsEnough) && ItemShopDataMgr.InfiniteStartUsingItemDict[itemIds[i]] && 
+            if ((!itemIsLacking) && ItemShopDataMgr.InfiniteStartUsingItemDict[itemIds[i]] && 
                 GameData.GetItemNum(itemIds[i]) <= 0)
             {
-                itemIsEnough = true;
+                itemIsLacking = true;
                 break;
             }
         }
-        if (itemIsEnough)
+        if (itemIsLacking)
         {
             GiftBagWindow.GiftDefaultData data = ConfigGiftDefaultDataMgr.GetGiftDefaultData(GiftBagWindow.GiftBagType.GiftBagType_CZ_Invented /* 无尽可选道具礼包 */);
             // If the gift bag cannot be opened, the run starts without the missing items.
