@@ -220,10 +220,7 @@ public class KupaoShopWindow : SingletonWindow<KupaoShopWindow>
             {
                 ConfigTipsData tipsData = ConfigTipsDataMgr.Get(10026);
 
-                string info1 = tipsData.caption;
-                string info2 = tipsData.content;
-                string info3 = "去购买";
-                MessageBox.Open(info1, info2, info3, null, MessageBox.Mode.Cancel, delegate(Array args)
+                MessageBox.Open(tipsData.caption, tipsData.content, "去购买", null, MessageBox.Mode.Cancel, delegate(Array args)
                 {
                     SingletonWindow<ShopWindow>.Instance.OpenByType(ConfigPurchaseDataMgr.PurchaseType.Tili, null, false);
                 });
