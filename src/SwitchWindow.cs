@@ -13,7 +13,7 @@ public class SwitchWindow : SingletonWindow<SwitchWindow>
 	GameObject BtnRight = null;
 	GameObject Grid = null;
 	GameObject Tmphl = null;
-	GameObject obj = null;
+	GameObject playerModel = null;
 	GameObject levelupEffect = null;
 
 	private Vector3 _dragStartPos;
@@ -91,10 +91,10 @@ public class SwitchWindow : SingletonWindow<SwitchWindow>
 		Register (drag).onDragStart = OnDragStart;
 		Register (drag).onDragEnd = OnDragEnd;
 
-		List<ConfigPlayerData> lists = ConfigPlayerDataMgr.PlayerLists;
-		for(int i = 0;i < lists.Count;i++)
+		List<ConfigPlayerData> playerConfigs = ConfigPlayerDataMgr.PlayerLists;
+		for(int i = 0;i < playerConfigs.Count;i++)
 		{
-			playerLists.Add(lists[i].id);
+			playerLists.Add(playerConfigs[i].id);
 		}
 
 		RefleshCurIndex ();
@@ -207,21 +207,21 @@ public class SwitchWindow : SingletonWindow<SwitchWindow>
 	void ChangePlayer()
 	{
 		if (ConfigGiftDefaultDataMgr.player_change_flag == 1) {
-			List<int> list = ConfigPlayerDataMgr.GetNotOwnPlayers();
-			if(list.Count > 0)
+			List<int> notOwnedPlayers = ConfigPlayerDataMgr.GetNotOwnPlayers();
+			if(notOwnedPlayers.Count > 0)
 			{
 				if (Succeed) {
 					if(GameData.GetDungeonStar(ConfigConstantDataMgr.GetInt("succeed_change_player_level")) > 0)
 					{
 						int ran = UnityEngine.Random.Range(0,100);
 						if (ran < ConfigConstantDataMgr.GetInt("succeed_change_player_chance")) {
-							GameData.globalData.curPlayerId = list[UnityEngine.Random.Range(0,list.Count)];
+							GameData.globalData.curPlayerId = notOwnedPlayers[UnityEngine.Random.Range(0,notOwnedPlayers.Count)];
 						}
 					}
 				} else {
 					int ran = UnityEngine.Random.Range(0,100);
 					if (ran < ConfigConstantDataMgr.GetInt("fail_change_player_chance")) {
-						GameData.globalData.curPlayerId = list[UnityEngine.Random.Range(0,list.Count)];
+						GameData.globalData.curPlayerId = notOwnedPlayers[UnityEngine.Random.Range(0,notOwnedPlayers.Count)];
 					}
 				}
 			}
@@ -238,23 +238,23 @@ public class SwitchWindow : SingletonWindow<SwitchWindow>
 		// before input is accepted again.
 		LoadDone = false;
 		Module<MainManager>.Instance.LoadPlayer (playerLists [curIndex], (GameObject go) => {
-			if(obj == null)
+			if(playerModel == null)
 			{
 				Module<MainManager>.Instance.HideAllPlayer ();
-				obj = go;
-				obj.SetActive (true);
-				obj.GetComponent<CityPlayer> ().PlayIn ();
+				playerModel = go;
+				playerModel.SetActive (true);
+				playerModel.GetComponent<CityPlayer> ().PlayIn ();
 			}else{
-				// The outgoing model is handed its successor before playing out, then obj is
+				// The outgoing model is handed its successor before playing out, then playerModel is
 				// pointed at the new one.
-				obj.GetComponent<CityPlayer> ().nextCityPlayer = go.GetComponent<CityPlayer>();
+				playerModel.GetComponent<CityPlayer> ().nextCityPlayer = go.GetComponent<CityPlayer>();
 				if(left)
 				{
-					obj.GetComponent<CityPlayer> ().PlayOut ();
+					playerModel.GetComponent<CityPlayer> ().PlayOut ();
 				}else{
-					obj.GetComponent<CityPlayer> ().PlayOut2 ();
+					playerModel.GetComponent<CityPlayer> ().PlayOut2 ();
 				}
-				obj = go;
+				playerModel = go;
 			}
 			GameAction.switchPlayerAction (playerLists [curIndex]);
 		});		
@@ -290,7 +290,7 @@ public class SwitchWindow : SingletonWindow<SwitchWindow>
 	public override void Close ()
 	{
 		base.Close ();
-		obj = null;
+		playerModel = null;
 		Module<MainManager>.Instance.HideAllPlayer ();
 	}
 
@@ -302,11 +302,11 @@ public class SwitchWindow : SingletonWindow<SwitchWindow>
 
     public void ShowLevelupEffect()
     {
-		if (obj == null) {
+		if (playerModel == null) {
 			return;
 		}
 		Module<MainManager>.Instance.LoadLevelupEffect ((GameObject go) => {
-			go.transform.parent = obj.transform;
+			go.transform.parent = playerModel.transform;
 			go.transform.localPosition = Vector3.zero;
 			go.SetActive (true);
 		});
