@@ -571,7 +571,7 @@ public class ConfigGiftDefaultDataMgr
             {
                 GiftBagWindow.GiftDefaultData data = new GiftBagWindow.GiftDefaultData();
                 data.Id = item.Value.bundle_id;
-                data.LocationId = 16;
+                data.LocationId = (int)LocationType.LayerType;
                 data.PopupFreq = 3;
                 data.LocationArgs = item.Value.location_args;
                 data.BundleId = item.Value.bundle_id;
@@ -615,7 +615,7 @@ public class ConfigGiftDefaultDataMgr
             {
                 GiftBagWindow.GiftDefaultData data = new GiftBagWindow.GiftDefaultData();
                 data.Id = item.Value.bundle_id;
-                data.LocationId = 16;
+                data.LocationId = (int)LocationType.LayerType;
                 data.PopupFreq = 3;
                 data.LocationArgs = item.Value.location_args;
                 data.BundleId = item.Value.bundle_id;
@@ -730,7 +730,7 @@ public class ConfigGiftDefaultDataMgr
                         // them are built and then dropped.
                         case 15:
                             break;
-                        case 16:
+                        case (int)LocationType.LayerType:
                             break;
                         case 17:
                             break;
