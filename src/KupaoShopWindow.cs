@@ -103,7 +103,7 @@ public class KupaoShopWindow : SingletonWindow<KupaoShopWindow>
         List<ConfigItemShopData> items = ConfigItemShopDataMgr.GetFlyAwayItemsList(IKupaoMode.Types.Infinite);
         for (int i = 0; i < items.Count; i++)
         {
-            GameObject panel = Utils.Instantiate(m_ItemPrefab, m_ItemList.transform) as GameObject;
+            GameObject panel = Utils.Instantiate(m_ItemPrefab, m_ItemList.transform);
             // Rows are stacked downward from y=205 in 141-unit steps, so rows 0..3 sit at 205, 64,
             // -77 and -218.
             panel.transform.localPosition = new Vector3(7, startPositionY - interval * i, 0);
@@ -218,12 +218,9 @@ public class KupaoShopWindow : SingletonWindow<KupaoShopWindow>
             int consume = ConfigConstantDataMgr.GetInt("tili_wujing_cost");
             if (GameData.globalData.tili < consume)
             {
-                ConfigTipsData tips_44 = ConfigTipsDataMgr.Get(10026);
+                ConfigTipsData tipsData = ConfigTipsDataMgr.Get(10026);
 
-                string info1 = tips_44.caption;
-                string info2 = tips_44.content;
-                string info3 = "去购买";
-                MessageBox.Open(info1, info2, info3, null, MessageBox.Mode.Cancel, delegate(Array args)
+                MessageBox.Open(tipsData.caption, tipsData.content, "去购买", null, MessageBox.Mode.Cancel, delegate(Array args)
                 {
                     SingletonWindow<ShopWindow>.Instance.OpenByType(ConfigPurchaseDataMgr.PurchaseType.Tili, null, false);
                 });
@@ -235,20 +232,20 @@ public class KupaoShopWindow : SingletonWindow<KupaoShopWindow>
 
     private void _OnClickPlay()
     {
-        bool itemIsEnough = false;
+        bool itemIsLacking = false;
         // The flag becomes true as soon as any item selected for the start has a count of zero.
         // The later gift bag offer depends on it.
         List<int> itemIds = new List<int>(ItemShopDataMgr.InfiniteStartUsingItemDict.Keys);
         for (int i = 0; i < itemIds.Count; i++)
         {
-            if ((!itemIsEnough) && ItemShopDataMgr.InfiniteStartUsingItemDict[itemIds[i]] && 
+            if ((!itemIsLacking) && ItemShopDataMgr.InfiniteStartUsingItemDict[itemIds[i]] && 
                 GameData.GetItemNum(itemIds[i]) <= 0)
             {
-                itemIsEnough = true;
+                itemIsLacking = true;
                 break;
             }
         }
-        if (itemIsEnough)
+        if (itemIsLacking)
         {
             GiftBagWindow.GiftDefaultData data = ConfigGiftDefaultDataMgr.GetGiftDefaultData(GiftBagWindow.GiftBagType.GiftBagType_CZ_Invented /* 无尽可选道具礼包 */);
             // If the gift bag cannot be opened, the run starts without the missing items.
