@@ -97,8 +97,7 @@ public class CityPlayer : MonoBehaviour
 	bool IsPlayFinished (string stateName)
 	{
 		AnimatorStateInfo asi = _animator.GetCurrentAnimatorStateInfo (0);
-		bool rt = asi.IsName (stateName) && asi.normalizedTime > 1;
-		return rt;
+		return asi.IsName (stateName) && asi.normalizedTime > 1;
 	}
 	
 	void ChangeOtherIdle ()
