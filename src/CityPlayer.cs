@@ -4,7 +4,7 @@ using System.Collections.Generic;
 public class CityPlayer : MonoBehaviour
 {
 	private Animator animator;
-	private Animator _animator;
+	private Animator modelAnimator;
 	public static readonly string Born = "Base Layer.born";
 	public static readonly string Idle = "Base Layer.idle";
 	public static readonly string Run = "Base Layer.run";
@@ -26,7 +26,7 @@ public class CityPlayer : MonoBehaviour
 	void Awake ()
 	{
 		animator = gameObject.GetComponent<Animator> ();
-		_animator = gameObject.transform.GetChild (0).gameObject.GetComponent<Animator> ();
+		modelAnimator = gameObject.transform.GetChild (0).gameObject.GetComponent<Animator> ();
 		
 		idles.Add ("Base Layer.idle_01");
 		idles.Add ("Base Layer.idle_02");
@@ -63,7 +63,7 @@ public class CityPlayer : MonoBehaviour
 	public void PlayIn ()
 	{
 		animator.Play (In, 0, 0);
-		_animator.Play (Run, 0, 0);
+		modelAnimator.Play (Run, 0, 0);
 		HideAllEffect ();
 		idle = string.Empty;
 		
@@ -76,7 +76,7 @@ public class CityPlayer : MonoBehaviour
 	public void PlayOut ()
 	{
 		animator.Play (Out, 0, 0);
-		_animator.Play (Run, 0, 0);
+		modelAnimator.Play (Run, 0, 0);
 		HideAllEffect ();
 		idle = string.Empty;
 	}
@@ -84,19 +84,19 @@ public class CityPlayer : MonoBehaviour
 	public void PlayOut2 ()
 	{
 		animator.Play (Out2, 0, 0);
-		_animator.Play (Run, 0, 0);
+		modelAnimator.Play (Run, 0, 0);
 		HideAllEffect ();
 		idle = string.Empty;
 	}
 	
 	bool IsPlaying (string stateName)
 	{
-		return _animator.GetCurrentAnimatorStateInfo (0).IsName (stateName);
+		return modelAnimator.GetCurrentAnimatorStateInfo (0).IsName (stateName);
 	}
 
 	bool IsPlayFinished (string stateName)
 	{
-		AnimatorStateInfo asi = _animator.GetCurrentAnimatorStateInfo (0);
+		AnimatorStateInfo asi = modelAnimator.GetCurrentAnimatorStateInfo (0);
 		return asi.IsName (stateName) && asi.normalizedTime > 1;
 	}
 	
@@ -122,7 +122,7 @@ public class CityPlayer : MonoBehaviour
 			PlayIdle02Effect ();
 		}
 		
-		_animator.CrossFade (idle, 0, 0, 0);
+		modelAnimator.CrossFade (idle, 0, 0, 0);
 		animator.CrossFade (Stay, 0, 0, 0);
 	}
 	
@@ -135,7 +135,7 @@ public class CityPlayer : MonoBehaviour
 		
 		HideAllEffect ();
 		
-		_animator.CrossFade (idle, 0, 0, 0);
+		modelAnimator.CrossFade (idle, 0, 0, 0);
 		animator.CrossFade (Stay, 0, 0, 0);
 	}
 	
@@ -153,7 +153,7 @@ public class CityPlayer : MonoBehaviour
 			idle02_animation.Stop ();
 		}
 		
-		_animator.transform.localScale = Vector3.one;
+		modelAnimator.transform.localScale = Vector3.one;
 	}
 
 	public void ActiveOtherEffect(bool active)
@@ -182,7 +182,7 @@ public class CityPlayer : MonoBehaviour
 			idle02_animation.Stop ();
 		}
 		
-		_animator.transform.localScale = Vector3.one;
+		modelAnimator.transform.localScale = Vector3.one;
 	}
 	
 	public void ShowShadow (bool show)
@@ -212,6 +212,6 @@ public class CityPlayer : MonoBehaviour
 			idle02_animation.Play ();
 		}
 		
-		_animator.transform.localScale = Vector3.one;
+		modelAnimator.transform.localScale = Vector3.one;
 	}
 }
