@@ -17,10 +17,10 @@ public class CityPlayerEffect : MonoBehaviour
 		}
 		
 		effects [i].SetActive (true);
-		ParticleSystem[] effects01 = effects [i].GetComponentsInChildren<ParticleSystem> ();
-		for (int k = 0; k < effects01.Length; k++) {
-			effects01 [k].Stop ();
-			effects01 [k].Play ();
+		ParticleSystem[] particles = effects [i].GetComponentsInChildren<ParticleSystem> ();
+		for (int k = 0; k < particles.Length; k++) {
+			particles [k].Stop ();
+			particles [k].Play ();
 		}
 	}
 	
