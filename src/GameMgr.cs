@@ -265,9 +265,9 @@ public class GameMgr : SingletonMonoBehaviour<GameMgr>
                     // HasExitOwnFlag is set; the exit runs in the last callback.
                     if (GameDef.HasExitOwnFlag)
                     {
-						string str = MainWindow.exit();
+						string exitPrompt = MainWindow.exit();
 						
-						MessageBox.Open("退出游戏", str,ConfigMultilingualDataMgr.Get(21).value, ConfigMultilingualDataMgr.Get(20).value,
+						MessageBox.Open("退出游戏", exitPrompt,ConfigMultilingualDataMgr.Get(21).value, ConfigMultilingualDataMgr.Get(20).value,
                             MessageBox.Mode.OkCancel, (Array args) =>
                         {
                         }, null, () =>
