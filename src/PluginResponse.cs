@@ -224,7 +224,7 @@ public class PluginResponse : MonoBehaviour
 					int tmp_base_id = 0;
 					int num = 0;
 					List<ItemData> list = new List<ItemData> ();
-					CodeTitans.JSon.IJSonObject @obj = new CodeTitans.JSon.JSonReader ().ReadAsJSonObject (((object)JsonMsg ["items"]).ToString ());
+					CodeTitans.JSon.IJSonObject @obj = new CodeTitans.JSon.JSonReader ().ReadAsJSonObject (JsonMsg ["items"].ToString ());
 					foreach (string item in @obj.Names) {
 						tmp_base_id = int.Parse (item);
 						num = int.Parse (@obj [item].StringValue);
