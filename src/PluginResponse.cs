@@ -222,17 +222,17 @@ public class PluginResponse : MonoBehaviour
 			if (code == 10000) {
 				if (JsonMsg.Contains ("items")) {
 					int tmp_base_id = 0;
-					int num = 0;
-					List<ItemData> list = new List<ItemData> ();
-					CodeTitans.JSon.IJSonObject @obj = new CodeTitans.JSon.JSonReader ().ReadAsJSonObject (JsonMsg ["items"].ToString ());
-					foreach (string item in @obj.Names) {
+					int count = 0;
+					List<ItemData> rewardItems = new List<ItemData> ();
+					CodeTitans.JSon.IJSonObject itemsJson = new CodeTitans.JSon.JSonReader ().ReadAsJSonObject (JsonMsg ["items"].ToString ());
+					foreach (string item in itemsJson.Names) {
 						tmp_base_id = int.Parse (item);
-						num = int.Parse (@obj [item].StringValue);
-						list.Add (new ItemData (tmp_base_id, num));
-						GameData.AddItem (tmp_base_id, num);
-						Logger.Debug ("tmp_base_id = " + tmp_base_id + " num = " + num);						
+						count = int.Parse (itemsJson [item].StringValue);
+						rewardItems.Add (new ItemData (tmp_base_id, count));
+						GameData.AddItem (tmp_base_id, count);
+						Logger.Debug ("tmp_base_id = " + tmp_base_id + " num = " + count);						
 					}
-					SingletonWindow<RewardWindow>.Instance.OpenByType (1, list, ConfigMultilingualDataMgr.Get (17).value);
+					SingletonWindow<RewardWindow>.Instance.OpenByType (1, rewardItems, ConfigMultilingualDataMgr.Get (17).value);
 				}
 			} else {
 				string msg = string.Empty;
