@@ -16,9 +16,9 @@ public class CachePools : Singleton<CachePools>
 
 	public void Clear()
 	{
-		foreach (var i in m_pools)
+		foreach (var pool in m_pools)
 		{
-			List<GameObject> objects = i.Value.cacheObjects;
+			List<GameObject> objects = pool.Value.cacheObjects;
 			for (int j = 0; j < objects.Count; ++j)
 			{
 				if (objects[j] != null)
