@@ -83,8 +83,7 @@ public class CachePools : Singleton<CachePools>
 
 	public T Alloc<T>(GameObject prefab, Transform parent) where T : Component
 	{
-		GameObject go = Alloc(prefab, parent);
-		return go.GetComponent<T>();
+		return Alloc(prefab, parent).GetComponent<T>();
 	}
 
 	public void Free(GameObject go)
