@@ -50,7 +50,7 @@ public class Item : MonoBehaviour
 	public static Item Create(ItemDef.Types type, ItemDef.SubTypes subType, Transform parent, Vector3 pos, Quaternion rot, Vector3 scale, Action<Item> onCreated)
 	{
 		GameObject prefab = Resources.Load<GameObject>("Items/" + subType.ToString());
-		GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab);
+		GameObject go = UnityEngine.Object.Instantiate(prefab);
 		go.transform.parent = parent;
 		go.transform.position = pos;
 		go.transform.rotation = rot;

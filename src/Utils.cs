@@ -46,7 +46,7 @@ public static class Utils
     {
         if (prefab == null)
             return null;
-        GameObject go = UnityEngine.Object.Instantiate(prefab) as GameObject;
+        GameObject go = UnityEngine.Object.Instantiate(prefab);
         go.name = prefab.name;
         if (parent != null)
         {
