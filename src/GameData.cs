@@ -108,14 +108,14 @@ public static class GameData
 
     public static int diamond
     {
-        get { return GetItemNum(1); }
-        set { SetItemNum(1, value); }
+        get { return GetItemNum(ConfigItemData.INT_ID_DIAMOND); }
+        set { SetItemNum(ConfigItemData.INT_ID_DIAMOND, value); }
     }
 
     public static int gold
     {
-        get { return GetItemNum(2); }
-        set { SetItemNum(2, value); }
+        get { return GetItemNum(ConfigItemData.INT_ID_GOLD); }
+        set { SetItemNum(ConfigItemData.INT_ID_GOLD, value); }
     }
 
     // 只记每日任务的消耗量，余额由调用方自己扣
