@@ -25,7 +25,7 @@ public class ExchangeHandle : HttpHandleBase
             }
             if (ack.items.Count > 0)
             {
-                SingletonWindow<RewardWindow>.Instance.OpenByType(1, ack.items, ConfigMultilingualDataMgr.Get(17).value);
+                SingletonWindow<RewardWindow>.Instance.OpenByType(1, ack.items, ConfigMultilingualDataMgr.Get((int)TextForMatType.TextForMat_GetReward).value);
             }
             return true;
         }
