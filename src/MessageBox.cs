@@ -60,12 +60,12 @@ public class MessageBox : SingletonWindow<MessageBox>
     }
 
     /// <summary>
-    /// Three buttons: btn1 runs cb1, btn2 runs cb3 (both close without onClose), btn3 (hidden when
-    /// its text is empty) runs cb2 and closes like cancel.
+    /// Three buttons: okText's runs onOk, middleText's runs onMiddle (both close without onClose),
+    /// cancelText's (hidden when it is empty) runs onCancel and closes like cancel.
     /// </summary>
-    public static void Open(string caption, string content, string btn1, string btn2, string btn3, Mode mode, Action<Array> cb1, Action<Array> cb2, Utils.VoidHandle cb3, Utils.VoidHandle onClose)
+    public static void Open(string caption, string content, string okText, string middleText, string cancelText, Mode mode, Action<Array> onOk, Action<Array> onCancel, Utils.VoidHandle onMiddle, Utils.VoidHandle onClose)
     {
-        Instance.Show(caption, content, btn1, btn3, btn2, mode, cb1, cb2, cb3, onClose);
+        Instance.Show(caption, content, okText, cancelText, middleText, mode, onOk, onCancel, onMiddle, onClose);
     }
 
     protected override void OnStart()
