@@ -104,12 +104,12 @@ public class UIGrid : MonoBehaviour
             Transform t = transform.GetChild(i);
             if (hideInactive && !t.gameObject.activeSelf)
                 continue;
-            int a = maxPerLine > 0 ? index % maxPerLine : index;
-            int b = maxPerLine > 0 ? index / maxPerLine : 0;
+            int posInLine = maxPerLine > 0 ? index % maxPerLine : index;
+            int line = maxPerLine > 0 ? index / maxPerLine : 0;
             float z = t.localPosition.z;
             t.localPosition = arrangement == Arrangement.Horizontal
-                ? new Vector3(cellWidth * a, -cellHeight * b, z)
-                : new Vector3(cellWidth * b, -cellHeight * a, z);
+                ? new Vector3(cellWidth * posInLine, -cellHeight * line, z)
+                : new Vector3(cellWidth * line, -cellHeight * posInLine, z);
             index++;
         }
     }
