@@ -185,8 +185,8 @@ namespace DG.Tweening
             {
                 if (t.killed)
                     continue;
-                UnityEngine.Object obj = t.target as UnityEngine.Object;
-                if (obj == null)
+                UnityEngine.Object targetObject = t.target as UnityEngine.Object;
+                if (targetObject == null)
                 {
                     // The target was destroyed: the tween dies quietly (DOTween's safe mode).
                     t.killed = true;
