@@ -96,8 +96,7 @@ namespace UnityEngine
             }
             foreach (Transform child in src.transform.children)
             {
-                GameObject cc = CloneTree(child.gameObject, map);
-                Transform ct = cc.transform;
+                Transform ct = CloneTree(child.gameObject, map).transform;
                 ct.SetParentRaw(go.transform);
                 ct.localPosition = child.localPosition; ct.localRotation = child.localRotation; ct.localScale = child.localScale;
             }
