@@ -167,9 +167,9 @@ namespace UnityEngine
             object[] call = null;
             if (ps.Length == 1)
             {
-                object a = args != null && args.Length > 0 ? args[0] : null;
-                if (a == null && ps[0].ParameterType.IsValueType) a = Activator.CreateInstance(ps[0].ParameterType);
-                call = new[] { a };
+                object arg = args != null && args.Length > 0 ? args[0] : null;
+                if (arg == null && ps[0].ParameterType.IsValueType) arg = Activator.CreateInstance(ps[0].ParameterType);
+                call = new[] { arg };
             }
             try { m.Invoke(c, call); }
             catch (TargetInvocationException e) { Debug.LogError((e.InnerException ?? e).ToString()); }
