@@ -31,7 +31,7 @@ public class EventDelegate
 }
 
 /// <summary>
-/// Base of the tweens: while enabled, the factor moves 0 to 1 (or back) over duration seconds,
+/// Base of the tweens: while enabled, the factor moves 0 to 1 over duration seconds,
 /// then the tween disables itself and runs onFinished. As NGUI by default it ignores Time.timeScale.
 /// A tween on a placeholder prefab starts disabled, as the prefab's tweens wait to be played.
 /// </summary>
