@@ -236,7 +236,7 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 			// these fields stay null otherwise.
 			if (Module<KupaoModeMgr>.Instance.taskMode)
 			{
-				for (int i = 0; i < 3; i++)
+				for (int i = 0; i < KupaoModeTask.StarsMax; i++)
 				{
 					Quest quest = new Quest(i, Utils.Find(m_panel, "Quest" + (i + 1)));
 					m_quests.Add(quest);
@@ -488,7 +488,7 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 					SingletonWindow<HUDWindow>.Instance.m_purchaseDlg.Open();
 					return;
 				}
-				ConfigItemData itemData = ConfigItemDataMgr.Get(21005);
+				ConfigItemData itemData = ConfigItemDataMgr.Get(ItemDef.ItemIdSkillDrug);
 				PluginRequest.Instance.ConsumeItem("21005", itemData.name, 1, "游戏中使用");
 			}
 			else
@@ -527,7 +527,7 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 			// Refresh dereferences the skill, so setting skill to null throws here.
 			m_sprIcon.spriteName = m_skill.data.icon;
 			m_sprIconBg.spriteName = m_skill.data.icon;
-			m_labNum.text = string.Format("{0}", GameData.GetItemNum(21005));
+			m_labNum.text = string.Format("{0}", GameData.GetItemNum(ItemDef.ItemIdSkillDrug));
 		}
 
 		public Vector3 GetPosition()
@@ -1569,7 +1569,7 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 
 		private float m_init_bloodpresent = 1f;
 
-		private float max_blood = 3f;
+		private float max_blood = BossController.HitsMax;
 
 		public BossBloodDialog(GameObject go)
 			: base(go)
@@ -2124,7 +2124,7 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 			m_skill_tip.SetActive(false);
 		}
 		// The low-hp tip blinks in step with the hp bar warning and uses the same 30 hp threshold.
-		if (Player.Instance != null && Player.Instance.playerInfo.hp < 30f)
+		if (Player.Instance != null && Player.Instance.playerInfo.hp < HpBar.WarningVal)
 		{
 			m_hp_tip.alpha = m_hpBar.warningTransparent;
 		}
