@@ -238,8 +238,7 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 			{
 				for (int i = 0; i < KupaoModeTask.StarsMax; i++)
 				{
-					Quest quest = new Quest(i, Utils.Find(m_panel, "Quest" + (i + 1)));
-					m_quests.Add(quest);
+					m_quests.Add(new Quest(i, Utils.Find(m_panel, "Quest" + (i + 1))));
 				}
 				m_labDesc = Utils.Find<UILabel>(m_panel, "lab_desc");
 				m_labTips = Utils.Find<UILabel>(m_panel, "Tips/lab_tips");
@@ -661,10 +660,9 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 					m_labContent.text = string.Format("已超越历史最佳{0}分", -scoreGap);
 				}
 			}
-			KupaoModeInfinite infiniteMode = Module<KupaoModeMgr>.Instance.To<KupaoModeInfinite>();
 			// A free revive, while any remain, hides both paid options; otherwise only the
 			// discount offer is shown and the diamond button is never shown by this method.
-			if (infiniteMode.reviveCount > 0)
+			if (Module<KupaoModeMgr>.Instance.To<KupaoModeInfinite>().reviveCount > 0)
 			{
 				m_btnFreeRevive.SetActive(true);
 				m_btnDiamondRevive.SetActive(false);
@@ -2116,8 +2114,7 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 			{
 				m_skill_tip.SetActive(true);
 			}
-			UILabel labNum = Utils.Find<UILabel>(m_skill_tip, "num");
-			labNum.text = Mathf.CeilToInt(m_skillButtons[0].skill.remainSeconds).ToString();
+			Utils.Find<UILabel>(m_skill_tip, "num").text = Mathf.CeilToInt(m_skillButtons[0].skill.remainSeconds).ToString();
 		}
 		else if (m_skill_tip.activeSelf)
 		{
