@@ -914,13 +914,13 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 			{
 				return;
 			}
-			int num = taskItemData.GetTemporaryNum();
+			int progress = taskItemData.GetTemporaryNum();
 			giftItem.transform.Find("desc").GetComponent<UILabel>().text = ConfigDailyQuestDataMgr.Get(taskItemData.id).desc;
 			// Progress is clamped in the text but not in the slider, so an overfull task shows
 			// max/max.
-			giftItem.transform.Find("Slider/Sprite").GetComponent<UISlider>().value = num * 1f / taskItemData.max;
-			giftItem.transform.Find("Slider/num").GetComponent<UILabel>().text = string.Format("{0}/{1}", num <= taskItemData.max ? num : taskItemData.max, taskItemData.max);
-			giftItem.transform.Find("flag").gameObject.SetActive(num >= taskItemData.max);
+			giftItem.transform.Find("Slider/Sprite").GetComponent<UISlider>().value = progress * 1f / taskItemData.max;
+			giftItem.transform.Find("Slider/num").GetComponent<UILabel>().text = string.Format("{0}/{1}", progress <= taskItemData.max ? progress : taskItemData.max, taskItemData.max);
+			giftItem.transform.Find("flag").gameObject.SetActive(progress >= taskItemData.max);
 		}
 
 		public override void Open()
