@@ -1551,7 +1551,7 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 
 		private UISprite spr_time;
 
-		private UILabel lb_spr_time;
+		private UILabel lb_blood_percent;
 
 		private float m_lastTime;
 
@@ -1575,7 +1575,7 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 			progress_blood_bg = this.Find<UISlider>("progress_blood_bg");
 			progress_blood = this.Find<UISlider>("progress_blood");
 			spr_time = this.Find<UISprite>("progress_blood/spr_time");
-			lb_spr_time = this.Find<UILabel>("progress_blood_bg/Progress");
+			lb_blood_percent = this.Find<UILabel>("progress_blood_bg/Progress");
 		}
 
 		public override void Open()
@@ -1596,7 +1596,7 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 			{
 				progress_blood_bg.value = 1f;
 			}
-			lb_spr_time.text = "100%";
+			lb_blood_percent.text = "100%";
 		}
 
 		public void OnUpdate()
@@ -1659,7 +1659,7 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 							progress_blood.value = 0f;
 						}
 					}
-					lb_spr_time.text = string.Format("{0}%", (int)(cur_blood * 100f / max_blood));
+					lb_blood_percent.text = string.Format("{0}%", (int)(cur_blood * 100f / max_blood));
 				}
 			}
 		}
