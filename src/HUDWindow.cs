@@ -236,10 +236,9 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 			// these fields stay null otherwise.
 			if (Module<KupaoModeMgr>.Instance.taskMode)
 			{
-				for (int i = 0; i < 3; i++)
+				for (int i = 0; i < KupaoModeTask.StarsMax; i++)
 				{
-					Quest quest = new Quest(i, Utils.Find(m_panel, "Quest" + (i + 1)));
-					m_quests.Add(quest);
+					m_quests.Add(new Quest(i, Utils.Find(m_panel, "Quest" + (i + 1))));
 				}
 				m_labDesc = Utils.Find<UILabel>(m_panel, "lab_desc");
 				m_labTips = Utils.Find<UILabel>(m_panel, "Tips/lab_tips");
@@ -488,7 +487,7 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 					SingletonWindow<HUDWindow>.Instance.m_purchaseDlg.Open();
 					return;
 				}
-				ConfigItemData itemData = ConfigItemDataMgr.Get(21005);
+				ConfigItemData itemData = ConfigItemDataMgr.Get(ItemDef.ItemIdSkillDrug);
 				PluginRequest.Instance.ConsumeItem("21005", itemData.name, 1, "游戏中使用");
 			}
 			else
@@ -527,7 +526,7 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 			// Refresh dereferences the skill, so setting skill to null throws here.
 			m_sprIcon.spriteName = m_skill.data.icon;
 			m_sprIconBg.spriteName = m_skill.data.icon;
-			m_labNum.text = string.Format("{0}", GameData.GetItemNum(21005));
+			m_labNum.text = string.Format("{0}", GameData.GetItemNum(ItemDef.ItemIdSkillDrug));
 		}
 
 		public Vector3 GetPosition()
@@ -661,10 +660,9 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 					m_labContent.text = string.Format("已超越历史最佳{0}分", -scoreGap);
 				}
 			}
-			KupaoModeInfinite infiniteMode = Module<KupaoModeMgr>.Instance.To<KupaoModeInfinite>();
 			// A free revive, while any remain, hides both paid options; otherwise only the
 			// discount offer is shown and the diamond button is never shown by this method.
-			if (infiniteMode.reviveCount > 0)
+			if (Module<KupaoModeMgr>.Instance.To<KupaoModeInfinite>().reviveCount > 0)
 			{
 				m_btnFreeRevive.SetActive(true);
 				m_btnDiamondRevive.SetActive(false);
@@ -916,13 +914,13 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 			{
 				return;
 			}
-			int num = taskItemData.GetTemporaryNum();
+			int progress = taskItemData.GetTemporaryNum();
 			giftItem.transform.Find("desc").GetComponent<UILabel>().text = ConfigDailyQuestDataMgr.Get(taskItemData.id).desc;
 			// Progress is clamped in the text but not in the slider, so an overfull task shows
 			// max/max.
-			giftItem.transform.Find("Slider/Sprite").GetComponent<UISlider>().value = num * 1f / taskItemData.max;
-			giftItem.transform.Find("Slider/num").GetComponent<UILabel>().text = string.Format("{0}/{1}", num <= taskItemData.max ? num : taskItemData.max, taskItemData.max);
-			giftItem.transform.Find("flag").gameObject.SetActive(num >= taskItemData.max);
+			giftItem.transform.Find("Slider/Sprite").GetComponent<UISlider>().value = progress * 1f / taskItemData.max;
+			giftItem.transform.Find("Slider/num").GetComponent<UILabel>().text = string.Format("{0}/{1}", progress <= taskItemData.max ? progress : taskItemData.max, taskItemData.max);
+			giftItem.transform.Find("flag").gameObject.SetActive(progress >= taskItemData.max);
 		}
 
 		public override void Open()
@@ -1553,7 +1551,7 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 
 		private UISprite spr_time;
 
-		private UILabel lb_spr_time;
+		private UILabel lb_blood_percent;
 
 		private float m_lastTime;
 
@@ -1569,7 +1567,7 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 
 		private float m_init_bloodpresent = 1f;
 
-		private float max_blood = 3f;
+		private float max_blood = BossController.HitsMax;
 
 		public BossBloodDialog(GameObject go)
 			: base(go)
@@ -1577,7 +1575,7 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 			progress_blood_bg = this.Find<UISlider>("progress_blood_bg");
 			progress_blood = this.Find<UISlider>("progress_blood");
 			spr_time = this.Find<UISprite>("progress_blood/spr_time");
-			lb_spr_time = this.Find<UILabel>("progress_blood_bg/Progress");
+			lb_blood_percent = this.Find<UILabel>("progress_blood_bg/Progress");
 		}
 
 		public override void Open()
@@ -1598,7 +1596,7 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 			{
 				progress_blood_bg.value = 1f;
 			}
-			lb_spr_time.text = "100%";
+			lb_blood_percent.text = "100%";
 		}
 
 		public void OnUpdate()
@@ -1661,7 +1659,7 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 							progress_blood.value = 0f;
 						}
 					}
-					lb_spr_time.text = string.Format("{0}%", (int)(cur_blood * 100f / max_blood));
+					lb_blood_percent.text = string.Format("{0}%", (int)(cur_blood * 100f / max_blood));
 				}
 			}
 		}
@@ -2116,15 +2114,14 @@ public class HUDWindow : SingletonWindow<HUDWindow>
 			{
 				m_skill_tip.SetActive(true);
 			}
-			UILabel labNum = Utils.Find<UILabel>(m_skill_tip, "num");
-			labNum.text = Mathf.CeilToInt(m_skillButtons[0].skill.remainSeconds).ToString();
+			Utils.Find<UILabel>(m_skill_tip, "num").text = Mathf.CeilToInt(m_skillButtons[0].skill.remainSeconds).ToString();
 		}
 		else if (m_skill_tip.activeSelf)
 		{
 			m_skill_tip.SetActive(false);
 		}
 		// The low-hp tip blinks in step with the hp bar warning and uses the same 30 hp threshold.
-		if (Player.Instance != null && Player.Instance.playerInfo.hp < 30f)
+		if (Player.Instance != null && Player.Instance.playerInfo.hp < HpBar.WarningVal)
 		{
 			m_hp_tip.alpha = m_hpBar.warningTransparent;
 		}
