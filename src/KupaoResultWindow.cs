@@ -604,7 +604,7 @@ public class KupaoResultWindow : SingletonWindow<KupaoResultWindow>
     {
         if (freeDatas != null && freeDatas.Count > 0)
         {
-            SingletonWindow<RewardWindow>.Instance.OpenByType(RewardModel.RewardType.Type6, freeDatas, ConfigMultilingualDataMgr.Get(17).value);
+            SingletonWindow<RewardWindow>.Instance.OpenByType(RewardModel.RewardType.Type6, freeDatas, ConfigMultilingualDataMgr.Get((int)TextForMatType.TextForMat_GetReward).value);
             // Cleared right after being handed to the reward window so the rewards cannot be shown
             // twice.
             freeDatas.Clear();

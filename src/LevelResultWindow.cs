@@ -627,7 +627,7 @@ public class LevelResultWindow : SingletonWindow<LevelResultWindow>
     {
         if (freeDatas.Count > 0)
         {
-            RewardWindow.Instance.OpenByType(RewardModel.RewardType.Type6, freeDatas, ConfigMultilingualDataMgr.Get(17).value);
+            RewardWindow.Instance.OpenByType(RewardModel.RewardType.Type6, freeDatas, ConfigMultilingualDataMgr.Get((int)TextForMatType.TextForMat_GetReward).value);
             // The free rewards are cleared as soon as they are handed to the reward window. The
             // star save, the guide and the gift pack then wait for that window to close.
             freeDatas.Clear();

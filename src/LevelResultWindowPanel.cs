@@ -74,7 +74,7 @@ public class LevelResultPassPanel
                 ConfigItemData configData = ConfigItemDataMgr.Get(data.id);
                 PluginRequest.Instance.GetItem(data.id.ToString(), configData.name, data.num, "关卡首通奖励");
             }
-            SingletonWindow<RewardWindow>.Instance.OpenByType(0, rewards, ConfigMultilingualDataMgr.Get(17).value);
+            SingletonWindow<RewardWindow>.Instance.OpenByType(0, rewards, ConfigMultilingualDataMgr.Get((int)TextForMatType.TextForMat_GetReward).value);
             SingletonWindow<RewardWindow>.Instance.AddCloseHandle(delegate(){
                 Logger.Debug("ShowAfterFirstPassReward");
                 SingletonWindow<LevelResultWindow>.Instance.ShowAfterFirstPassReward();

@@ -232,7 +232,7 @@ public class PluginResponse : MonoBehaviour
 						GameData.AddItem (tmp_base_id, count);
 						Logger.Debug ("tmp_base_id = " + tmp_base_id + " num = " + count);						
 					}
-					SingletonWindow<RewardWindow>.Instance.OpenByType (1, rewardItems, ConfigMultilingualDataMgr.Get (17).value);
+					SingletonWindow<RewardWindow>.Instance.OpenByType (1, rewardItems, ConfigMultilingualDataMgr.Get ((int)TextForMatType.TextForMat_GetReward).value);
 				}
 			} else {
 				string msg = string.Empty;

@@ -169,7 +169,7 @@ public class StarRewardWindow : SingletonWindow<StarRewardWindow>
     {
         SoundManager.PlayBtnClickSnd();
 
-        SingletonWindow<RewardWindow>.Instance.Open(5, null, ConfigMultilingualDataMgr.Get(17).value, string.Empty);
+        SingletonWindow<RewardWindow>.Instance.Open(5, null, ConfigMultilingualDataMgr.Get((int)TextForMatType.TextForMat_GetReward).value, string.Empty);
         // The level is advanced on the client before Refresh, so InitData then reads the next
         // level or the all-claimed state.
         GameData.dungeonData.Cur_StarReward_Lv += 1;
